@@ -1,0 +1,55 @@
+using System;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using log4net;
+
+namespace GazeSpeaker
+{
+    /// <summary>
+    /// Shows a music picture and starts the current music file through MP3Player.
+    /// </summary>
+    public class CellControlMusicPlayer : CellControl
+    {
+        private readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+            
+        private Image _image;
+            
+        public CellControlMusicPlayer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        {
+            try
+            {
+                if (editMode)
+                {
+                    Label boxEmpty = CellDisplayParts.EmptyBox(area, Localization.Strings.CellTypeMusicPlayer);
+                    Container.Children.Add(boxEmpty);
+                }
+                else
+                {
+                    // With no current music, nothing is shown and nothing is played.
+                    if (Media.GetMusic() == "") return;
+                    _image = CellDisplayParts.Frame(area, GazeThemes.Theme.ImageMusic);
+                    Container.Children.Add(_image);
+                    // The picture is added first, so it is on screen when playback begins.
+                    MP3Player.Play(Media.GetMusic());
+
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("init", ex);
+            }
+        }
+
+        public void Stop()
+        {
+            try
+            {
+            }
+            catch (Exception ex)
+            {
+                log.Error("stop", ex);
+            }
+        }
+    }
+}
