@@ -15,7 +15,7 @@ namespace GazeSpeaker
         
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public CellControlButton(Grid g, ScreenArea area, string image, string path, string frame)
+        public CellControlButton(System.Windows.Controls.Grid g, ScreenArea area, string image, string path, string frame)
             : base(g, area)
         {
             try

@@ -15,7 +15,7 @@ namespace GazeSpeaker
         
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public CellControlEmpty(Grid g, ScreenArea area, bool editMode)
+        public CellControlEmpty(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
             : base(g, area)
         {
             // Outside edit mode the cell adds nothing at all. In edit mode it shows an outline 2%

@@ -24,7 +24,7 @@ namespace GazeSpeaker {
         double _HScrollPos = 0;
         double _HScrollSize = 0;
 
-        public CellControlHScrollViewer(Grid g, ScreenArea area, bool editMode)
+        public CellControlHScrollViewer(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
             : base(g, area) {
             try {
                 // In edit mode only a placeholder label is shown, so _scroll and _area stay null

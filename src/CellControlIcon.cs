@@ -19,7 +19,7 @@ namespace GazeSpeaker
         
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public CellControlIcon(Grid g, ScreenArea area, string text, string image, string path, string frame, bool folder)
+        public CellControlIcon(System.Windows.Controls.Grid g, ScreenArea area, string text, string image, string path, string frame, bool folder)
             : base(g, area)
         {
 

@@ -20,7 +20,7 @@ namespace GazeSpeaker
         private int _linePosition = 0;
         private System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 
-        public CellControlMailToViewer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        public CellControlMailToViewer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode) : base(g, area)
         {
             try
             {

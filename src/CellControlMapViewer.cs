@@ -30,7 +30,7 @@ namespace GazeSpeaker
 
     private DispatcherTimer timer = new DispatcherTimer();
 
-    public CellControlMapViewer(Grid g, ScreenArea area, bool editMode)
+    public CellControlMapViewer(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
       : base(g, area)
     {
 
@@ -64,7 +64,7 @@ namespace GazeSpeaker
         timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
         timer.Tick += TrackerScroll;
         // Gaze is polled every 50 ms, and only in gaze input mode. Clear stops the timer.
-        if (GazeSettings.Global.InputMode == (int)InputMode.Gaze) timer.Start();
+        if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
 
       }
       catch (Exception e)

@@ -15,7 +15,7 @@ namespace GazeSpeaker
             
         private Image _image;
             
-        public CellControlMusicPlayer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        public CellControlMusicPlayer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode) : base(g, area)
         {
             try
             {

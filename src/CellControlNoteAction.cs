@@ -25,7 +25,7 @@ namespace GazeSpeaker
         private System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 
 
-        public CellControlNoteViewer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        public CellControlNoteViewer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode) : base(g, area)
         {
             try
             {
@@ -117,7 +117,7 @@ namespace GazeSpeaker
         private Image _lock;
         private System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
     
-        public CellControlNoteAction(Grid g, ScreenArea area, String action, ref String callGrid) : base(g, area)
+        public CellControlNoteAction(System.Windows.Controls.Grid g, ScreenArea area, String action, ref String callGrid) : base(g, area)
         {
             try
             {

@@ -29,7 +29,7 @@ namespace GazeSpeaker
         /// rank, noGaze, callGrid, action and actionValue are outputs the caller reads after
         /// construction. In edit mode they are left untouched.
         /// </summary>
-        public CellControlNoteExplorer(Grid g, ScreenArea area, Boolean editMode, ref int rank, ref Boolean noGaze, ref String callGrid, ref String action, ref String actionValue, int count) : base(g, area)
+        public CellControlNoteExplorer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode, ref int rank, ref Boolean noGaze, ref String callGrid, ref String action, ref String actionValue, int count) : base(g, area)
         {
             try
             {

@@ -40,7 +40,7 @@ namespace GazeSpeaker
         System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
         private String _url = "";
     
-        public CellControlPDFViewer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        public CellControlPDFViewer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode) : base(g, area)
         {
             try
             {

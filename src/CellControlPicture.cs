@@ -17,7 +17,7 @@ namespace GazeSpeaker
         
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public CellControlPicture(Grid g, ScreenArea area, string text, string image, string path, string frame)
+        public CellControlPicture(System.Windows.Controls.Grid g, ScreenArea area, string text, string image, string path, string frame)
             : base(g, area)
         {
             try

@@ -20,7 +20,7 @@ namespace GazeSpeaker
         private Image _image;
         private System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 
-        public CellControlPictureViewer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        public CellControlPictureViewer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode) : base(g, area)
         {
             try
             {

@@ -26,7 +26,7 @@ namespace GazeSpeaker
     /// the fourth) and is incremented at the end for the next cell, but an exception skips the
     /// increment. cellText and actionValue are passed back, and actionValue is k as text.
     /// </summary>
-    public CellControlQuizAnswer(Grid g, ScreenArea area, ref string cellText, ref string actionValue, ref int k, bool editMode)
+    public CellControlQuizAnswer(System.Windows.Controls.Grid g, ScreenArea area, ref string cellText, ref string actionValue, ref int k, bool editMode)
       : base(g, area)
     {
       try

@@ -27,7 +27,7 @@ namespace GazeSpeaker
     /// rank is the caller's running cell index and count is the number of cells on the page. rank
     /// is incremented after each cell, but not in edit mode or after an exception.
     /// </summary>
-    public CellControlQuizExplorer(Grid g, ScreenArea area, bool editMode, ref int rank, ref bool noGaze, ref string callGrid, ref string action, ref string actionValue, int count)
+    public CellControlQuizExplorer(System.Windows.Controls.Grid g, ScreenArea area, bool editMode, ref int rank, ref bool noGaze, ref string callGrid, ref string action, ref string actionValue, int count)
       : base(g, area)
     {
       try

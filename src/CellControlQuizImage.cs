@@ -17,7 +17,7 @@ namespace GazeSpeaker
 
     private readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-    public CellControlQuizImage(Grid g, ScreenArea area, bool editMode)
+    public CellControlQuizImage(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
       : base(g, area)
     {
       try

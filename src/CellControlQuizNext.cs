@@ -19,7 +19,7 @@ namespace GazeSpeaker
     private ScreenArea _area;
 
     private readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
-    public CellControlQuizNext(Grid g, ScreenArea area, bool editMode)
+    public CellControlQuizNext(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
       : base(g, area)
     {
       try

@@ -21,7 +21,7 @@ namespace GazeSpeaker
 
     #region Constructors and destructors
 
-    public CellControlQuizQuestion(Grid g, ScreenArea area, bool editMode)
+    public CellControlQuizQuestion(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
       : base(g, area)
     {
       try

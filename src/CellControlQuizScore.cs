@@ -20,7 +20,7 @@ namespace GazeSpeaker
    
     #region Constructors and destructors
 
-    public CellControlQuizScore(Grid g, ScreenArea area)
+    public CellControlQuizScore(System.Windows.Controls.Grid g, ScreenArea area)
       : base(g, area)
     {
       try

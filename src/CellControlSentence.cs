@@ -16,7 +16,7 @@ namespace GazeSpeaker
         
         private readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
-        public CellControlSentence(Grid g, ScreenArea area, string text, string frame)
+        public CellControlSentence(System.Windows.Controls.Grid g, ScreenArea area, string text, string frame)
             : base(g, area)
         {
             try

@@ -20,7 +20,7 @@ namespace GazeSpeaker {
             double _angle;
             List<SmoovClusterElement> _elements;
 
-            public SmoovCluster(Grid g, ScreenArea area, int order, string[] values) {
+            public SmoovCluster(System.Windows.Controls.Grid g, ScreenArea area, int order, string[] values) {
                 int count = 1;
                 _elements = new List<SmoovClusterElement>();
                 foreach (string s in values) {
@@ -58,7 +58,7 @@ namespace GazeSpeaker {
             string _value;
             TextBlock _tb;
 
-            public SmoovClusterElement(Grid g, ScreenArea area, int order, string value) {
+            public SmoovClusterElement(System.Windows.Controls.Grid g, ScreenArea area, int order, string value) {
                 _value = value;
                 _tb = new TextBlock() {
                     Text = value,
@@ -127,13 +127,13 @@ namespace GazeSpeaker {
         string _typing;
 
         Canvas _canvas;
-        Grid _grid;
+        System.Windows.Controls.Grid _grid;
 
         // debug
         List<Point2D> _path;
         bool debugPath = false;
 
-        public CellControlSmoov(Grid g, ScreenArea area)
+        public CellControlSmoov(System.Windows.Controls.Grid g, ScreenArea area)
             : base(g, area) {
             _area = area;
 

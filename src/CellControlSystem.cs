@@ -25,7 +25,7 @@ namespace GazeSpeaker
         /// </summary>
         System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 
-        public CellControlSystem(Grid g, ScreenArea area, BitmapImage i, string text, bool isReturn = false, bool isClearAll = false)
+        public CellControlSystem(System.Windows.Controls.Grid g, ScreenArea area, BitmapImage i, string text, bool isReturn = false, bool isClearAll = false)
             : base(g, area)
         {
             // A failure is logged and leaves whichever parts were already added.

@@ -17,7 +17,7 @@ namespace GazeSpeaker {
         private Image _frame;
         private TextBlock _text;
 
-        public CellControlText(Grid g, ScreenArea area, string text, string frame)
+        public CellControlText(System.Windows.Controls.Grid g, ScreenArea area, string text, string frame)
             : base(g, area) {
             try {
                 // Only an empty string selects the themed border. Any other value, null included,

@@ -31,7 +31,7 @@ namespace GazeSpeaker
     private double _VScrollPos = 0;
     private double _VScrollSize = 0;
 
-    public CellControlVScrollViewer(Grid g, ScreenArea area, bool editMode)
+    public CellControlVScrollViewer(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
       : base(g, area)
     {
 
@@ -68,7 +68,7 @@ namespace GazeSpeaker
 
         timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
         timer.Tick += TrackerScroll;
-        if (GazeSettings.Global.InputMode == (int)InputMode.Gaze) timer.Start();
+        if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
 
       }
       catch (Exception e)

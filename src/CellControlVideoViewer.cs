@@ -16,7 +16,7 @@ namespace GazeSpeaker
 
         private MediaElement _media;
             
-        public CellControlVideoViewer(Grid g, ScreenArea area, Boolean editMode) : base(g, area)
+        public CellControlVideoViewer(System.Windows.Controls.Grid g, ScreenArea area, Boolean editMode) : base(g, area)
         {
             try
             {

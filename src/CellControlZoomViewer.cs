@@ -37,7 +37,7 @@ namespace GazeSpeaker
     private ScaleTransform _zoomViewerScale = new ScaleTransform();
 
 
-    public CellControlZoomViewer(Grid g, ScreenArea area, bool editMode)
+    public CellControlZoomViewer(System.Windows.Controls.Grid g, ScreenArea area, bool editMode)
       : base(g, area)
     {
 
@@ -77,7 +77,7 @@ namespace GazeSpeaker
         // it.
         timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
         timer.Tick += TrackerScroll;
-        if (GazeSettings.Global.InputMode == (int)InputMode.Gaze) timer.Start();
+        if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
 
       }
       catch (Exception e)

@@ -5,7 +5,7 @@ namespace GazeSpeaker
 	using System.Windows.Media;
 	using System.Windows.Media.Imaging;
 
-	using GazeThemes;
+	using static GazeSpeaker.GazeThemes;
 
 	/// <summary>
 	/// Factories for cell visuals. Each catches and logs its own failure and still returns the

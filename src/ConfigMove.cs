@@ -2,7 +2,6 @@ using log4net;
 using System;
 using System.Reflection;
 using System.IO;
-using MasterData;
 
 namespace GazeSpeaker
 {

@@ -4,17 +4,13 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 
-using eBdb.EpubReader;
 using System.Speech.Synthesis;
 using System.Windows.Forms;
-using GazeSpeaker.Localization;
 using System.IO;
 
 
-using GazeMouse;
 using System.Xml.Serialization;
 using System;
-using GazeSpeaker.Talk;
 
 namespace GazeSpeaker
 {

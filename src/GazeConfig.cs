@@ -1,22 +1,12 @@
-using eBdb.EpubReader;
 using log4net;
-using NCalc;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Formatting;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using TETCSharpClient;
-using TETCSharpClient.Data;
-using OpenPop.Pop3.Exceptions;
-using OpenPop.Pop3;
-using OpenPop.Mime;
-using OpenPop.Mime.Header;
-using MasterData;
 
 namespace GazeSpeaker
 {

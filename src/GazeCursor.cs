@@ -59,7 +59,7 @@ namespace GazeSpeaker
         /// Wires the geometry once; Draw later only moves the arc end point. Elements are added in
         /// the order inner, outer, path, so the arc draws on top.
         /// </summary>
-        public void Define(Grid gd)
+        public void Define(System.Windows.Controls.Grid gd)
         {
             try
             {

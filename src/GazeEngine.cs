@@ -776,7 +776,7 @@ namespace GazeSpeaker
                         String lastline= GridWriter.LastLine();
                         try
                         {
-                            Expression e = new Expression(lastline);
+                            NCalc.Expression e = new NCalc.Expression(lastline);
                             lastline = "=" + e.Evaluate().ToString();
                         }
                         catch

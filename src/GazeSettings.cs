@@ -17,6 +17,29 @@ namespace GazeSpeaker
 
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
+        /// <summary>
+        /// Int values of Global.InputMode and Global.InputSelectionMode (Enums.cs InputMode and
+        /// InputSelectionMode).
+        /// </summary>
+        public static class InputModes
+        {
+            public const int Empty = 0;
+            public const int Mouse = 1;
+            public const int Eyes = 2;
+        }
+
+        public static class SelectionModes
+        {
+            public const int Dwell = 0;
+            public const int Click = 1;
+            public const int Blink = 2;
+        }
+
+        public static class SettingInputMode
+        {
+            public const int EyeTracker = 2;
+        }
+
         public static bool Exists()
         {
             return Global.Exists();

@@ -1,4 +1,4 @@
-using Localization;
+using static GazeSpeaker.Localization;
 using log4net;
 using System;
 using System.Collections.Generic;

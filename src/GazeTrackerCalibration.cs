@@ -363,11 +363,11 @@ namespace GazeSpeaker
 					J[i, 1] = sampleMatrix[i, 1] / Cy - 0.5;
 				}
 
-				DenseMatrix Xm = new DenseMatrix(X);
-				DenseMatrix Jm = new DenseMatrix(J);
+				DenseMatrix Xm = DenseMatrix.OfArray(X);
+				DenseMatrix Jm = DenseMatrix.OfArray(J);
 				// Least squares through the normal equations. A singular system either throws or
 				// yields NaN, and both cases end in the zero-offset fallback.
-				MathNet.Numerics.LinearAlgebra.Generic.Matrix<double> Cm =
+				MathNet.Numerics.LinearAlgebra.Matrix<double> Cm =
 					(Xm.Transpose() * Xm).Inverse() * Xm.Transpose() * Jm;
 
 				// With one term the solve is just a mean, so the offset is recomputed directly
@@ -458,7 +458,7 @@ namespace GazeSpeaker
 
 				DenseMatrix X = new DenseMatrix(n, 6);
 				DenseMatrix Y = new DenseMatrix(n, 2);
-				DenseMatrix C = new DenseMatrix(calibrationMatrix);
+				DenseMatrix C = DenseMatrix.OfArray(calibrationMatrix);
 
 				double Cx = SystemParameters.PrimaryScreenWidth;
 				double Cy = SystemParameters.PrimaryScreenHeight;

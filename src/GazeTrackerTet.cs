@@ -3,7 +3,7 @@ using System.Reflection;
 
 using TETCSharpClient;
 using TETCSharpClient.Data;
-using GazeSpeaker.Localization;
+using static GazeSpeaker.Localization;
 using log4net;
 
 

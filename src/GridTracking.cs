@@ -76,7 +76,7 @@ namespace GazeSpeaker
         // surlignement d'une cellule avec le rectangle pointe
 
         private static Rectangle FocusRectangle;
-        private static Grid _gd;
+        private static System.Windows.Controls.Grid _gd;
 
         /// <summary>
         /// Mouse event original.
@@ -90,7 +90,7 @@ namespace GazeSpeaker
         public static extern void mouse_event(UInt32 dwFlags, UInt32 dx, UInt32 dy, UInt32 cButtons, UInt32 dwExtraInfo);
         // procedure d'initialisation
 
-        public static void Initialize(Rectangle r, Grid gd, Grid gdZ, Grid gdC)
+        public static void Initialize(Rectangle r, System.Windows.Controls.Grid gd, System.Windows.Controls.Grid gdZ, System.Windows.Controls.Grid gdC)
         {
             try
             {

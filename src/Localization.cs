@@ -1,4 +1,3 @@
-using GazeSpeaker.UserActions;
 
 
 namespace GazeSpeaker

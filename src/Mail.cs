@@ -1,4 +1,4 @@
-using GazeSpeaker.Localization;
+using static GazeSpeaker.Localization;
 using GazeSpeaker;
 using System;
 using System.Collections.Generic;
