@@ -31,8 +31,10 @@ namespace GazeSpeaker
 		{
 			try {
 				ConfigMove.CheckMove();
+				Directory.CreateDirectory(GazeSpeakerMasterDataDirectory);
 				if (!File.Exists(_configFile)) {
 					Save();
+					CreateDirectories();
 					return;
 				}
 				string[] lines = File.ReadAllLines(_configFile);
@@ -51,9 +53,21 @@ namespace GazeSpeaker
 						}
 					}
 				}
+				CreateDirectories();
 			} catch (Exception e) {
 				log.Error("load", e);
 			}
+		}
+		/// <summary>
+		/// Creates the local and shared data folders that the program writes into.
+		/// </summary>
+		private static void CreateDirectories()
+		{
+			foreach (string d in new string[] { Utilities.DirectoryMedia, Utilities.DirectoryCalibration, Utilities.DirectoryEmails,
+				Utilities.DirectorySessions, Utilities.DirectoryTemp, Utilities.DirectoryUpdates, Utilities.DirectoryUserData,
+				Utilities.DirectoryContacts, Utilities.DirectoryNotes, Utilities.DirectoryGridsUser, Utilities.DirectoryQuizUser,
+				Utilities.DirectoryUserImages })
+				Directory.CreateDirectory(d);
 		}
 		public static void Save()
 		{

@@ -1428,6 +1428,9 @@ namespace GazeSpeaker
                                     case "CellTypeKey":
                                         CellTypeKey = Utilities.BrushParse(reader.Value);
                                         break;
+                                    case "KeyForeground":
+                                        KeyForeground = Utilities.BrushParse(reader.Value);
+                                        break;
                                     case "CellTypeNote":
                                         CellTypeNote = Utilities.BrushParse(reader.Value);
                                         break;
