@@ -3,13 +3,15 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using log4net;
 
 namespace GazeSpeaker
 {
     /// <summary>
     /// Letter key: the label drawn large over the key image, with its keyboard shortcut in the
-    /// corner. The letter is added to the writer pattern when the key is selected.
+    /// corner. The letter is added to the writer pattern when the key is selected. Standard keys,
+    /// tips and the pattern show their text the same way over their own image.
     /// </summary>
     public class CellControlKey : CellControl
     {
@@ -21,19 +23,24 @@ namespace GazeSpeaker
         private TextBlock _shortcut;
 
         public CellControlKey(System.Windows.Controls.Grid g, ScreenArea area, string text, string shortcut)
+            : this(g, area, text, shortcut, GazeThemes.Theme.ImageKey, 2.5)
+        {
+        }
+
+        protected CellControlKey(System.Windows.Controls.Grid g, ScreenArea area, string text, string shortcut, BitmapImage image, double size)
             : base(g, area)
         {
             try
             {
                 _border = CellDisplayParts.Border(area, GazeThemes.Theme.CellTypeKey);
                 Container.Children.Add(_border);
-                _frame = CellDisplayParts.Frame(area, GazeThemes.Theme.ImageKey);
+                _frame = CellDisplayParts.Frame(area, image);
                 Container.Children.Add(_frame);
 
                 // Key labels follow the keys size setting instead of the text one: the factor is
                 // divided by TextRatio because CellDisplayParts.Text multiplies by it.
                 double ratio = GazeSettings.Global.TextRatio > 0 ? GazeSettings.Global.KeysRatio / GazeSettings.Global.TextRatio : 1;
-                _text = CellDisplayParts.Text(area, text, 2.5 * ratio);
+                _text = CellDisplayParts.Text(area, text, size * ratio);
                 _text.Foreground = GazeThemes.Theme.KeyForeground;
                 _text.VerticalAlignment = VerticalAlignment.Center;
                 Container.Children.Add(_text);
