@@ -82,6 +82,7 @@ namespace GazeSpeaker
                     // Controls must exist before CheckUpdates and DisplayEyeTracker;
                     // DisplayEyeTracker draws into gd.
                     InitializeComponent();
+                    StartUpGrid.Content = GazeSettings.User.StartGridName;
                     CheckUpdates();
 
                     DisplayEyeTracker();
@@ -130,6 +131,8 @@ namespace GazeSpeaker
         {
             try
             {
+                // Predictions are saved under the user they belong to before the switch.
+                Predictive.Save();
                 GazeSettings.UserUp();
                 UpdateUser();
             }
@@ -143,6 +146,8 @@ namespace GazeSpeaker
         {
             try
             { 
+                // Predictions are saved under the user they belong to before the switch.
+                Predictive.Save();
                 GazeSettings.UserDn();
                 UpdateUser();
             }
@@ -160,6 +165,7 @@ namespace GazeSpeaker
         {
             GazeSettings.Global.UserId = GazeSettings.User.Id;
             GazeSettings.Global.Save();
+            StartUpGrid.Content = GazeSettings.User.StartGridName;
 
             GazeTrackerCalibration.Load();
             GazeIntelligent.Load();
