@@ -96,7 +96,9 @@ namespace GazeSpeaker
                 if (udir.Count() > 0)
                 {
                     User.Delete();
-                    User.Load(udir[0]);
+                    // listed again after the delete, so the deleted file is not the one reloaded
+                    udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
+                    if (udir.Count() > 0) User.Load(udir[0]);
                     Global.UserId = User.Id;
                     Global.Save();
                     User.Save("");
