@@ -283,7 +283,8 @@ namespace GazeSpeaker
                         return true;
 
                     case CellType.QuizNext :
-                        GridQuiz.NextQuestion();
+                        // Past the last question the quiz grid is left, as the quiz timer does.
+                        if (!GridQuiz.NextQuestion()) { CallReturn(); return true; }
                         GazeSpeech.Flush();
                         DisplayMap();
                         return true;
@@ -342,7 +343,7 @@ namespace GazeSpeaker
                         // The delay is in whole seconds, and the last question waits three times
                         // as long. For example, with QuizSpeed 4 and QuizNumber 10, indexes 0 to 8
                         // wait 4 s and index 9 waits 12 s. The cast drops any fraction.
-                        if (GridQuiz.GetQuestionIndex() < GazeSettings.User.QuizNumber - 1)
+                        if (GridQuiz.GetQuestionIndex() < GridQuiz.GetQuestionCount() - 1)
                             timer_quiz.Interval = new TimeSpan(0, 0, 0, (int)GazeSettings.User.QuizSpeed);
                         else
                             timer_quiz.Interval = new TimeSpan(0, 0, 0, 3 * (int)GazeSettings.User.QuizSpeed);
@@ -407,7 +408,7 @@ namespace GazeSpeaker
                 // The timer is stopped first so it fires once per answer. At the last question the
                 // quiz grid is left instead of advancing.
                 timer_quiz.Stop();
-                if (GridQuiz.GetQuestionIndex() < GazeSettings.User.QuizNumber - 1)
+                if (GridQuiz.GetQuestionIndex() < GridQuiz.GetQuestionCount() - 1)
                 {
                     GridQuiz.NextQuestion();
                     DisplayMap();

@@ -49,30 +49,34 @@ namespace GazeSpeaker
 
                 AllQuiz.Clear();
                 // All Quiz for current language
-				if (!System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
-					return;
-
 				// System quizzes for the current language are added before the global ones, so
-				// they come first in the paged list. A missing language folder returns before the
-				// global folder is read.
-				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
-                {
-                    Quiz d = new Quiz();
-                    d.Load(f);
-					d.Type = QuizType.System;
-                    AllQuiz.Add(d);
-                }
+				// they come first in the paged list, and the user's quizzes come last. A missing
+				// folder is skipped.
+				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
+					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
+					{
+						Quiz d = new Quiz();
+						d.Load(f);
+						d.Type = QuizType.System;
+						AllQuiz.Add(d);
+					}
 				// All Quiz Global
-				if (!System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + "global/"))
-					return;
-
-				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + "global/", "*.xml"))
-				{
-					Quiz d = new Quiz();
-					d.Load(f);
-					d.Type = QuizType.Global;
-					AllQuiz.Add(d);
-				}
+				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + "global/"))
+					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + "global/", "*.xml"))
+					{
+						Quiz d = new Quiz();
+						d.Load(f);
+						d.Type = QuizType.Global;
+						AllQuiz.Add(d);
+					}
+				// All Quiz User (QuizType.User by default)
+				if (System.IO.Directory.Exists(Utilities.DirectoryQuizUser))
+					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizUser, "*.xml"))
+					{
+						Quiz d = new Quiz();
+						d.Load(f);
+						AllQuiz.Add(d);
+					}
 			}
 			catch (Exception e)
             {
@@ -336,6 +340,23 @@ namespace GazeSpeaker
 			}
 			return 0;
 		}
+		/// <summary>
+		/// Number of questions played: QuizNumber or the quiz's question count, whichever is smaller,
+		/// as in NextQuestion.
+		/// </summary>
+		public static int GetQuestionCount()
+		{
+			try
+			{
+				if (CurrentQuiz != null)
+					return Math.Min(GazeSettings.User.QuizNumber, CurrentQuiz.Questions.Count);
+			}
+			catch (Exception e)
+			{
+				log.Error("GetQuestionCount", e);
+			}
+			return 0;
+		}
 		public static string GetImage()
         {
             try
@@ -380,10 +401,10 @@ namespace GazeSpeaker
 				int j = 0;
 				// Separators and case are ignored on both sides, so "Animals/" matches the entry
 				// "animals\".
-				string s = media.Replace("/","").ToLower();
+				string s = media.Replace("/","").Replace("\\","").ToLower();
 				foreach (string m in MediaList)
 				{
-					string v=m.Replace("\\","").ToLower();
+					string v=m.Replace("\\","").Replace("/","").ToLower();
 					if (s == v) return j;
 					j++;
 				}
