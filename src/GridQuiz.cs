@@ -83,6 +83,22 @@ namespace GazeSpeaker
                 log.Error("load", e);
             }
         }
+		/// <summary>
+		/// Save the user quizzes into the user's quiz folder
+		/// </summary>
+		public static void Save()
+		{
+			try
+			{
+				System.IO.Directory.CreateDirectory(Utilities.DirectoryQuizUser);
+				foreach (Quiz q in AllQuiz)
+					if (q.Type == QuizType.User) q.Save(Utilities.DirectoryQuizUser);
+			}
+			catch (Exception e)
+			{
+				log.Error("save", e);
+			}
+		}
 		public static void LoadMediaList()
 		{
 			try

@@ -176,9 +176,9 @@ namespace GazeSpeaker
             }
             set
             {
-                // Unlike the other setters, this one raises no PropertyChanged. An unknown icon
-                // falls back to _IconList[0], which is "" once LoadIconList has run. During Load
-                // the list is not built yet, so the value from the file is kept unchanged.
+                // An unknown icon falls back to _IconList[0], which is "" once LoadIconList has
+                // run. During Load the list is not built yet, so the value from the file is kept
+                // unchanged.
                 _IconIndex = GetIconIndex(value);
                 if (_IconIndex < 0 && _IconList.Count > 0)
                 {
@@ -187,6 +187,7 @@ namespace GazeSpeaker
                 }
                 else
                     _Icon = value;
+                this.OnPropertyChanged("");
             }
         }
         public int IconIndex

@@ -30,7 +30,10 @@ namespace GazeSpeaker
             try 
             {
                 Quiz q = new Quiz();
+                // Save names the file from Id
+                q.Id = GridModel.GenerateGridId();
                 GridQuiz.AllQuiz.Add(q);
+                ListQuiz.Items.Refresh();
 
                 // select the last quiz
                 ListQuiz.SelectedIndex = GridQuiz.AllQuiz.Count - 1;
@@ -42,21 +45,26 @@ namespace GazeSpeaker
         }
 
         /// <summary>
-        ///  Contact delete
+        ///  Quiz delete
         /// </summary>
         private void QuizDelete(object sender, RoutedEventArgs e)
         {
             try
             {
-                Contact c = GazeContacts.MyContacts[ListQuiz.SelectedIndex];
-                MessageBoxResult result = MessageBox.Show(Localization.Strings.WarningContactDelete + " " + c.Name + " (Id=" + c.Id + ")",
+                Quiz q = GridQuiz.AllQuiz[ListQuiz.SelectedIndex];
+                MessageBoxResult result = MessageBox.Show(Localization.Strings.WarningQuizDelete + " " + q.Title + " (Id=" + q.Id + ")",
                                                           Localization.Strings.Warning, MessageBoxButton.OKCancel);
                 // Removal happens only after OK, and the selection then returns to the first
-                // entry.
+                // entry. A user quiz loses its file too; system and global quizzes are only taken
+                // out of the list until the next Load.
                 if (result == MessageBoxResult.OK)
                 {
-                    GazeContacts.MyContacts.RemoveAt(ListQuiz.SelectedIndex);
+                    GridQuiz.AllQuiz.RemoveAt(ListQuiz.SelectedIndex);
+                    ListQuiz.Items.Refresh();
                     ListQuiz.SelectedIndex = 0;
+                    string f = Utilities.DirectoryQuizUser + q.Id + ".xml";
+                    if (q.Type == QuizType.User && System.IO.File.Exists(f))
+                        System.IO.File.Delete(f);
                 }
             }
             catch (Exception ex)
@@ -65,25 +73,75 @@ namespace GazeSpeaker
             }
         }
 
+        /// <summary>
+        ///  Question addition
+        /// </summary>
+        private void QuestionAdd(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Quiz q = GridQuiz.AllQuiz[ListQuiz.SelectedIndex];
+                QuizQuestion question = new QuizQuestion();
+                // pass the media to the QuizQuestion, as Quiz.Load does
+                question.Media = q.Media;
+                q.Questions.Add(question);
+                ListQuestions.Items.Refresh();
+                ListQuestions.SelectedIndex = q.Questions.Count - 1;
+            }
+            catch (Exception ex)
+            {
+                log.Error("question add", ex);
+            }
+        }
 
         /// <summary>
-        ///  Select a photo for the quiz
+        ///  Question delete
+        /// </summary>
+        private void QuestionDelete(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Quiz q = GridQuiz.AllQuiz[ListQuiz.SelectedIndex];
+                QuizQuestion question = q.Questions[ListQuestions.SelectedIndex];
+                MessageBoxResult result = MessageBox.Show(Localization.Strings.WarningQuizQuestionDelete + " " + question.Question,
+                                                          Localization.Strings.Warning, MessageBoxButton.OKCancel);
+                if (result == MessageBoxResult.OK)
+                {
+                    q.Questions.RemoveAt(ListQuestions.SelectedIndex);
+                    ListQuestions.Items.Refresh();
+                    ListQuestions.SelectedIndex = 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("question delete", ex);
+            }
+        }
+
+
+        /// <summary>
+        ///  Select a photo for the quiz (its icon) or for the question shown (its image)
         /// </summary>
         private void SelectPhoto(object sender, RoutedEventArgs e)
         {
             try
             {
+                Quiz q = GridQuiz.AllQuiz[ListQuiz.SelectedIndex];
                 Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+                dlg.InitialDirectory = System.IO.Path.GetFullPath(Utilities.DirectoryQuizMedia + q.Media);
 
                 dlg.Filter = "Image Files|*.jpg;*.jpeg;*.png;*.gif;*.tif;...";
 
                 // Display OpenFileDialog by calling ShowDialog method 
                 Nullable<bool> result = dlg.ShowDialog();
 
-                // Get the selected file name and display in a TextBox 
+                // Icon and Image are file names in the quiz media folder
                 if (result == true)
                 {
-                    GazeContacts.MyContacts[ListQuiz.SelectedIndex].Photo = dlg.FileName;
+                    string f = System.IO.Path.GetFileName(dlg.FileName);
+                    QuizQuestion question = ((FrameworkElement)sender).DataContext as QuizQuestion;
+                    if (question != null) question.Image = f;
+                    else q.Icon = f;
                 }
             }
             catch (Exception ex)
@@ -99,6 +157,8 @@ namespace GazeSpeaker
         {
             try
             {
+                // User quizzes are saved before leaving, into the user's quiz folder
+                GridQuiz.Save();
                 // back to main
                 Navigation.SwitchToMain(this);
             }
@@ -181,7 +241,9 @@ namespace GazeSpeaker
                     ListQuiz.SelectedIndex = Math.Max(0, Math.Min(ListQuiz.SelectedIndex, GridQuiz.AllQuiz.Count));
 
                     // Both blocks share the selected quiz. ListQuestions takes its items from that
-                    // quiz's Questions.
+                    // quiz's Questions. The question block is emptied until a question of that
+                    // quiz is selected.
+                    QuestionBlock.DataContext = null;
                     QuizBlock.DataContext = GridQuiz.AllQuiz[ListQuiz.SelectedIndex];
                     ListQuestionsBlock.DataContext = GridQuiz.AllQuiz[ListQuiz.SelectedIndex];
                 }
@@ -231,6 +293,7 @@ namespace GazeSpeaker
 
                 // force list update after potentially changing folder
                 GridQuiz.LoadMediaList();
+                ListMedia.Items.Refresh();
             }
             catch (Exception ex)
             {
