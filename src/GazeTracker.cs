@@ -111,6 +111,9 @@ namespace GazeSpeaker
             try
             {
                 if (_system==TrackingSystem.TET) TET.Close();
+                else if (_system == TrackingSystem.ITU) ITU.Close();
+                else if (_system == TrackingSystem.Tobii) Tobii.Close();
+                else if (_system == TrackingSystem.MyGaze || _system == TrackingSystem.Generic) Generic.Close();
             }
             catch(Exception ex)
             {
@@ -135,12 +138,14 @@ namespace GazeSpeaker
         {
             try
             {
-                // Only ITU..Tobii are accepted here, unlike Load, which also accepts MyGaze and
-                // Generic.
-                if (GazeSettings.Global.TrackingSystem < (int)TrackingSystem.ITU || GazeSettings.Global.TrackingSystem > (int)TrackingSystem.Tobii) return;
+                // Starts the tracker now chosen, as Load does; the monitor and calibration from
+                // Load keep running.
+                if (GazeSettings.Global.TrackingSystem < (int)TrackingSystem.ITU || GazeSettings.Global.TrackingSystem > (int)TrackingSystem.Generic) return;
                 _system = (TrackingSystem)GazeSettings.Global.TrackingSystem;
-                if (_system == TrackingSystem.TET) { }
-                else if (_system == TrackingSystem.Tobii) { }
+                if (_system == TrackingSystem.ITU) ITU = new GazeTrackerITU();
+                else if (_system == TrackingSystem.TET) TET = new GazeTrackerTET();
+                else if (_system == TrackingSystem.Tobii) Tobii = new GazeTrackerTobii();
+                else if (_system == TrackingSystem.MyGaze || _system == TrackingSystem.Generic) Generic = new GazeTrackerGeneric();
             }
             catch(Exception ex)
             {

@@ -20,7 +20,7 @@ namespace GazeSpeaker
 
         /// <summary>
         /// Only the newest instance polls: a new one (GazeTracker.Load runs again on replay)
-        /// ends the older threads on their next pass.
+        /// or Close ends the older threads on their next pass.
         /// </summary>
         private static int Generation;
 
@@ -37,6 +37,11 @@ namespace GazeSpeaker
             {
                 log.Error("generic", ex);
             }
+        }
+
+        public void Close()
+        {
+            Interlocked.Increment(ref Generation);
         }
 
         private static void GazeThreadLoop(int generation)

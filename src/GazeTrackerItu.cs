@@ -40,6 +40,11 @@ namespace GazeSpeaker
 			}
 		}
 
+		public void Close()
+		{
+			StopThread = true;
+		}
+
 		private void GazeThreadLoop()
 		{
 			try

@@ -36,6 +36,11 @@ namespace GazeSpeaker
             }
         }
 
+        public void Close()
+        {
+            GazeTrackerTobii.StopThread = true;
+        }
+
         private void GazeThreadLoop()
         {
             try
