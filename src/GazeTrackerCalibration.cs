@@ -371,7 +371,7 @@ namespace GazeSpeaker
 					(Xm.Transpose() * Xm).Inverse() * Xm.Transpose() * Jm;
 
 				// With one term the solve is just a mean, so the offset is recomputed directly
-				// from the pixel differences.
+				// from the differences in centred units, as CalibratedPoint applies it.
 				if (nK == 1)
 				{
 					Cm[0, 0] = 0.0;
@@ -379,8 +379,8 @@ namespace GazeSpeaker
 
 					for (int i = 0; i < n; i++)
 					{
-						Cm[0, 0] += sampleMatrix[i, 0] - sampleMatrix[i, 2];
-						Cm[0, 1] += sampleMatrix[i, 1] - sampleMatrix[i, 3];
+						Cm[0, 0] += (sampleMatrix[i, 0] - sampleMatrix[i, 2]) / Cx;
+						Cm[0, 1] += (sampleMatrix[i, 1] - sampleMatrix[i, 3]) / Cy;
 					}
 					Cm[0, 0] /= n;
 					Cm[0, 1] /= n;
@@ -418,7 +418,7 @@ namespace GazeSpeaker
 		{
 			try
 			{
-				GradientAndSave(sampleMatrix, ref CalibrationMatrixLeft, LeftName);
+				GradientAndSave(sampleMatrix, ref CalibrationMatrixLeft, ref nKLeft, LeftName);
 			}
 			catch (Exception ex)
 			{
@@ -429,7 +429,7 @@ namespace GazeSpeaker
 		{
 			try
 			{
-				GradientAndSave(sampleMatrix, ref CalibrationMatrixRight, RightName);
+				GradientAndSave(sampleMatrix, ref CalibrationMatrixRight, ref nKRight, RightName);
 			}
 			catch (Exception ex)
 			{
@@ -438,10 +438,12 @@ namespace GazeSpeaker
 		}
 
 		/// <summary>
-		/// The result is always saved with six rows.
+		/// The result is always saved with six rows, so a one- or three-term model is upgraded
+		/// first.
 		/// </summary>
-		private static void GradientAndSave(double[,] sampleMatrix, ref double[,] calibrationMatrix, string extension)
+		private static void GradientAndSave(double[,] sampleMatrix, ref double[,] calibrationMatrix, ref int nK, string extension)
 		{
+			UpgradeNK(ref calibrationMatrix, ref nK);
 			GradientEngine(sampleMatrix, ref calibrationMatrix);
 			Save(calibrationMatrix, 6, extension);
 		}
