@@ -128,6 +128,8 @@ namespace GazeSpeaker
 					// 20 ms gives about 50 ticks a second. Every growth, fade and sample count
 					// below is per tick.
 					timer.Interval = new TimeSpan(0, 0, 0, 0, 20);
+					// Runs on every visit, so the handler is removed first to be added once.
+					timer.Tick -= HandlerTracker;
 					timer.Tick += HandlerTracker;
 					timer.Start();                    
                 }
