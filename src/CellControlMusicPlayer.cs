@@ -41,10 +41,43 @@ namespace GazeSpeaker
             }
         }
 
+        public override void Previous()
+        {
+            try
+            {
+                Media.PreviousMusic();
+                // An empty name leaves the current music playing.
+                if (Media.GetMusic() != "")
+                    MP3Player.Play(Media.GetMusic());
+            }
+            catch (Exception ex)
+            {
+                log.Error("previous", ex);
+            }
+        }
+
+        public override void Next()
+        {
+            try
+            {
+                Media.NextMusic();
+                if (Media.GetMusic() != "")
+                    MP3Player.Play(Media.GetMusic());
+            }
+            catch (Exception ex)
+            {
+                log.Error("next", ex);
+            }
+        }
+
+        /// <summary>
+        /// Stops and closes the music that MP3Player is playing.
+        /// </summary>
         public void Stop()
         {
             try
             {
+                MP3Player.Close();
             }
             catch (Exception ex)
             {

@@ -51,7 +51,7 @@ namespace GazeSpeaker
 
         _panel = CellDisplayParts.Panel(area);
         _panel.Orientation = Orientation.Vertical;
-        _panel.Width = area.H;
+        _panel.Width = area.W;
         _scroll.Content = _panel;
        
 

@@ -691,13 +691,18 @@ namespace GazeSpeaker
 
         public void StopMedia()
         {
-            // MIDI playback stops whether or not the board holds a video cell.
+            // MIDI playback stops whether or not the board holds a video or music cell.
             MidiPlayer.Stop();
             foreach (GridMapCell m in Map)
             {
                 if (m.Control.GetType().Name == "CellControlVideoViewer")
                 {
                     CellControlVideoViewer y = (CellControlVideoViewer)m.Control;
+                    y.Stop();
+                }
+                if (m.Control.GetType().Name == "CellControlMusicPlayer")
+                {
+                    CellControlMusicPlayer y = (CellControlMusicPlayer)m.Control;
                     y.Stop();
                 }
             }
