@@ -1020,6 +1020,8 @@ namespace GazeSpeaker
                 if (result == MessageBoxResult.OK)
                 {
                     GridModel.Delete(CurrentGrid);
+                    // Pending edits die with the grid, so the next SaveGrid does not write it again.
+                    _update = false;
                     // The model is reloaded from storage, then the lists are rebuilt and the first
                     // grid is shown.
                     GridModel.Reload();
