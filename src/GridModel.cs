@@ -54,6 +54,8 @@ namespace GazeSpeaker
                     foreach (DictionaryEntry e in LocalDictionary)
                         w.WriteLine(e.SearchTerm + "\t" + e.Text);
                 }
+                // Forgets the loaded language so Load reads the saved words back in at once.
+                _loadedLanguage = "";
                 Load();
             }
             catch (Exception e) { log.Error("save local", e); }
