@@ -90,15 +90,15 @@ namespace GazeSpeaker
         {
             try
             {
-                // With no user_*.xml files nothing is deleted and true is still returned. False
-                // comes only from a caught exception.
+                // With fewer than two user_*.xml files nothing is deleted, so one user always
+                // remains, and true is still returned. False comes only from a caught exception.
                 string[] udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
-                if (udir.Count() > 0)
+                if (udir.Count() > 1)
                 {
                     User.Delete();
                     // listed again after the delete, so the deleted file is not the one reloaded
                     udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
-                    if (udir.Count() > 0) User.Load(udir[0]);
+                    User.Load(udir[0]);
                     Global.UserId = User.Id;
                     Global.Save();
                     User.Save("");

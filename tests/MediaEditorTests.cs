@@ -7,21 +7,12 @@ namespace GazeSpeaker.Tests
 {
     /// <summary>
     /// Media's folder listing, explorer paging and stepping; the grid editor's model operations;
-    /// the user's dictionary. HOME points at a temp folder before any program path is read (on
-    /// .NET 10 SpecialFolder.Personal is HOME/Documents and must exist).
+    /// the user's dictionary.
     /// </summary>
     [Collection("GazeSpeaker")]
     public class MediaEditorTests : IDisposable
     {
         private readonly string _tmp = Directory.CreateTempSubdirectory("gs-media").FullName;
-
-        static MediaEditorTests()
-        {
-            string home = Directory.CreateTempSubdirectory("gs-home").FullName;
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("USERPROFILE", home);
-        }
 
         public void Dispose()
         {

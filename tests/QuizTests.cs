@@ -8,16 +8,6 @@ namespace GazeSpeaker.Tests
     [Collection("GazeSpeaker")]
     public class QuizTests
     {
-        static QuizTests()
-        {
-            // Before GazeConfig caches SpecialFolder.Personal, unless another test class did it first;
-            // every path below comes from Utilities, so either way it lands in a temp folder.
-            string home = Path.Combine(Path.GetTempPath(), "gs-quiz-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("USERPROFILE", home);
-        }
-
         public QuizTests()
         {
             if (GazeSettings.User == null) GazeSettings.User = new UserSettings();

@@ -7,16 +7,6 @@ namespace GazeSpeaker.Tests
     [Collection("GazeSpeaker")]
     public class StartTests
     {
-        static StartTests()
-        {
-            // On .NET 10 Linux SpecialFolder.Personal is $HOME/Documents, and "" when that folder
-            // is missing. Set before GazeConfig caches it, unless another test class did it first.
-            string home = Path.Combine(Path.GetTempPath(), "gs-start-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("USERPROFILE", home);
-        }
-
         // An empty users folder (the code does not create it yet) and fresh global settings.
         static string Users()
         {
@@ -179,7 +169,7 @@ namespace GazeSpeaker.Tests
         {
             string my = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/gazespeaker/";
             Assert.StartsWith(Path.GetTempPath(), my);
-            foreach (string d in new[] { "media", "myMedia" })
+            foreach (string d in new[] { "media", "myMedia", "mymedia" })
                 if (Directory.Exists(my + d)) Directory.Delete(my + d, true);
             // Nothing to split: no folder is made, so the move is tried again next start.
             ConfigMove.CheckMove();

@@ -10,14 +10,6 @@ namespace GazeSpeaker.Tests
     {
         static TrackingTests()
         {
-            // Personal is $HOME/Documents on .NET 10 Linux (empty if missing); GazeConfig reads it once.
-            if (!Environment.GetFolderPath(Environment.SpecialFolder.Personal).StartsWith(Path.GetTempPath()))
-            {
-                string home = Path.Combine(Path.GetTempPath(), "gazespeaker-tests-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Path.Combine(home, "Documents"));
-                Environment.SetEnvironmentVariable("HOME", home);
-                Environment.SetEnvironmentVariable("USERPROFILE", home);
-            }
             Directory.CreateDirectory(Utilities.DirectorySessions);
             Directory.CreateDirectory(Utilities.DirectoryCalibration);
         }
