@@ -48,28 +48,8 @@ namespace GazeSpeaker
 				LoadMediaList();
 
                 AllQuiz.Clear();
-                // All Quiz for current language
-				// System quizzes for the current language are added before the global ones, so
-				// they come first in the paged list, and the user's quizzes come last. A missing
-				// folder is skipped.
-				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
-					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
-					{
-						Quiz d = new Quiz();
-						d.Load(f);
-						d.Type = QuizType.System;
-						AllQuiz.Add(d);
-					}
-				// All Quiz Global
-				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + "global/"))
-					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + "global/", "*.xml"))
-					{
-						Quiz d = new Quiz();
-						d.Load(f);
-						d.Type = QuizType.Global;
-						AllQuiz.Add(d);
-					}
-				// All Quiz User (QuizType.User by default)
+				// The user's quizzes (QuizType.User by default) come first, so missing system
+				// folders below do not hide them.
 				if (System.IO.Directory.Exists(Utilities.DirectoryQuizUser))
 					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizUser, "*.xml"))
 					{
@@ -77,6 +57,31 @@ namespace GazeSpeaker
 						d.Load(f);
 						AllQuiz.Add(d);
 					}
+                // All Quiz for current language
+				if (!System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
+					return;
+
+				// System quizzes for the current language are added before the global ones, so
+				// they come first in the paged list. A missing language folder returns before the
+				// global folder is read.
+				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
+                {
+                    Quiz d = new Quiz();
+                    d.Load(f);
+					d.Type = QuizType.System;
+                    AllQuiz.Add(d);
+                }
+				// All Quiz Global
+				if (!System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + "global/"))
+					return;
+
+				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + "global/", "*.xml"))
+				{
+					Quiz d = new Quiz();
+					d.Load(f);
+					d.Type = QuizType.Global;
+					AllQuiz.Add(d);
+				}
 			}
 			catch (Exception e)
             {

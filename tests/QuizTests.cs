@@ -94,9 +94,9 @@ namespace GazeSpeaker.Tests
         }
 
         [Fact]
-        public void SaveWritesOnlyUserQuizzesIntoTheUserFolder()
+        public void UserQuizzesAreSavedAndListedByLoad()
         {
-            // GridQuiz.Load, which lists them back, cannot run here: GazeLanguages needs PresentationCore
+            if (Directory.Exists(Utilities.DirectoryQuizUser)) Directory.Delete(Utilities.DirectoryQuizUser, true);
             Quiz system = Sample("sysquiz", 1);
             system.Type = QuizType.System;
             GridQuiz.AllQuiz.Clear();
@@ -104,9 +104,11 @@ namespace GazeSpeaker.Tests
             GridQuiz.AllQuiz.Add(system);
             GridQuiz.Save();
             Assert.False(File.Exists(Utilities.DirectoryQuizUser + "sysquiz.xml"));
-            Quiz r = new Quiz();
-            r.Load(Utilities.DirectoryQuizUser + "myquiz.xml");
-            Assert.Equal((QuizType.User, "Q0"), (r.Type, r.Questions[0].Question));
+            // Load lists the user's quizzes first; here it stops after them, at the system
+            // folders, because GazeLanguages needs PresentationCore.
+            GridQuiz.Load();
+            Quiz r = Assert.Single(GridQuiz.AllQuiz);
+            Assert.Equal(("myquiz", QuizType.User, "Q0"), (r.Id, r.Type, r.Questions[0].Question));
         }
 
         [Fact]
