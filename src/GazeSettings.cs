@@ -90,9 +90,10 @@ namespace GazeSpeaker
         {
             try
             {
-                // With no user_*.xml files nothing is deleted and true is still returned. False
-                // comes only from a caught exception.
-                string[] udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
+                // The current user's own file is left out, so the user loaded after the delete is
+                // another one. With no other user_*.xml file nothing is deleted and true is still
+                // returned. False comes only from a caught exception.
+                string[] udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml").Where(f => f.ToLower() != User.FileName().ToLower()).ToArray();
                 if (udir.Count() > 0)
                 {
                     User.Delete();
