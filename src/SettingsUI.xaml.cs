@@ -30,9 +30,9 @@ namespace GazeSpeaker
     {
         readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         /// <summary>
-        /// True until the constructor ends. Handlers return early while it is set, so events raised
-        /// by InitializeComponent and by the first password fill do not save settings, reload the
-        /// language or restart the tracker.
+        /// True until the constructor ends, and while ShowPassword fills the box. Handlers return
+        /// early while it is set, so events raised by InitializeComponent and by the password fills
+        /// do not save settings, reload the language or restart the tracker.
         /// </summary>
         private bool _initializing = true;
 
@@ -48,6 +48,9 @@ namespace GazeSpeaker
                 this.DataContext = GazeSettings.User;
 
                 InitializeComponent();
+
+                // the global tab edits the global settings
+                GlobalBlock.DataContext = GazeSettings.Global;
 
                 // The preview cursors are attached to their grids before the first draw.
                 _cursor1.Define(GridCursor1);
@@ -157,6 +160,7 @@ namespace GazeSpeaker
                 if (result == MessageBoxResult.OK)
                 {
                     GazeSettings.UserDelete();
+                    ShowPassword();
                 }
             }
             catch (Exception ex)
@@ -173,6 +177,7 @@ namespace GazeSpeaker
             try
             {
                 GazeSettings.UserUp();
+                ShowPassword();
             }
             catch (Exception ex)
             {
@@ -188,11 +193,22 @@ namespace GazeSpeaker
             try
             {
                 GazeSettings.UserDn();
+                ShowPassword();
             }
             catch (Exception ex)
             {
                 log.Error("user down", ex);
             }
+        }
+
+        /// <summary>
+        ///  Password mask of the user now active, filled without saving it again
+        /// </summary>
+        private void ShowPassword()
+        {
+            _initializing = true;
+            MailPassword.Password = Utilities.Decrypt(GazeSettings.User.MailPassword);
+            _initializing = false;
         }
 
         /// <summary>
@@ -311,6 +327,23 @@ namespace GazeSpeaker
         }
 
         /// <summary>
+        ///  Change voice
+        /// </summary>
+        private void ChangeVoice(object sender, SelectionChangedEventArgs e)
+        {
+            try
+            {
+                if (_initializing) return;
+
+                GazeSpeech.SetVoice(GazeSettings.Global.DefaultLanguage);
+            }
+            catch (Exception ex)
+            {
+                log.Error("change voice", ex);
+            }
+        }
+
+        /// <summary>
         ///  Change theme
         /// </summary>
         private void ChangeTheme(object sender, SelectionChangedEventArgs e)
@@ -358,6 +391,8 @@ namespace GazeSpeaker
         {
             try
             {
+                 // leaves through the save path, so the quiz editor returns to the main window
+                 SaveToMain(sender, e);
                  Navigation.SwitchToQuiz();
             }
             catch (Exception ex)
