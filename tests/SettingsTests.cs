@@ -21,6 +21,8 @@ namespace GazeSpeaker.Tests
 
         public SettingsTests()
         {
+            // Personal is $HOME/Documents on .NET 10 Linux, and "" while that folder is missing
+            Directory.CreateDirectory(Home + "/Documents");
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("USERPROFILE", Home);
             _oldDir = GazeConfig.MyConfig.DataDirectory;
