@@ -42,7 +42,8 @@ namespace GazeSpeaker.Tests
             string[] files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "grids", "en"), "*.xml");
             foreach (string f in files) GridModel.LoadXML(f, GridType.System);
             Assert.Equal(files.Length, GridModel.Grids.Count);
-            foreach (string id in new[] { "0-Main", "QWERTY", "MailBox", "contacts", "noteViewer", "Quiz" })
+            foreach (string id in new[] { "0-Main", "QWERTY", "MailBox", "contacts", "noteViewer", "Quiz",
+                "pictureViewer", "videoViewer", "musicPlayer", "htmlViewer", "pdfViewer" })
                 Assert.NotNull(GridModel.Find(id));
             Assert.Contains(GridModel.Grids, g => g.IsKeyboard);
             foreach (Grid g in GridModel.Grids)
