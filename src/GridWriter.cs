@@ -287,6 +287,9 @@ namespace GazeSpeaker
 			{
 				_filter = "";
 				Writer.Clear();
+				// The cached tips and the last words belong to the cleared text.
+				_TipsRetrieved = false;
+				Predictive.ResetWords();
 			}
 			catch (Exception e)
 			{
@@ -311,9 +314,9 @@ namespace GazeSpeaker
 		}
 		/// <summary>
 		/// Rebuilds the display text. It capitalises the first item and the one after ".", "?", "!"
-		/// or a new line. Word and StandardKey slots get no following space; letters and
-		/// punctuation do, except a new line. E.g. Letter "hi", Letter ".", Word "ok" give "Hi.
-		/// Ok".
+		/// or a new line. StandardKey slots get no following space, so typed keys join; words,
+		/// letters and punctuation do, except a new line. E.g. Word "hi", Letter ".", Word "ok"
+		/// give "Hi. Ok".
 		/// </summary>
 		public static string TextWriter()
 		{
@@ -341,7 +344,7 @@ namespace GazeSpeaker
 						else
 							s += space+w.Text;
 
-						if (w.Type == SlotType.Word || w.Type == SlotType.StandardKey) space = ""; else space = " ";
+						if (w.Type == SlotType.StandardKey) space = ""; else space = " ";
 					}
 				}
 				_phrase = s;
@@ -397,7 +400,7 @@ namespace GazeSpeaker
 						else
 							s += space + w.Text;
 
-						if (w.Type == SlotType.Word || w.Type == SlotType.StandardKey)
+						if (w.Type == SlotType.StandardKey)
 							space = "";
 						else
 							space = " ";
