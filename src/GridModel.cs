@@ -573,10 +573,10 @@ namespace GazeSpeaker
             try
             {
                 if (G.Name == "") G.Name = "new";
-                // FixedAuto grids are left as they are, and SaveXML does not write Lines or
-                // Columns for them.
-                if (G.Mode != GridMode.FixedAuto && G.Lines < 1) G.Lines = 1;
-                if (G.Mode != GridMode.FixedAuto && G.Columns < 1) G.Columns = 1;
+                // Automatic grids are left as they are: GridMap sizes them, and SaveXML does not
+                // write Lines or Columns for them.
+                if (G.Mode != GridMode.Automatic && G.Lines < 1) G.Lines = 1;
+                if (G.Mode != GridMode.Automatic && G.Columns < 1) G.Columns = 1;
             }
             catch (Exception e) { log.Error("check grid size", e); }
         }
@@ -632,7 +632,7 @@ namespace GazeSpeaker
                     writer.WriteAttributeString("Mode", G.Mode.ToString());
                     if (G.Path.Length > 0) writer.WriteAttributeString("Path", G.Path);
                     if (G.Language.Length > 0) writer.WriteAttributeString("Language", G.Language);
-                    if (G.Mode != GridMode.FixedAuto)
+                    if (G.Mode != GridMode.Automatic)
                     {
                         writer.WriteAttributeString("Lines", G.Lines.ToString());
                         writer.WriteAttributeString("Columns", G.Columns.ToString());
