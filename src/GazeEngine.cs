@@ -140,6 +140,8 @@ namespace GazeSpeaker
             {
                 if (_map != null) _map.StopMedia();
                 timer.Stop();
+                // The session's learnt words are saved before the user or language can change.
+                Predictive.Save();
                 // In replay mode the replay state is restored instead of the language, and control
                 // goes back to the replay screen rather than the main one.
                 if (GazeReplay.IsReplayMode())
@@ -260,7 +262,7 @@ namespace GazeSpeaker
                     case CellType.Pattern:
                         if (gmap.Cell.Text.Length > 0)
                         {
-                            GazeLog.Write(Localization.Strings.LogKeyboard, gmap.Text);
+                            GazeLog.Write(Localization.Strings.LogKeyboard, gmap.Cell.Text);
                             // The text is spoken and passed to the writer as a tip, then the grid
                             // is redrawn so the suggestions follow the new text.
                             string sLanguage = GridModel.Find(CallStack.First()).Language;
@@ -650,6 +652,7 @@ namespace GazeSpeaker
                         break;
 
                     case "ChangeLanguage":
+                        Predictive.Save();
                         GazeContext.ChangeLanguage(ActionValue);
                         break;
 
