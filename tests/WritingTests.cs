@@ -15,16 +15,6 @@ namespace GazeSpeaker.Tests
     [Collection("GazeSpeaker")]
     public class WritingTests
     {
-        static WritingTests()
-        {
-            // On .NET 10 Linux SpecialFolder.Personal is $HOME/Documents, and "" when that folder
-            // is missing. Set before GazeConfig caches it, unless another test class did it first.
-            string home = Path.Combine(Path.GetTempPath(), "gs-writing-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("USERPROFILE", home);
-        }
-
         /// <summary>Local suggestions, in display order.</summary>
         static void Local()
         {
