@@ -87,11 +87,7 @@ namespace GazeSpeaker
                 // A setting outside ITU..Generic returns early: no tracker is created, no monitor
                 // timer runs and calibration is not loaded.
                 if (GazeSettings.Global.TrackingSystem < (int)TrackingSystem.ITU || GazeSettings.Global.TrackingSystem > (int)TrackingSystem.Generic) return;
-                _system = (TrackingSystem)GazeSettings.Global.TrackingSystem;
-                if (_system == TrackingSystem.ITU) ITU = new GazeTrackerITU();
-                else if (_system == TrackingSystem.TET) TET = new GazeTrackerTET();
-                else if (_system == TrackingSystem.Tobii) Tobii = new GazeTrackerTobii();
-                else if (_system == TrackingSystem.MyGaze || _system == TrackingSystem.Generic) Generic = new GazeTrackerGeneric();
+                Restart();
                 // The monitor is started before calibration loads, so activity and blink timing
                 // run even if calibration loading throws.
                 LaunchTrackingMonitor();
@@ -138,8 +134,8 @@ namespace GazeSpeaker
         {
             try
             {
-                // Starts the tracker now chosen, as Load does; the monitor and calibration from
-                // Load keep running.
+                // Starts the tracker now chosen; the monitor and calibration from Load keep
+                // running.
                 if (GazeSettings.Global.TrackingSystem < (int)TrackingSystem.ITU || GazeSettings.Global.TrackingSystem > (int)TrackingSystem.Generic) return;
                 _system = (TrackingSystem)GazeSettings.Global.TrackingSystem;
                 if (_system == TrackingSystem.ITU) ITU = new GazeTrackerITU();
