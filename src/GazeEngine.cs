@@ -329,6 +329,8 @@ namespace GazeSpeaker
                         return true;
   
                     case CellType.Contact:
+                        // The page arrows carry ContactPrevious/ContactNext and run as actions.
+                        if (gmap.Cell.Action.Length > 0) break;
                         SetActionAfterContact(gmap.Cell.ActionValue);
                         return true;
                         
@@ -741,6 +743,16 @@ namespace GazeSpeaker
 
                     case "FileNext":
                         Media.FileNextPage();
+                        DisplayMap();
+                        break;
+
+                    case "NotePrevious":
+                        GazeNotes.PreviousPage();
+                        DisplayMap();
+                        break;
+
+                    case "NoteNext":
+                        GazeNotes.NextPage();
                         DisplayMap();
                         break;
 

@@ -237,7 +237,7 @@ namespace GazeSpeaker
                 // The per-type totals must be known before any control is built, because the
                 // constructors below receive them. They are reset first, so a second FillMap does
                 // not add to the first one's counts.
-                foreach (GridMapCell m in Map) { if (m.Cell.Type == CellType.FileExplorer) _fileCount++; if (m.Cell.Type == CellType.Contact) _contactCount++; if (m.Cell.Type == CellType.QuizExplorer) _quizCount++; if (m.Cell.Type == CellType.Tip) _tipsCount++; }
+                foreach (GridMapCell m in Map) { if (m.Cell.Type == CellType.FileExplorer || m.Cell.Type == CellType.NoteExplorer) _fileCount++; if (m.Cell.Type == CellType.Contact) _contactCount++; if (m.Cell.Type == CellType.QuizExplorer) _quizCount++; if (m.Cell.Type == CellType.Tip) _tipsCount++; }
                 int index = -1;
                 foreach (GridMapCell m in Map)
                 {
