@@ -42,8 +42,6 @@ namespace GazeSpeaker
 
         public static string MailTo = "";
 
-        private static bool _loaded = false;
-
         private static string DirectoryEmailsUser = "";
 
         private static int _newMails = 0;
@@ -60,10 +58,13 @@ namespace GazeSpeaker
                   && GazeSettings.User.MailUsername.Length == 0)
                     return;
 
-                if (_loaded)
+                // The earlier thread still runs its timer, so it is stopped before a new one starts.
+                if (MailThread != null)
                     MailThread.Abort();
 
                 MailThread = new System.Threading.Thread(ReadMailThread);
+                // The thread lives on to run its timer, so it must not keep the program open.
+                MailThread.IsBackground = true;
                 MailThread.Start();
             }
             catch (Exception ex) { log.Error("load", ex); }
@@ -72,25 +73,27 @@ namespace GazeSpeaker
         /// <summary>
         /// The interval is in minutes (TimeSpan days, hours, minutes, ...): MailFrequency 15 polls
         /// every 15 minutes. The direct TrackerMail call makes the first poll happen now rather
-        /// than after one interval.
+        /// than after one interval. The timer is made here so it belongs to this thread, whose
+        /// dispatcher Dispatcher.Run then keeps running: the polls stay off the interface thread.
         /// </summary>
         public static void ReadMailThread(object o)
         {
             try
             {
+                timer = new DispatcherTimer();
                 timer.Interval = new TimeSpan(0, 0, GazeSettings.User.MailFrequency, 0, 0);
                 timer.Tick += new EventHandler(TrackerMail);
                 timer.Start();
                 TrackerMail(null, null);
+                Dispatcher.Run();
             }
             catch (Exception e) { log.Error("Read Mail Thread", e); }
         }
 
         /// <summary>
-        /// DispatcherTimer binds to the dispatcher of the thread that initialises this class, so
-        /// Tick runs there and not on MailThread.
+        /// Made by ReadMailThread on MailThread, so Tick runs there.
         /// </summary>
-        private static DispatcherTimer timer = new DispatcherTimer();
+        private static DispatcherTimer timer;
 
         public static void TrackerMail(object sender, EventArgs e)
         {
@@ -133,9 +136,6 @@ namespace GazeSpeaker
                 SelectId = 0;
                 client.Connect(GazeSettings.User.MailServerPop, GazeSettings.User.MailPort, GazeSettings.User.MailSSL);
                 client.Authenticate(GazeSettings.User.MailUsername, Utilities.Decrypt(GazeSettings.User.MailPassword));
-                // Set only after authentication succeeds, so Load aborts an earlier thread only
-                // once one has connected.
-                _loaded = true;
                 // Caps how many messages are fetched. POP3 numbers messages from 1.
                 int num = Math.Min(GazeSettings.User.MailReadMax, client.GetMessageCount());
                 for (var i = 1; i <= num; i++)
@@ -594,7 +594,7 @@ namespace GazeSpeaker
                 // exception stops it after the header lines, before any body text is added.
                 Mail.SendContext.Body2 = Environment.NewLine + Mail.Separator + Environment.NewLine + Localization.Strings.MailLabelSubject + ": " + MailList[SelectId].Subject + Environment.NewLine +
                     Localization.Strings.MailLabelDate + ": " + MailList[SelectId].DateSent.ToString() + Environment.NewLine;
-                Mail.SendContext.Body2 += Localization.Strings.MailLabelTo + ": " + MailList[SelectId].From.DisplayName + " (" + MailList[SelectId].From.Address + ")" + Environment.NewLine;
+                Mail.SendContext.Body2 += Localization.Strings.MailLabelFrom + ": " + MailList[SelectId].From.DisplayName + " (" + MailList[SelectId].From.Address + ")" + Environment.NewLine;
                 if (MailList[SelectId].Header.Cc.Count > 0)
                 {
                     Mail.SendContext.Body2 += Localization.Strings.MailLabelCC + ": " ;
