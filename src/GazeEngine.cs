@@ -332,6 +332,8 @@ namespace GazeSpeaker
                         return true;
   
                     case CellType.Contact:
+                        // The page arrows carry ContactPrevious/ContactNext and run as actions.
+                        if (gmap.Cell.Action.Length > 0) break;
                         SetActionAfterContact(gmap.Cell.ActionValue);
                         return true;
                         
@@ -745,6 +747,16 @@ namespace GazeSpeaker
 
                     case "FileNext":
                         Media.FileNextPage();
+                        DisplayMap();
+                        break;
+
+                    case "NotePrevious":
+                        GazeNotes.PreviousPage();
+                        DisplayMap();
+                        break;
+
+                    case "NoteNext":
+                        GazeNotes.NextPage();
                         DisplayMap();
                         break;
 
