@@ -11,15 +11,6 @@ namespace GazeSpeaker.Tests
     [Collection("GazeSpeaker")]
     public class NotesMailTests
     {
-        static NotesMailTests()
-        {
-            // Must run before GazeConfig caches SpecialFolder.Personal ($HOME/Documents on Linux).
-            string home = Path.Combine(Path.GetTempPath(), "gazespeaker-notesmail");
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            Environment.SetEnvironmentVariable("HOME", home);
-            Environment.SetEnvironmentVariable("USERPROFILE", home);
-        }
-
         public NotesMailTests()
         {
             GazeSettings.User = new UserSettings { Id = 9 };
