@@ -209,9 +209,9 @@ namespace GazeSpeaker
 
                 if( CheckCellType.TextAllowed(gmap.Cell.Type))
                 {
-                    // The check is on the cell's Text, but the value spoken, logged and added to
-                    // the writer is Cell.Speak.
-                    if (gmap.Text.Length > 0)
+                    // A labelled cell with nothing to say (empty Speak) writes, speaks, logs and
+                    // redraws nothing before its action.
+                    if (gmap.Text.Length > 0 && gmap.Cell.Speak.Length > 0)
                     {
                         // Speaking
                         if( gmap.Cell.Speak.Length>0 )

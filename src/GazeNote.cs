@@ -77,7 +77,7 @@ namespace GazeSpeaker
                 // is only logged.
                 using (StreamWriter sw = new StreamWriter(Utilities.DirectoryNotes + GazeSettings.User.Id.ToString() + "/" + this.Id + ext, false))
                 {
-                    sw.WriteLine(this.Text);
+                    sw.Write(this.Text);
                 }
             }
             catch (Exception e) { log.Error("save", e); }

@@ -233,7 +233,7 @@ namespace GazeSpeaker
                 {
                     if (i == 0)
                     {
-                        if (elapsed < ReplayList[0].Elapsed) break;
+                        if (elapsed <= ReplayList[0].Elapsed) break;
                     }
                     else
                     {

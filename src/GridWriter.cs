@@ -272,6 +272,8 @@ namespace GazeSpeaker
 		{ 
 			try
 			{
+				// The suggestions no longer follow a removed word.
+				if (Writer.Count() > 0 && Writer.Last().Type == SlotType.Word) Predictive.RemoveLastWord();
 				if (Writer.Count() > 0) Writer.RemoveAt(Writer.Count() - 1);
 				_TipsRetrieved = false;
 				_filter = "";
@@ -334,6 +336,12 @@ namespace GazeSpeaker
 						if (SequenceUppercase.Contains(w.Text)) next = true;
 						if (w.Text != Environment.NewLine) space = " "; else space = "";
 					}
+					else if (w.Text == " ")
+					{
+						// A typed space takes the place of the space that follows the slot before it.
+						s += w.Text;
+						space = "";
+					}
 					else
 					{
 						if (next)
@@ -389,6 +397,11 @@ namespace GazeSpeaker
 						// Each terminator empties the text, so only the part after the last one is
 						// returned.
 						s = "";
+					}
+					else if (w.Text == " ")
+					{
+						s += w.Text;
+						space = "";
 					}
 					else
 					{

@@ -386,6 +386,24 @@ namespace GazeSpeaker
 			}
 			return "";
 		}
+		/// <summary>
+		/// Scans back from the file before index and moves index onto the first match, so
+		/// GetFile returns the previous file of that kind; with wrap the scan goes on from the last
+		/// file, and index stays when no other file matches.
+		/// </summary>
+		private static void PreviousFile(string[] pattern, ref int index, bool wrap)
+		{
+			int count = wrap ? _files.Count() : index;
+			for (int k = 1; k <= count; k++)
+			{
+				int i = (index - k + _files.Count()) % _files.Count();
+				if (pattern.Contains(_files[i].Substring(_files[i].Length - 3, 3).ToLower()))
+				{
+					index = i;
+					return;
+				}
+			}
+		}
 		public static void NextVideo()
 		{
 			if (_explorerMode) return;
@@ -398,8 +416,7 @@ namespace GazeSpeaker
 		{
 			if (_explorerMode) return;
 			if (_files == null) return;
-			// Moves back one file; GetFile still scans forward from there.
-			_indexVideo = Math.Max(0, _indexVideo - 1);
+			PreviousFile(VideoExtension, ref _indexVideo, false);
 		}
 		public static string GetImage()
 		{
@@ -443,8 +460,7 @@ namespace GazeSpeaker
 		{
 			if (_explorerMode) return;
 			if (_files == null) return;
-			_indexImage--;
-			if (_indexImage < 0) _indexImage =_files.Count() - 1;
+			PreviousFile(ImageExtension, ref _indexImage, true);
 
 		}
 		public static void LastImage()
@@ -478,7 +494,7 @@ namespace GazeSpeaker
 		{
 			if (_explorerMode) return;
 			if (_files == null) return;
-			_indexMusic = Math.Max(0, _indexMusic - 1);
+			PreviousFile(MusicExtension, ref _indexMusic, false);
 		}
 		#endregion
 		public static void SetSpeedFlipAlbum(int speed)

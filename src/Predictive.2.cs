@@ -173,6 +173,12 @@ namespace GazeSpeaker
             Words.Clear();
         }
 
+        public static void RemoveLastWord()
+        {
+            // Keeps the older word only, as if the newer one had not been chosen.
+            Words = new Queue<string>(Words.Take(Words.Count - 1));
+        }
+
         static void AddSequence(string pattern, string word, List<Sequence> L)
         {
             if (GazeReplay.IsReplayMode())

@@ -106,6 +106,26 @@ namespace GazeSpeaker.Tests
         }
 
         [Fact]
+        public void PreviousReachesThePreviousFileOfItsKind()
+        {
+            string dir = Folder("mixed", "a.png", "b.mp3", "c.avi", "d.txt", "e.png", "f.mp3", "g.avi", "h.txt", "i.png", "j.mp3", "k.avi");
+            string[] files = Directory.GetFiles(dir);
+            Media.SetDirectory(dir);
+            foreach ((string ext, Func<string> get, Action next, Action previous) in new (string, Func<string>, Action, Action)[] {
+                ("png", Media.GetImage, Media.NextImage, Media.PreviousImage),
+                ("mp3", Media.GetMusic, Media.NextMusic, Media.PreviousMusic),
+                ("avi", Media.GetVideo, Media.NextVideo, Media.PreviousVideo) })
+            {
+                string[] kind = files.Where(f => f.EndsWith(ext)).ToArray();
+                Assert.Equal(kind[0], get());
+                next(); Assert.Equal(kind[1], get());
+                next(); Assert.Equal(kind[2], get());
+                previous(); Assert.Equal(kind[1], get());
+                previous(); Assert.Equal(kind[0], get());
+            }
+        }
+
+        [Fact]
         public void AFileChosenInTheExplorerIsWhatEveryViewerShows()
         {
             string dir = Folder("pick", "1.jpg", "2.jpg");

@@ -61,11 +61,11 @@ namespace GazeSpeaker.Tests
             GazeNotes.Load();
             GazeNotes.Add();
             string id = GazeNotes.MyNotes.Last().Id;
-            GazeNotes.Save("hello");
-            Assert.Equal("hello", File.ReadAllText(dir + id + ".txt").Trim());
+            GazeNotes.Save("Call mom");
+            Assert.Equal("Call mom", File.ReadAllText(dir + id + ".txt"));   // no newline grows per save
 
             GazeNotes.SetNote("2024-05-06 07-08-09");
-            Assert.Equal("Old", GridWriter.TextWriter().Trim());
+            Assert.Equal("Old", GridWriter.TextWriter());
 
             GazeNotes.SetNote(id);
             GazeNotes.Delete();

@@ -43,6 +43,8 @@ namespace GazeSpeaker.Tests
             Assert.Equal(777, GazeSettings.User.TimingClick);
             string mode = "";
             Point2D m = new Point2D(), el = new Point2D(), er = new Point2D();
+            GazeReplay.GetPoint(0, ref mode, ref m, ref el, ref er);     // the clock on the first sample
+            Assert.Equal(("S", new Point2D(10, 20)), (mode, m));
             GazeReplay.GetPoint(120, ref mode, ref m, ref el, ref er);
             Assert.Equal(("C", new Point2D(50, 60), new Point2D(456, 500)), (mode, m, el));
             GazeReplay.GetPoint(300, ref mode, ref m, ref el, ref er);

@@ -64,6 +64,7 @@ namespace GazeSpeaker.Tests
         [InlineData("W:hi NL W:there", "Hi|There", "there")]
         [InlineData("S:a S:b S:_ S:c S:.", "Ab c.", "")]
         [InlineData("W:hello S:x", "Hello x", "hello x")]
+        [InlineData("T:good L:_ T:day", "Good day", "good day")]  // the space key between two chosen words
         [InlineData("L:h L:e W:hello", "Hello", "hello")]        // key letters only grow the pattern
         public void GridWriter_WritesSlotsWithSpacesAndCapitals(string script, string text, string lastSentence)
         {
@@ -115,6 +116,19 @@ namespace GazeSpeaker.Tests
             Predictive.ResetWords(); GridWriter.Reset();
             Assert.Equal(Tips(5), cleared);
             Assert.Equal("", GridWriter.TextWriter());
+        }
+
+        [Fact]
+        public void GridWriter_ClearLastDropsTheRemovedWordFromTheSuggestions()
+        {
+            Local();
+            GridWriter.Reset();
+            foreach (string w in new[] { "purple", "penguin", "dances" }) GridWriter.ClickTip(w);
+            GridWriter.ClearAll();
+            GridWriter.ClickTip("purple"); GridWriter.ClickTip("penguin");
+            GridWriter.ClearLast();
+            Assert.Equal("Purple", GridWriter.TextWriter());
+            Assert.Equal("penguin", GridWriter.FindTip(0, 5));     // what follows purple, not penguin
         }
 
         [Fact]
