@@ -59,14 +59,14 @@ namespace GazeSpeaker
 			}
 		}
 		/// <summary>
-		/// Creates the local and shared data folders that the program writes into.
+		/// Creates the local and shared data folders that the program reads and writes.
 		/// </summary>
 		private static void CreateDirectories()
 		{
 			foreach (string d in new string[] { Utilities.DirectoryMedia, Utilities.DirectoryCalibration, Utilities.DirectoryEmails,
 				Utilities.DirectorySessions, Utilities.DirectoryTemp, Utilities.DirectoryUpdates, Utilities.DirectoryUserData,
 				Utilities.DirectoryContacts, Utilities.DirectoryNotes, Utilities.DirectoryGridsUser, Utilities.DirectoryQuizUser,
-				Utilities.DirectoryUserImages })
+				Utilities.DirectoryUserImages, Utilities.DirectoryImages })
 				Directory.CreateDirectory(d);
 		}
 		public static void Save()

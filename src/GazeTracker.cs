@@ -84,8 +84,9 @@ namespace GazeSpeaker
         {
             try
             {
-                // A setting outside ITU..Generic returns early: no tracker is created, no monitor
-                // timer runs and calibration is not loaded.
+                // Outside EyeTracker input mode (G1 is null) or ITU..Generic it returns early: no
+                // tracker is created, no monitor timer runs and calibration is not loaded.
+                if (GazeSettings.Global.InputMode != GazeSettings.SettingInputMode.EyeTracker) return;
                 if (GazeSettings.Global.TrackingSystem < (int)TrackingSystem.ITU || GazeSettings.Global.TrackingSystem > (int)TrackingSystem.Generic) return;
                 Restart();
                 // The monitor is started before calibration loads, so activity and blink timing

@@ -233,7 +233,8 @@ namespace GazeSpeaker
         {
             try
             {
-                if (_initializing) return;
+                // Only the user's pick: a language set from a grid also moves this bound combo.
+                if (_initializing || !((ComboBox)sender).IsKeyboardFocusWithin) return;
 
                 // change localization file
                 Localization.Load(GazeSettings.Global.DefaultLanguage);

@@ -106,9 +106,9 @@ namespace GazeSpeaker
             {
                 GazeSettings.User.Save("");
                 GazeSettings.Global.Save();
-                // Both settings are saved before shutdown, and the Exit handler starts the same
-                // executable again once the application has closed.
-                Application.Current.Exit += delegate { Process.Start(Application.ResourceAssembly.Location); };
+                // Both settings are saved before shutdown, and the Exit handler stops the speaking
+                // thread, so this process ends, and starts the same executable again.
+                Application.Current.Exit += delegate { GazeSpeech.Close(); Process.Start(Application.ResourceAssembly.Location); };
                 Application.Current.Shutdown();
             }
             catch (Exception ex)

@@ -147,8 +147,11 @@ namespace GazeSpeaker.Tests
             string ini = GazeConfig.GazeSpeakerMasterDataDirectory + "config.ini";
             string dir = GazeConfig.MyConfig.DataDirectory;
             File.Delete(ini);
+            if (Directory.Exists(Utilities.DirectoryMedia)) Directory.Delete(Utilities.DirectoryMedia, true);
             GazeConfig.Load();
             Assert.Equal(new[] { "shared=False", "dir=" + dir }, File.ReadAllLines(ini));
+            // The grid editor lists the image folders under this one first.
+            Assert.True(Directory.Exists(Utilities.DirectoryImages));
             try
             {
                 File.WriteAllLines(ini, new[] { "shared=True", "x", "colour=red", "dir=/tmp/elsewhere/" });
