@@ -41,7 +41,7 @@ namespace GazeSpeaker
                 Container.Margin = new Thickness(area.X, area.Y, 0, 0);
                 Container.HorizontalAlignment = HorizontalAlignment.Left;
                 Container.VerticalAlignment = VerticalAlignment.Top;
-                if (g != null) g.Children.Add(Container);
+                g.Children.Add(Container);
             }
             catch (Exception e) { log.Error("cell control", e); }
         }
@@ -92,11 +92,6 @@ namespace GazeSpeaker
         {
             try
             {
-                if (_cellDrag == null)
-                {
-                    _cellDrag = new TranslateTransform(0, 0);
-                    Container.RenderTransform = _cellDrag;
-                }
                 _cellDrag.X = diff.X;
                 _cellDrag.Y = diff.Y;
             }

@@ -37,9 +37,7 @@ namespace GazeSpeaker
                     Container.Children.Add(_frame);
                 }
 
-                CultureInfo culture;
-                try { culture = new CultureInfo(GazeSettings.Global.DefaultLanguage); }
-                catch (Exception) { culture = CultureInfo.CurrentCulture; }
+                CultureInfo culture = new CultureInfo(GazeSettings.Global.DefaultLanguage);
                 DateTime now = DateTime.Now;
 
                 _dayName = CellDisplayParts.Text(area, culture.DateTimeFormat.GetDayName(now.DayOfWeek), 0.8);

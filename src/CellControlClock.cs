@@ -19,7 +19,7 @@ namespace GazeSpeaker
         private Border _border;
         private Image _frame;
         private TextBlock _text;
-        private CultureInfo _culture = CultureInfo.CurrentCulture;
+        private CultureInfo _culture;
         private DispatcherTimer timer = new DispatcherTimer();
 
         public CellControlClock(System.Windows.Controls.Grid g, ScreenArea area, string frame)
@@ -40,8 +40,7 @@ namespace GazeSpeaker
                 }
 
                 // The time is written with the short time pattern of the default language.
-                try { _culture = new CultureInfo(GazeSettings.Global.DefaultLanguage); }
-                catch (Exception) { _culture = CultureInfo.CurrentCulture; }
+                _culture = new CultureInfo(GazeSettings.Global.DefaultLanguage);
 
                 _text = CellDisplayParts.Text(area, "", 2);
                 _text.Foreground = GazeThemes.Theme.CellTypeCalendarText;

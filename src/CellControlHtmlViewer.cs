@@ -38,8 +38,7 @@ namespace GazeSpeaker
                 _browser = CellDisplayParts.Browser(area, _host);
                 _browser.ScrollBarsEnabled = true;
                 _browser.ScriptErrorsSuppressed = true;
-                // Every new page, including one reached through a link, starts at the top.
-                _browser.DocumentCompleted += (sender, e) => _scrollPosition = 0;
+                _browser.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(BrowserDocumentCompleted);
 
                 string url = Media.GetURL();
                 if (!string.IsNullOrEmpty(url)) _browser.Navigate(url);
@@ -69,6 +68,14 @@ namespace GazeSpeaker
             }
         }
 
+        /// <summary>
+        /// Every new page, including one reached through a link, starts at the top.
+        /// </summary>
+        private void BrowserDocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
+        {
+            _scrollPosition = 0;
+        }
+
         private void TrackerScroll(object sender, EventArgs e)
         {
             try
@@ -87,7 +94,7 @@ namespace GazeSpeaker
         /// 30%..70% band, otherwise one step per further 5% of the height, negative upwards.
         /// With H = 500 and the gaze 50 px from the top, (150 - 50) / 25 gives -4.
         /// </summary>
-        internal static int GazePan(ScreenArea area)
+        private static int GazePan(ScreenArea area)
         {
             Point2D p = GazeTracker.GetGazePointCorrected();
             if (!area.IsIn(p)) return 0;
@@ -101,7 +108,7 @@ namespace GazeSpeaker
         /// Moves the page by pan steps of ScrollingSpeedHtml pixels, kept within the document, and
         /// returns the new position. A page not loaded yet is left alone.
         /// </summary>
-        internal static double ScrollBrowser(System.Windows.Forms.WebBrowser browser, double position, int pan)
+        private static double ScrollBrowser(System.Windows.Forms.WebBrowser browser, double position, int pan)
         {
             if (pan == 0 || browser == null || browser.Document == null || browser.Document.Body == null) return position;
             int max = Math.Max(0, browser.Document.Body.ScrollRectangle.Height - browser.ClientSize.Height);

@@ -39,7 +39,7 @@ namespace GazeSpeaker
 
                 // Key labels follow the keys size setting instead of the text one: the factor is
                 // divided by TextRatio because CellDisplayParts.Text multiplies by it.
-                double ratio = GazeSettings.Global.TextRatio > 0 ? GazeSettings.Global.KeysRatio / GazeSettings.Global.TextRatio : 1;
+                double ratio = GazeSettings.Global.KeysRatio / GazeSettings.Global.TextRatio;
                 _text = CellDisplayParts.Text(area, text, size * ratio);
                 _text.Foreground = GazeThemes.Theme.KeyForeground;
                 _text.VerticalAlignment = VerticalAlignment.Center;

@@ -38,13 +38,16 @@ namespace GazeSpeaker
                     return;
                 }
 
-                // Row 0 holds the header at its natural height, row 1 the body in the rest.
-                Container.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                Container.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                // Row 0 holds the header at its natural height, row 1 (1* by default) the body in
+                // the rest.
+                RowDefinition headerRow = new RowDefinition();
+                headerRow.Height = GridLength.Auto;
+                Container.RowDefinitions.Add(headerRow);
+                Container.RowDefinitions.Add(new RowDefinition());
                 MailRefresh();
 
                 timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
-                timer.Tick += TrackerScroll;
+                timer.Tick += new EventHandler(TrackerScroll);
                 if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
             }
             catch (Exception ex)
@@ -93,7 +96,7 @@ namespace GazeSpeaker
                     _browser = CellDisplayParts.Browser(_area, _host);
                     _browser.ScrollBarsEnabled = true;
                     _browser.ScriptErrorsSuppressed = true;
-                    _browser.DocumentCompleted += (sender, e) => _scrollPosition = 0;
+                    _browser.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(BrowserDocumentCompleted);
                     _browser.Navigate(Mail.GetHtml());
                 }
                 else
@@ -145,19 +148,43 @@ namespace GazeSpeaker
             MailRefresh();
         }
 
+        /// <summary>
+        /// Every new page, including one reached through a link, starts at the top.
+        /// </summary>
+        private void BrowserDocumentCompleted(object sender, System.Windows.Forms.WebBrowserDocumentCompletedEventArgs e)
+        {
+            _scrollPosition = 0;
+        }
+
+        /// <summary>
+        /// Gaze in the top or bottom 30% of the cell moves the body one ScrollingSpeedHtml step per
+        /// further 5% of the height: 4 steps up at 50 px from the top of a 500 px cell.
+        /// </summary>
         private void TrackerScroll(object sender, EventArgs e)
         {
             try
             {
+                if (_browser == null && _text == null) return;
+                if (_browser != null && !GridEngine.GetHtmlSwitch()) return;
+
+                Point2D p = GazeTracker.GetGazePointCorrected();
+                if (!_area.IsIn(p)) return;
+                double y = p.Y - _area.Y;
+                int pan = 0;
+                if (y < _area.H * 0.3) pan = -(int)((_area.H * 0.3 - y) / (_area.H * 0.05));
+                else if (y > _area.H * 0.7) pan = (int)((y - _area.H * 0.7) / (_area.H * 0.05));
+                if (pan == 0) return;
+
                 if (_browser != null)
                 {
-                    if (GridEngine.GetHtmlSwitch())
-                        _scrollPosition = CellControlHtmlViewer.ScrollBrowser(_browser, _scrollPosition, CellControlHtmlViewer.GazePan(_area));
+                    // A page not loaded yet is left alone.
+                    if (_browser.Document == null || _browser.Document.Body == null) return;
+                    double max = Math.Max(0, _browser.Document.Body.ScrollRectangle.Height - _browser.ClientSize.Height);
+                    _scrollPosition = Math.Max(0, Math.Min(max, _scrollPosition + pan * GazeSettings.User.ScrollingSpeedHtml));
+                    _browser.Document.Window.ScrollTo(0, (int)_scrollPosition);
                 }
-                else if (_text != null)
+                else
                 {
-                    int pan = CellControlHtmlViewer.GazePan(_area);
-                    if (pan == 0) return;
                     double max = Math.Max(0, _text.ExtentHeight - _text.ViewportHeight);
                     _scrollPosition = Math.Max(0, Math.Min(max, _scrollPosition + pan * GazeSettings.User.ScrollingSpeedHtml));
                     _text.ScrollToVerticalOffset(_scrollPosition);

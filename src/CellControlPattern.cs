@@ -7,8 +7,9 @@ namespace GazeSpeaker
     public class CellControlPattern : CellControlKey
     {
         public CellControlPattern(System.Windows.Controls.Grid g, ScreenArea area, ref string text, string shortcut)
-            : base(g, area, text = GridWriter.GetPattern(), shortcut, GazeThemes.Theme.ImageKeyPattern, 1.2)
+            : base(g, area, GridWriter.GetPattern(), shortcut, GazeThemes.Theme.ImageKeyPattern, 1.2)
         {
+            text = GridWriter.GetPattern();
         }
     }
 }

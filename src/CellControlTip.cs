@@ -8,8 +8,10 @@ namespace GazeSpeaker
     public class CellControlTip : CellControlKey
     {
         public CellControlTip(System.Windows.Controls.Grid g, ScreenArea area, ref string text, ref int tip, string shortcut, int count)
-            : base(g, area, text = GridWriter.FindTip(tip++, count), shortcut, GazeThemes.Theme.ImageKeyTip, 1.2)
+            : base(g, area, GridWriter.FindTip(tip, count), shortcut, GazeThemes.Theme.ImageKeyTip, 1.2)
         {
+            text = GridWriter.FindTip(tip, count);
+            tip++;
         }
     }
 }

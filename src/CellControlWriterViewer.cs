@@ -26,7 +26,7 @@ namespace GazeSpeaker
                 Container.Children.Add(_border);
 
                 // The font follows the writer size setting, as in the mail and note viewers.
-                double ratio = GazeSettings.Global.TextRatio > 0 ? GazeSettings.Global.WriterRatio / GazeSettings.Global.TextRatio : 1;
+                double ratio = GazeSettings.Global.WriterRatio / GazeSettings.Global.TextRatio;
                 _text = CellDisplayParts.TextBox(area, GridWriter.TextWriter(), 0.4 * ratio);
                 _text.IsReadOnly = true;
                 _text.Focusable = false;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using log4net;
 
@@ -67,12 +66,12 @@ namespace GazeSpeaker
         /// </summary>
         public static List<GazeCollection> GetCollectionLeft()
         {
-            return new List<GazeCollection>(CollectionLeft);
+            return CollectionLeft;
         }
 
         public static List<GazeCollection> GetCollectionRight()
         {
-            return new List<GazeCollection>(CollectionRight);
+            return CollectionRight;
         }
 
         public static void ClearSample()
@@ -135,7 +134,9 @@ namespace GazeSpeaker
             Point2D mean = new Point2D();
             foreach (Point2D p in samples) mean += p;
             mean /= samples.Count;
-            double variance = samples.Average(p => (p.X - mean.X) * (p.X - mean.X) + (p.Y - mean.Y) * (p.Y - mean.Y));
+            double variance = 0;
+            foreach (Point2D p in samples) variance += (p.X - mean.X) * (p.X - mean.X) + (p.Y - mean.Y) * (p.Y - mean.Y);
+            variance /= samples.Count;
 
             GazeCollection c = new GazeCollection();
             c.SessionId = SessionId;
@@ -154,8 +155,10 @@ namespace GazeSpeaker
         /// </summary>
         private static double[,] Rows(List<GazeCollection> collection)
         {
-            List<GazeCollection> valid = collection.Where(c => c.Validity).ToList();
-            valid = valid.Skip(Math.Max(0, valid.Count - GradientRows)).ToList();
+            List<GazeCollection> valid = new List<GazeCollection>();
+            foreach (GazeCollection c in collection)
+                if (c.Validity) valid.Add(c);
+            if (valid.Count > GradientRows) valid.RemoveRange(0, valid.Count - GradientRows);
             double[,] rows = new double[valid.Count, 4];
             for (int i = 0; i < valid.Count; i++)
             {

@@ -19,17 +19,17 @@ namespace GazeSpeaker
         private const int PollInterval = 20;
 
         /// <summary>
-        /// Only the newest instance polls: a new one (GazeTracker.Load runs again on replay)
-        /// or Close ends the older threads on their next pass.
+        /// Static, so a new instance resets it. It is checked only between polls, so a Close followed
+        /// at once by a new instance can leave the older thread polling too.
         /// </summary>
-        private static int Generation;
+        private static bool StopThread;
 
         public GazeTrackerGeneric()
         {
             try
             {
-                int generation = Interlocked.Increment(ref Generation);
-                Thread thread = new Thread(() => GazeThreadLoop(generation));
+                StopThread = false;
+                Thread thread = new Thread(GazeThreadLoop);
                 thread.IsBackground = true;
                 thread.Start();
             }
@@ -41,14 +41,14 @@ namespace GazeSpeaker
 
         public void Close()
         {
-            Interlocked.Increment(ref Generation);
+            StopThread = true;
         }
 
-        private static void GazeThreadLoop(int generation)
+        private static void GazeThreadLoop()
         {
             try
             {
-                while (generation == Volatile.Read(ref Generation))
+                while (!StopThread)
                 {
                     GazeMeasure m = new GazeMeasure();
                     m.Gaze.Left = ScreenPositionning.MousePosition();

@@ -131,8 +131,6 @@ namespace GazeSpeaker
         {
             try
             {
-                // Predictions are saved under the user they belong to before the switch.
-                Predictive.Save();
                 GazeSettings.UserUp();
                 UpdateUser();
             }
@@ -146,8 +144,6 @@ namespace GazeSpeaker
         {
             try
             { 
-                // Predictions are saved under the user they belong to before the switch.
-                Predictive.Save();
                 GazeSettings.UserDn();
                 UpdateUser();
             }

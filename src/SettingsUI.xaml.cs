@@ -206,9 +206,16 @@ namespace GazeSpeaker
         /// </summary>
         private void ShowPassword()
         {
-            _initializing = true;
-            MailPassword.Password = Utilities.Decrypt(GazeSettings.User.MailPassword);
-            _initializing = false;
+            try
+            {
+                _initializing = true;
+                MailPassword.Password = Utilities.Decrypt(GazeSettings.User.MailPassword);
+                _initializing = false;
+            }
+            catch (Exception ex)
+            {
+                log.Error("show password", ex);
+            }
         }
 
         /// <summary>

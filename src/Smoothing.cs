@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Reflection;
 using log4net;
 
@@ -18,7 +17,7 @@ namespace GazeSpeaker
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static readonly Stopwatch Clock = Stopwatch.StartNew();
-        private static readonly Queue<KeyValuePair<long, GazeMeasure>> History = new Queue<KeyValuePair<long, GazeMeasure>>();
+        private static readonly Queue<KeyValuePair<long, GazeMeasure.GazeData>> History = new Queue<KeyValuePair<long, GazeMeasure.GazeData>>();
 
         public static void MeasureSmoothing(ref GazeMeasure m)
         {
@@ -38,28 +37,20 @@ namespace GazeSpeaker
         /// </summary>
         internal static void MeasureSmoothing(ref GazeMeasure m, long now, int window)
         {
-            lock (History)
-            {
-                History.Enqueue(new KeyValuePair<long, GazeMeasure>(now, m.Copy()));
-                while (History.Count > 1 && History.Peek().Key <= now - window) History.Dequeue();
+            History.Enqueue(new KeyValuePair<long, GazeMeasure.GazeData>(now, m.Gaze));
+            while (History.Count > 1 && History.Peek().Key <= now - window) History.Dequeue();
 
-                GazeMeasure s = m.Copy();
-                if (m.Gaze.Left.IsValid()) s.Gaze.Left = Mean(History.Select(h => h.Value.Gaze.Left));
-                if (m.Gaze.Right.IsValid()) s.Gaze.Right = Mean(History.Select(h => h.Value.Gaze.Right));
-                m = s;
-            }
-        }
-
-        private static Point2D Mean(IEnumerable<Point2D> points)
-        {
-            Point2D sum = new Point2D();
-            int n = 0;
-            foreach (Point2D p in points.Where(p => p.IsValid()))
+            Point2D left = new Point2D();
+            Point2D right = new Point2D();
+            int nLeft = 0;
+            int nRight = 0;
+            foreach (KeyValuePair<long, GazeMeasure.GazeData> h in History)
             {
-                sum += p;
-                n++;
+                if (h.Value.Left.IsValid()) { left += h.Value.Left; nLeft++; }
+                if (h.Value.Right.IsValid()) { right += h.Value.Right; nRight++; }
             }
-            return sum / n;
+            if (m.Gaze.Left.IsValid()) m.Gaze.Left = left / nLeft;
+            if (m.Gaze.Right.IsValid()) m.Gaze.Right = right / nRight;
         }
     }
 }

@@ -53,9 +53,6 @@ namespace OpenPop.Pop3
         /// </summary>
         public Message GetMessage(int messageNumber)
         {
-            if (messageNumber < 1)
-                throw new ArgumentOutOfRangeException("messageNumber", "POP3 message numbers start at 1.");
-
             return new Message(client.GetMessage(messageNumber - 1));
         }
     }

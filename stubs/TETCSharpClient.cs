@@ -1,8 +1,6 @@
 // Stand-in for The Eye Tribe tracker client (TETCSharpClient), a device SDK not served by any
 // registry. There is no tracker and no tracker server here: Activate finds none and nothing is
-// ever pushed to the listeners. Only the members GazeSpeaker calls (GazeTrackerTet.cs).
-using System.Collections.Generic;
-
+// ever pushed to a listener. Only the members GazeSpeaker calls (GazeTrackerTet.cs).
 using TETCSharpClient.Data;
 
 namespace TETCSharpClient
@@ -30,8 +28,6 @@ namespace TETCSharpClient
 
         private static readonly GazeManager instance = new GazeManager();
 
-        private readonly List<IGazeListener> listeners = new List<IGazeListener>();
-
         public static GazeManager Instance
         {
             get { return instance; }
@@ -50,23 +46,14 @@ namespace TETCSharpClient
         }
 
         /// <summary>
-        /// The listener is kept, but with no tracker it is never called.
+        /// With no tracker the listener is never called, so it is not kept.
         /// </summary>
         public void AddGazeListener(IGazeListener listener)
         {
-            lock (listeners)
-            {
-                if (!listeners.Contains(listener))
-                    listeners.Add(listener);
-            }
         }
 
         public void Deactivate()
         {
-            lock (listeners)
-            {
-                listeners.Clear();
-            }
         }
     }
 }

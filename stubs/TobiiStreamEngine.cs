@@ -46,22 +46,17 @@ namespace Tobii.StreamEngine
         }
 
         /// <summary>
-        /// Handle given out by tobii_api_create. No device handle is ever given out.
-        /// </summary>
-        private static readonly IntPtr ApiHandle = new IntPtr(1);
-
-        /// <summary>
-        /// The log sink is not used (the caller passes null).
+        /// The log sink is not used (the caller passes null); no native API is made.
         /// </summary>
         public static tobii_error_t tobii_api_create(out IntPtr apiContext, object customLog)
         {
-            apiContext = ApiHandle;
+            apiContext = IntPtr.Zero;
             return tobii_error_t.TOBII_ERROR_NO_ERROR;
         }
 
         public static tobii_error_t tobii_api_destroy(IntPtr apiContext)
         {
-            return apiContext == ApiHandle ? tobii_error_t.TOBII_ERROR_NO_ERROR : tobii_error_t.TOBII_ERROR_INVALID_PARAMETER;
+            return tobii_error_t.TOBII_ERROR_NO_ERROR;
         }
 
         /// <summary>
@@ -70,7 +65,7 @@ namespace Tobii.StreamEngine
         public static tobii_error_t tobii_enumerate_local_device_urls(IntPtr apiContext, out List<string> urls)
         {
             urls = new List<string>();
-            return apiContext == ApiHandle ? tobii_error_t.TOBII_ERROR_NO_ERROR : tobii_error_t.TOBII_ERROR_INVALID_PARAMETER;
+            return tobii_error_t.TOBII_ERROR_NO_ERROR;
         }
 
         /// <summary>
@@ -79,8 +74,6 @@ namespace Tobii.StreamEngine
         public static tobii_error_t tobii_device_create(IntPtr apiContext, string url, tobii_field_of_use_t fieldOfUse, out IntPtr device)
         {
             device = IntPtr.Zero;
-            if (apiContext != ApiHandle)
-                return tobii_error_t.TOBII_ERROR_INVALID_PARAMETER;
             return tobii_error_t.TOBII_ERROR_CONNECTION_FAILED;
         }
 
