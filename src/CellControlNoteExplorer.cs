@@ -76,6 +76,7 @@ namespace GazeSpeaker
 
                             _border = CellDisplayParts.Border(area, GazeThemes.Theme.CellTypeNote);
                             _border.CornerRadius = new CornerRadius(2);
+                            Container.Children.Add(_border);
                             _frame = CellDisplayParts.Image("note.png", true);
                             Container.Children.Add(_frame);
 

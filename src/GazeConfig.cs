@@ -66,7 +66,7 @@ namespace GazeSpeaker
 			foreach (string d in new string[] { Utilities.DirectoryMedia, Utilities.DirectoryCalibration, Utilities.DirectoryEmails,
 				Utilities.DirectorySessions, Utilities.DirectoryTemp, Utilities.DirectoryUpdates, Utilities.DirectoryUserData,
 				Utilities.DirectoryContacts, Utilities.DirectoryNotes, Utilities.DirectoryGridsUser, Utilities.DirectoryQuizUser,
-				Utilities.DirectoryUserImages, Utilities.DirectoryImages })
+				Utilities.DirectoryUserImages, Utilities.DirectoryImages, Utilities.DirectoryVideos })
 				Directory.CreateDirectory(d);
 		}
 		public static void Save()
