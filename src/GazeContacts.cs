@@ -36,6 +36,7 @@ namespace GazeSpeaker
         /// <returns></returns>
         public static bool Load()
         {
+            XmlTextReader reader = null;
             try
             {
                 // The list and the Id counter are reset before the file check, so a missing file
@@ -45,7 +46,7 @@ namespace GazeSpeaker
                 if (File.Exists(GazeContacts.Filename()) == false) return false;
                 XmlDocument xmldoc = new XmlDocument();
 
-                XmlTextReader reader = new XmlTextReader(GazeContacts.Filename());
+                reader = new XmlTextReader(GazeContacts.Filename());
                 reader.DtdProcessing = DtdProcessing.Ignore;
 
                 Contact contact = new Contact();
@@ -93,13 +94,16 @@ namespace GazeSpeaker
                             break;
                     }
                 }
-                reader.Close();
 
             }
             catch (Exception e)
             {
                 log.Error("load", e);
                 return false;
+            }
+            finally
+            {
+                if (reader != null) reader.Close();
             }
             return true;
         }

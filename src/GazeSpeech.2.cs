@@ -238,9 +238,10 @@ namespace GazeSpeaker
 				GazeVoice selected = Find(GazeSettings.Global.Voice);
 				
 				// Indices are into AllVoices, which Speak indexes. FindIndexAll returns 0 for an
-				// unknown name whenever any voice is loaded.
+				// unknown name whenever any voice is loaded, so the name is checked before the
+				// language is tried.
 				_voice = FindIndexAll(GazeSettings.Global.Voice);
-				if(_voice >= 0)
+				if(_voice >= 0 && AllVoices[_voice].Name == GazeSettings.Global.Voice)
 				{
 					_voiceSystem = FindIndexAll(GazeSettings.Global.SystemVoice);
 					return;
@@ -303,7 +304,8 @@ namespace GazeSpeaker
 				// phrases already queued.
 				element.Voice = AllVoices[voice];
 
-				SpeechQueue.Enqueue(element);
+				lock(SpeechQueue)
+					SpeechQueue.Enqueue(element);
 			}
 			catch(Exception e)
 			{
@@ -315,7 +317,8 @@ namespace GazeSpeaker
 		{
 			try
 			{
-				SpeechQueue.Clear();
+				lock(SpeechQueue)
+					SpeechQueue.Clear();
 			}
 			catch(Exception e)
 			{
@@ -336,8 +339,12 @@ namespace GazeSpeaker
 						{
 							_isReady = false;
 
-							var element = SpeechQueue.First();
-							SpeechQueue.Dequeue();
+							SpeechElement element;
+							lock(SpeechQueue)
+							{
+								element = SpeechQueue.First();
+								SpeechQueue.Dequeue();
+							}
 
 							if(element.Voice.Type == VoiceType.MS)
 							{
@@ -360,7 +367,8 @@ namespace GazeSpeaker
 
 							// After a failure the remaining phrases are dropped. _isReady is reset
 							// so Close does not wait on it.
-							SpeechQueue.Clear();
+							lock(SpeechQueue)
+								SpeechQueue.Clear();
 							_isReady = true;
 						}
 					}

@@ -204,11 +204,10 @@ namespace GazeSpeaker
 		{ 
 			try
 			{
-				// Adds items of l2 not already in l1, in order, into l1 itself. The size check
-				// comes before each add, so the result can hold max + 1 items.
+				// Adds items of l2 not already in l1, in order, into l1 itself, up to max items.
 				foreach (string s in l2)
 				{
-					if (l1.Count>max) return l1;
+					if (l1.Count>=max) return l1;
 					if (!l1.Contains(s)) l1.Add(s);
 				}
 			}
@@ -304,8 +303,7 @@ namespace GazeSpeaker
 			try
 			{
 				s = TextWriter();
-				// Splits on the first character of NewLine only.
-				string[] t = TextWriter().Split(Environment.NewLine[0]);
+				string[] t = TextWriter().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
 				if (t.Count() > 0) return t[t.Count() - 1];
 			}
 			catch (Exception e)
@@ -395,8 +393,9 @@ namespace GazeSpeaker
 					{
 						s += w.Text;
 						// Each terminator empties the text, so only the part after the last one is
-						// returned.
+						// returned, capitalised as TextWriter does.
 						s = "";
+						if (SequenceUppercase.Contains(w.Text)) next = true;
 					}
 					else if (w.Text == " ")
 					{

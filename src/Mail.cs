@@ -97,6 +97,9 @@ namespace GazeSpeaker
 
         public static void TrackerMail(object sender, EventArgs e)
         {
+            // The client and the list are shared with CheckEmail, so a connection test waits
+            // for the poll to end.
+            System.Threading.Monitor.Enter(client);
             try
             {
                 System.IO.Directory.CreateDirectory(Utilities.DirectoryEmails);
@@ -136,13 +139,15 @@ namespace GazeSpeaker
                 SelectId = 0;
                 client.Connect(GazeSettings.User.MailServerPop, GazeSettings.User.MailPort, GazeSettings.User.MailSSL);
                 client.Authenticate(GazeSettings.User.MailUsername, Utilities.Decrypt(GazeSettings.User.MailPassword));
-                // Caps how many messages are fetched. POP3 numbers messages from 1.
-                int num = Math.Min(GazeSettings.User.MailReadMax, client.GetMessageCount());
+                // Caps how many messages are fetched. POP3 numbers messages from 1, newest last.
+                int count = client.GetMessageCount();
+                int num = Math.Min(GazeSettings.User.MailReadMax, count);
                 for (var i = 1; i <= num; i++)
                 {
-                    // Walks the message numbers downward: with num = 3, i = 1, 2, 3 fetches ids 3,
-                    // 2, 1. The files use i, so MailList index k maps to file k + 1.
-                    int id = num - i + 1;
+                    // Walks the message numbers downward from the newest: with count = 5 and num = 3,
+                    // i = 1, 2, 3 fetches ids 5, 4, 3. The files use i, so MailList index k maps to
+                    // file k + 1.
+                    int id = count - i + 1;
                     OpenPop.Mime.Message message;
                     MailMessage mail = new MailMessage();
                         message = client.GetMessage(id);
@@ -183,6 +188,7 @@ namespace GazeSpeaker
                 }
             }
             catch (Exception ex) { log.Error("thread init", ex); MailSuccess = false; }		
+            finally { System.Threading.Monitor.Exit(client); }
         }
 
         public static void MailReset()
@@ -296,6 +302,7 @@ namespace GazeSpeaker
         /// </summary>
         public static string CheckEmail()
         {
+            System.Threading.Monitor.Enter(client);
             try
             {
                 if (client.Connected)
@@ -319,6 +326,7 @@ namespace GazeSpeaker
                 return "";
             }
             catch (Exception ex) { log.Error("check email", ex); return ""; }
+            finally { System.Threading.Monitor.Exit(client); }
         }
 
         /// <summary>
@@ -395,6 +403,8 @@ namespace GazeSpeaker
 
         public static void MailThreadSend(object o)
         {
+            System.Net.Mail.MailMessage mail = null;
+            System.Net.Mail.SmtpClient SmtpServer = null;
             try
             {
                 // With no SMTP server set, nothing is sent and nothing is spoken.
@@ -402,7 +412,7 @@ namespace GazeSpeaker
                     return;
 
                 MailThreadParameters m = (MailThreadParameters)o;
-                System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
+                mail = new System.Net.Mail.MailMessage();
 
                 foreach (string s in m.To)
                     mail.To.Add(s);
@@ -414,7 +424,7 @@ namespace GazeSpeaker
                 mail.Body = m.Body;
 
 
-                System.Net.Mail.SmtpClient SmtpServer = new System.Net.Mail.SmtpClient(GazeSettings.User.MailServerSmtp, GazeSettings.User.MailPortSmtp);
+                SmtpServer = new System.Net.Mail.SmtpClient(GazeSettings.User.MailServerSmtp, GazeSettings.User.MailPortSmtp);
                 SmtpServer.Credentials = new System.Net.NetworkCredential(GazeSettings.User.MailUsername, Utilities.Decrypt(GazeSettings.User.MailPassword));
                 SmtpServer.EnableSsl = GazeSettings.User.MailSSLSmtp;
                 // Milliseconds: a send that takes more than 10 seconds fails and speaks the error
@@ -425,6 +435,7 @@ namespace GazeSpeaker
                 GazeSpeech.Speak(Strings.MsgMailSent, false);
             }
             catch (Exception ex) { log.Error("thread send", ex); GazeSpeech.Speak(Strings.MsgMailSendError, false); }
+            finally { if (SmtpServer != null) SmtpServer.Dispose(); if (mail != null) mail.Dispose(); }
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ namespace GazeSpeaker
         private static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static bool _isUpdated = false;
+        private static bool _readFailed = false;
         private static List<Sequence> Sequence0 = new List<Sequence>();
         private static List<Sequence> Sequence1 = new List<Sequence>();
         private static List<Sequence> Sequence2 = new List<Sequence>();
@@ -28,12 +29,14 @@ namespace GazeSpeaker
                 return;
 
             ResetWords();
+            _readFailed = false;
             Sequence0.Clear();
             Sequence1.Clear();
             Sequence2.Clear();
 
             // The one- and two-word context files are read only when LS0 exists. Otherwise all
-            // three tables are rebuilt from the bootstrap text.
+            // three tables are rebuilt from the bootstrap text. When a file exists but cannot be
+            // read, Save writes nothing until the next load, so the user's tables are kept.
             bool ret = Load(ref Sequence0, "LS0.csv");
             if (ret)
             {
@@ -54,7 +57,7 @@ namespace GazeSpeaker
             if (GazeReplay.IsReplayMode())
                 return;
 
-            if (!_isUpdated)
+            if (!_isUpdated || _readFailed)
                 return;
 
             Save(Sequence0, "LS0.csv");
@@ -296,6 +299,7 @@ namespace GazeSpeaker
             catch (Exception e)
             {
                 log.Error("load:" + filename, e);
+                _readFailed = true;
                 return false;
             }
         }

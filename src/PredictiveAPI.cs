@@ -55,9 +55,9 @@ namespace GazeSpeaker
                 response.EnsureSuccessStatusCode();
                 HttpContent result = response.Content;
                 Prediction p1 = result.ReadAsAsync<Prediction>().Result;
-                // Always returns exactly 10 entries, so the reply must hold at least 10
-                // predictions.
-                for (int i = 0; i < 10; i++)
+                // Returns at most 10 entries: a shorter reply, or none, gives only the words it holds.
+                predict = new string[Math.Min(10, p1 == null || p1.predict == null ? 0 : p1.predict.Length)];
+                for (int i = 0; i < predict.Length; i++)
                 {
                     System.Console.WriteLine(p1.predict[i]);
                     predict[i] = p1.predict[i];

@@ -225,6 +225,12 @@ namespace GazeSpeaker.Tests
             Assert.Equal("Bob", Mail.GetCurrentFrom());
             Mail.MailReset();
             Assert.Equal("Alice", Mail.GetCurrentFrom());
+
+            // More mail on the server than the user reads: the newest is listed.
+            GazeSettings.User.MailReadMax = 1;
+            Poll();
+            Mail.MailLast();
+            Assert.Equal("Alice", Mail.GetCurrentFrom());
         }
 
         [Fact]

@@ -215,6 +215,26 @@ namespace GazeSpeaker.Tests
                 Assert.Equal("Sunny", GridWriter.TextWriter());
                 // Ten answers, padded with "": the local tables would fill every slot.
                 Assert.Equal(new[] { "afternoon", "", "", "", "" }, Tips(5));
+
+                // A service that answers fewer than ten words: the slots show those it has.
+                GridWriter.ClickTip("afternoon");
+                TcpListener port = new TcpListener(IPAddress.Loopback, 0);
+                port.Start();
+                GazeSettings.Global.PredictiveURL = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
+                port.Stop();
+                HttpListener few = new HttpListener();
+                few.Prefixes.Add(GazeSettings.Global.PredictiveURL);
+                few.Start();
+                new System.Threading.Thread(() =>
+                {
+                    HttpListenerContext c = few.GetContext();
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"predict\":[\"tea\",\"walk\"]}");
+                    c.Response.ContentType = "application/json";
+                    c.Response.OutputStream.Write(body, 0, body.Length);
+                    c.Response.Close();
+                    few.Close();
+                }) { IsBackground = true }.Start();
+                Assert.Equal(new[] { "tea", "walk", "", "", "" }, Tips(5));
             }
             finally
             {
