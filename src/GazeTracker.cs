@@ -349,12 +349,12 @@ namespace GazeSpeaker
 
         public static Point2D GetEyeRight()
         {
-            return G1.Eye.Left;
+            return G1.Eye.Right;
         }
 
         public static Point2D GetEyeLeft()
         {
-            return G1.Eye.Right;
+            return G1.Eye.Left;
         }
 
         public static double GetZ()
@@ -482,11 +482,11 @@ namespace GazeSpeaker
             else IsActivated = true;
             if (ChronoLeft.ElapsedMilliseconds > GazeSettings.User.BlinkingSpeedMin)
             {
-                ChronoLeft.Stop(); ChronoBlinkLeft.Restart();
+                ChronoLeft.Reset(); ChronoBlinkLeft.Restart();
             }
             if (ChronoRight.ElapsedMilliseconds > GazeSettings.User.BlinkingSpeedMin)
             {
-                ChronoRight.Stop(); ChronoBlinkRight.Restart();
+                ChronoRight.Reset(); ChronoBlinkRight.Restart();
             }
         }
 
