@@ -53,13 +53,14 @@ namespace GazeSpeaker
 		private static bool Load(string extension, ref double[,] calibrationMatrix, ref int nK)
 		{
 			bool scaling = false;
+			XmlTextReader reader = null;
 
 			try
 			{
 				if (!File.Exists(CalibrationFile(extension))) return false;
 
 				XmlDocument doc = new XmlDocument();
-				XmlTextReader reader = new XmlTextReader(CalibrationFile(extension));
+				reader = new XmlTextReader(CalibrationFile(extension));
 				reader.XmlResolver = null;
 				int i = 0;
 				string name = CalibrationFile(extension);
@@ -126,6 +127,10 @@ namespace GazeSpeaker
 			{
 				log.Error("load (...)", ex);
 				return false;
+			}
+			finally
+			{
+				if (reader != null) reader.Close();
 			}
 			return true;
 		}
