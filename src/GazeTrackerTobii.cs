@@ -54,6 +54,7 @@ namespace GazeSpeaker
                 if (deviceUrls.Count == 0)
                 {
                     Console.WriteLine("Error: No device found");
+                    GazeTrackerTobii.tobiiResult = Interop.tobii_api_destroy(hApi);
                     return;
                 }
                 
@@ -69,8 +70,11 @@ namespace GazeSpeaker
 
                     // The loop blocks here until the device has data, then dispatches OnGazePoint
                     // and OnEyePosition on this thread; StopThread is only checked between waits.
-                    Interop.tobii_wait_for_callbacks(apiVector);
-                    Interop.tobii_device_process_callbacks(hDevice);
+                    // A failed or lost device ends the loop, which then tears down.
+                    GazeTrackerTobii.tobiiResult = Interop.tobii_wait_for_callbacks(apiVector);
+                    if (GazeTrackerTobii.tobiiResult != tobii_error_t.TOBII_ERROR_NO_ERROR && GazeTrackerTobii.tobiiResult != tobii_error_t.TOBII_ERROR_TIMED_OUT) break;
+                    GazeTrackerTobii.tobiiResult = Interop.tobii_device_process_callbacks(hDevice);
+                    if (GazeTrackerTobii.tobiiResult != tobii_error_t.TOBII_ERROR_NO_ERROR) break;
                 }
 
                 // Teardown runs in reverse of setup: unsubscribe, then destroy the device, then
