@@ -224,14 +224,16 @@ namespace GazeSpeaker
 
                 if (GazeTracker.IsBlinking())
                 {
-                    // A blink held longer than BlinkingSpeedMax ms is reset and its timer stopped,
-                    // so the next blink is timed from its own start.
+                    // A blink held longer than BlinkingSpeedMax ms is reset and its timer stopped;
+                    // a blink reset elsewhere stops it too, so the next blink is timed from its
+                    // own start.
                     if (ChronoBlink.IsRunning && (ChronoBlink.ElapsedMilliseconds > GazeSettings.User.BlinkingSpeedMax))
                     {
                         GazeTracker.ResetBlinking();
                         ChronoBlink.Stop();
                     }
                 }
+                else ChronoBlink.Stop();
             }
 			catch (Exception e)
 			{
@@ -745,6 +747,7 @@ namespace GazeSpeaker
                 {
                     if (EffectObject.Visibility == System.Windows.Visibility.Visible)
                         EffectObject.Visibility = Visibility.Collapsed;
+                    EffectsActivated = false;
 
                     if (BubblesActivated)
                         ToggleBubbles();
