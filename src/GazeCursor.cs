@@ -184,6 +184,7 @@ namespace GazeSpeaker
                         _inner.Height = _radius;
                         _outer.Width = _radius * 2;
                         _outer.Height = _radius * 2;
+                        SetPosition();
                     }
                     else if (GazeSettings.Global.ActivationEffect == 1)//Fade out effect
                     {
@@ -231,7 +232,7 @@ namespace GazeSpeaker
                     _pathFigure.StartPoint = startPoint;
                     // At 360° the end point equals the start point, and an arc segment between
                     // identical points draws nothing, so the end is nudged 0.01 to the left.
-                    if (startPoint.X == Math.Round(endPoint.X) && startPoint.Y == Math.Round(endPoint.Y)) endPoint.X = endPoint.X - 0.01; //To avoid 360° bug
+                    if (Math.Round(endPoint.X - startPoint.X) == 0 && Math.Round(endPoint.Y - startPoint.Y) == 0) endPoint.X = endPoint.X - 0.01; //To avoid 360° bug
                     _arcSegment.Point = endPoint;
                     _arcSegment.Size = outputSize;
                     _arcSegment.IsLargeArc = large;

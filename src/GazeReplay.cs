@@ -193,7 +193,7 @@ namespace GazeSpeaker
             List<ReplaySession> Replays = new List<ReplaySession>();
             try
             {
-                string[] lines = File.ReadAllLines(ReplayFileList(), Encoding.Default);
+                string[] lines = File.ReadAllLines(ReplayFileList(), Encoding.UTF8);
                 foreach (string line in lines)
                 {
                     if (line.Length > 1)

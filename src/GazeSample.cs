@@ -25,6 +25,7 @@ namespace GazeSpeaker
             GazeSample sample = new GazeSample();
             sample.CorrectedEye = this.CorrectedEye;
             sample.RawEye = this.RawEye;
+            sample.StD = this.StD;
             return sample;
         }
 

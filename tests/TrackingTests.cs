@@ -84,7 +84,7 @@ namespace GazeSpeaker.Tests
             var b = new GazeSample { RawEye = new Point2D(5, 6), CorrectedEye = new Point2D(7, 8) };
             Assert.Equal((new Point2D(6, 8), new Point2D(10, 12)), ((a + b).RawEye, (a + b).CorrectedEye));
             Assert.Equal((new Point2D(5, 12), new Point2D(21, 32)), ((a * b).RawEye, (a * b).CorrectedEye));
-            Assert.Equal(0, a.Copy().StD);
+            Assert.Equal(9, a.Copy().StD);
         }
 
         [Theory]
