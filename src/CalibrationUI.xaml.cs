@@ -166,6 +166,8 @@ namespace GazeSpeaker
                     ErrorMessages.Error(Localization.Strings.ErrorCalibrationInactive, "");
                     return;
                 }
+                // A video style with no video to play does not start.
+                if (GazeSettings.User.CalibrationStyle == (int)CalibrationStyle.Video && GazeSettings.User.CalibrationObject >= Videos.Count()) return;
 
                 // Opacity 0 hides the ribbon but it still receives the mouse, so RibonOn can bring
                 // it back.
@@ -220,7 +222,7 @@ namespace GazeSpeaker
 
                 if (GazeSettings.User.CalibrationStyle == (int)CalibrationStyle.Video)
                 {
-                    VideoTarget.Source = new Uri(Videos[0]);
+                    VideoTarget.Source = new Uri(Videos[GazeSettings.User.CalibrationObject]);
                     // TimeSpan(0,0,0,200) is 200 seconds, so playback starts that far into the
                     // file.
                     VideoTarget.Position += new TimeSpan(0, 0, 0, 200);
@@ -780,8 +782,9 @@ namespace GazeSpeaker
             {
                 if (GazeSettings.User.CalibrationStyle == (int)CalibrationStyle.Ball)
                 {
-                    // The first click on a style only selects it. Later clicks cycle through its
-                    // files and wrap to 0. One CalibrationObject index serves all three styles.
+                    // The first click on a style selects it with its first file. Later clicks
+                    // cycle through its files and wrap to 0. One CalibrationObject index serves
+                    // all three styles.
                     if (GazeSettings.User.CalibrationObject < Balls.Count() - 1)
                         GazeSettings.User.CalibrationObject++;
                     else
@@ -790,6 +793,7 @@ namespace GazeSpeaker
                 else
                 {
                     GazeSettings.User.CalibrationStyle = (int)CalibrationStyle.Ball;
+                    GazeSettings.User.CalibrationObject = 0;
                 }
 
                 DisplayBallButton();
@@ -823,6 +827,7 @@ namespace GazeSpeaker
                 else
                 {
                     GazeSettings.User.CalibrationStyle = (int)CalibrationStyle.Animation;
+                    GazeSettings.User.CalibrationObject = 0;
                 }
 
                 DisplayAnimationButton();
@@ -856,6 +861,7 @@ namespace GazeSpeaker
                 else
                 {
                     GazeSettings.User.CalibrationStyle = (int)CalibrationStyle.Video;
+                    GazeSettings.User.CalibrationObject = 0;
                 }
 
                 DisplayVideoButton();

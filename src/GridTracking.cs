@@ -377,7 +377,8 @@ namespace GazeSpeaker
                         M = ScreenPositionning.MousePosition();
                     IntelligentTracking(M);
                     if (GazeSettings.Global.InputMode == GazeSettings.InputModes.Mouse) _cursor.Visibility(true);
-                    else if (GazeSettings.Global.InputMode == GazeSettings.InputModes.Eyes) _cursor.Visibility(true);
+                    else if (GazeSettings.Global.InputMode == GazeSettings.InputModes.Eyes &&
+                             GazeSettings.Global.InputSelectionMode != GazeSettings.SelectionModes.Click) _cursor.Visibility(true);
                     // The raw point is recorded, not the cell centre substituted by AutoCenter.
                     GazeReplay.SavePoint(ChronoReplay.ElapsedMilliseconds, "P", M);
                 }

@@ -98,14 +98,15 @@ namespace GazeSpeaker
                     Sessions.SelectedIndex = Math.Max(0, Math.Min(Sessions.SelectedIndex, list.Count));
 
                     var id = list[Sessions.SelectedIndex].SessionId;
-                    // Logs, settings and comment are refreshed only when a log exists for the
-                    // session. Otherwise the panes keep the previous session's content.
+                    // Logs and settings are refreshed only when a log exists for the session.
+                    // Otherwise those panes keep the previous session's content; the comment is
+                    // always the selected session's.
                     if (GazeLog.Exists(id))
                     {
                         SessionLogs.ItemsSource = GazeLog.Read(id);
                         Settings.ItemsSource = ReadSettings(id);
-                        CommentLoad(id);
                     }
+                    CommentLoad(id);
                 }
             }
             catch (Exception ex)
