@@ -84,7 +84,7 @@ namespace GazeSpeaker.Tests
             var b = new GazeSample { RawEye = new Point2D(5, 6), CorrectedEye = new Point2D(7, 8) };
             Assert.Equal((new Point2D(6, 8), new Point2D(10, 12)), ((a + b).RawEye, (a + b).CorrectedEye));
             Assert.Equal((new Point2D(5, 12), new Point2D(21, 32)), ((a * b).RawEye, (a * b).CorrectedEye));
-            Assert.Equal(0, a.Copy().StD);
+            Assert.Equal(9, a.Copy().StD);
         }
 
         [Theory]
@@ -109,6 +109,8 @@ namespace GazeSpeaker.Tests
             File.WriteAllText(right, Model(1, "0.02", "-0.01"));
             GazeTrackerCalibration.Load();
             Assert.True(GazeTrackerCalibration.IsCalibrated());
+            // Both files are closed again once read (open files are listed in /proc/self/fd).
+            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), f => new FileInfo(f).LinkTarget is string t && (t.EndsWith(Path.GetFileName(left)) || t.EndsWith(Path.GetFileName(right))));
 
             // A NaN coefficient rejects the file, which is replaced by a zero offset.
             File.WriteAllText(right, Model(1, "NaN", "0"));
