@@ -261,7 +261,7 @@ namespace GazeSpeaker
                 if (!File.Exists(FileName(filename)))
                     return false;
 
-                string[] lines = File.ReadAllLines(FileName(filename), Encoding.Default);
+                string[] lines = File.ReadAllLines(FileName(filename), Encoding.UTF8);
                 foreach (string line in lines)
                 {
                     if (line.Length > 1)
