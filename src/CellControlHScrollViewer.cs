@@ -130,5 +130,15 @@ namespace GazeSpeaker {
                 log.Error("scroll next", e);
             }
         }
+
+        public override void Clear() {
+            try {
+                // The 50 ms gaze poll is stopped before the base clear.
+                timer.Stop();
+                base.Clear();
+            } catch (Exception e) {
+                log.Error("clear", e);
+            }
+        }
     }
 }

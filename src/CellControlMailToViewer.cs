@@ -133,5 +133,18 @@ namespace GazeSpeaker
                 log.Error("tracker scroll", ex);
             }
         }
+
+        public override void Clear()
+        {
+            try
+            {
+                timer.Stop();
+                base.Clear();
+            }
+            catch (Exception ex)
+            {
+                log.Error("clear", ex);
+            }
+        }
     }
 }

@@ -160,6 +160,9 @@ namespace GazeSpeaker
         if (_browser.Document.Body == null) return;
 
         Point2D pos = GazeTracker.GetGazePointCorrected();
+        // Gaze outside the cell is ignored.
+        if (pos.X < _area.X || pos.X > _area.X + _area.W ||
+          pos.Y < _area.Y || pos.Y > _area.Y + _area.H) return;
         int panX = 0; int panY = 0;
 
         int sh = 0; int sw = 0;
@@ -168,7 +171,7 @@ namespace GazeSpeaker
 
         // The middle 35%..65% of each axis is a dead zone. Beyond it, each further 5% of the cell
         // size adds one step. Example: with H 400 and the gaze 20 px below the top, (140-20)/20 =
-        // 6, so panY = -6. The gaze point is not checked against the cell bounds.
+        // 6, so panY = -6.
         if (pos.Y - _area.Y < _area.H * 0.35)
         {
           panY = -(int)((_area.H * 0.35 - (pos.Y - _area.Y)) / (_area.H * 0.05));

@@ -108,14 +108,17 @@ namespace GazeSpeaker
                     }
                     else
                         noGaze = true;
-                    // Advanced in every non-edit outcome, so the next cell reads the following
-                    // slot.
-                    rank = rank + 1;
                 }
             }
             catch (Exception ex)
             {
                 log.Error("init", ex);
+            }
+            finally
+            {
+                // Advanced in every non-edit outcome, an error included, so the next cell reads
+                // the following slot.
+                if (!editMode) rank = rank + 1;
             }
         }
     }

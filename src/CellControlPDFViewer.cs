@@ -178,7 +178,7 @@ namespace GazeSpeaker
         {
             try
             {
-                System.Windows.Forms.SendKeys.SendWait("^à");
+                System.Windows.Forms.SendKeys.SendWait("^-");
             }
             catch (Exception ex)
             {

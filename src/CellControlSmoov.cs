@@ -218,6 +218,12 @@ namespace GazeSpeaker {
             _timer.Start();
         }
 
+        public override void Clear() {
+            // The 10 ms gaze poll is stopped before the base clear.
+            _timer.Stop();
+            base.Clear();
+        }
+
         private void TrackerSmoov(object sender, EventArgs args) {
             GazeContext.stopTracking = true;
 
@@ -230,8 +236,8 @@ namespace GazeSpeaker {
             Point2D p = GazeTracker.GetGazePointCorrected();
             // Points out of range are skipped without touching the phase. _phaseRatio is
             // wall-clock time, so it keeps growing meanwhile.
-            if (p.X < 0 || p.X > _area.W) return;
-            if (p.Y < 0 || p.Y > _area.H) return;
+            if (p.X < _area.X || p.X > _area.X + _area.W) return;
+            if (p.Y < _area.Y || p.Y > _area.Y + _area.H) return;
 
             int dist = Distance(_center, p);
 

@@ -100,10 +100,11 @@ namespace GazeSpeaker
 
         double sh = 0; double sw = 0;
 
-        // These are the limits for the transform centre. Example: at W 400 and scale 2, CenterX
-        // can run from 0 to 400.
-        sh = _area.H * (_ZoomViewerScale - 1);
-        sw = _area.W * (_ZoomViewerScale - 1);
+        // These are the limits for the transform centre: at any scale the view stays on the
+        // image while the centre lies within the cell. Example: at W 400, CenterX can run from 0
+        // to 400.
+        sh = _area.H;
+        sw = _area.W;
 
         // This uses the same dead zone as the map: 35%..65% stays still, and each further 5% of
         // the cell adds one step, scaled by the user's zoom speed.

@@ -397,7 +397,9 @@ namespace GazeSpeaker
                 }
                 else GridDimensions.Visibility = System.Windows.Visibility.Collapsed;
                 DisplayGridSimulation();
-                if (G.Cells.Count() > 0) DisplayCell(G.Cells[0]);
+                // A grid without cells leaves no current cell, so no edit reaches a cell of the
+                // grid shown before.
+                if (G.Cells.Count() > 0) DisplayCell(G.Cells[0]); else CurrentCell = null;
                 Initialization = false;
             }
             catch (Exception e) { log.Error("display grid", e); }

@@ -583,7 +583,7 @@ namespace GazeSpeaker
         {
             foreach (GridMapCell m in Map)
             {
-                if (m.Control.GetType().Name == "CellControlHtmlViewer")
+                if (m.Control != null && m.Control.GetType().Name == "CellControlHtmlViewer")
                 {
                     CellControlHtmlViewer y = (CellControlHtmlViewer)m.Control;
                     y.BrowserBack();
@@ -595,11 +595,12 @@ namespace GazeSpeaker
         {
             try
             {
-                // Every cell's control receives the command. The loop sits inside the try, so an
-                // exception from one control skips the remaining cells.
+                // Every cell's control receives the command; cells without a control are skipped.
+                // The loop sits inside the try, so an exception from one control skips the
+                // remaining cells.
                 foreach (GridMapCell m in Map)
                 {
-                    m.Control.ZoomMore();
+                    if (m.Control != null) m.Control.ZoomMore();
                 }
             }
             catch (Exception f) { log.Error("zoom more", f); }
@@ -611,7 +612,7 @@ namespace GazeSpeaker
             {
                 foreach (GridMapCell m in Map)
                 {
-                    m.Control.ZoomLess();
+                    if (m.Control != null) m.Control.ZoomLess();
                 }
             }
             catch (Exception f) { log.Error("zoom less", f); }
@@ -623,7 +624,7 @@ namespace GazeSpeaker
             {
                 foreach (GridMapCell m in Map)
                 {
-                    m.Control.First();
+                    if (m.Control != null) m.Control.First();
                 }
             }
             catch (Exception f) { log.Error("first", f); }
@@ -635,7 +636,7 @@ namespace GazeSpeaker
             {
                 foreach (GridMapCell m in Map)
                 {
-                    m.Control.Previous();
+                    if (m.Control != null) m.Control.Previous();
                 }
             }
             catch (Exception f) { log.Error("previous", f); }
@@ -647,7 +648,7 @@ namespace GazeSpeaker
             {
                 foreach (GridMapCell m in Map)
                 {
-                    m.Control.Next();
+                    if (m.Control != null) m.Control.Next();
                 }
             }
             catch (Exception f) { log.Error("next", f); }
@@ -659,7 +660,7 @@ namespace GazeSpeaker
             {
                 foreach (GridMapCell m in Map)
                 {
-                    m.Control.Last();
+                    if (m.Control != null) m.Control.Last();
                 }
             }
             catch (Exception f) { log.Error("last", f); }
@@ -669,7 +670,7 @@ namespace GazeSpeaker
         {
             foreach (GridMapCell m in Map)
             {
-                if (m.Control.GetType().Name == "CellControlMapViewer")
+                if (m.Control != null && m.Control.GetType().Name == "CellControlMapViewer")
                 {
                     CellControlMapViewer y = (CellControlMapViewer)m.Control;
                     y.MapChangeType();
@@ -681,7 +682,7 @@ namespace GazeSpeaker
         {
             foreach (GridMapCell m in Map)
             {
-                if (m.Control.GetType().Name == "CellControlMailViewer")
+                if (m.Control != null && m.Control.GetType().Name == "CellControlMailViewer")
                 {
                     CellControlMailViewer y = (CellControlMailViewer)m.Control;
                     y.MailRefresh();
@@ -695,6 +696,7 @@ namespace GazeSpeaker
             MidiPlayer.Stop();
             foreach (GridMapCell m in Map)
             {
+                if (m.Control == null) continue;
                 if (m.Control.GetType().Name == "CellControlVideoViewer")
                 {
                     CellControlVideoViewer y = (CellControlVideoViewer)m.Control;

@@ -29,8 +29,9 @@ namespace GazeSpeaker
                     foreach (string file in dlg.FileNames)
                     { 
                         fileName = Path.GetFileName(file);
-                        // Copy does not overwrite. An existing name throws, and the catch ends the
-                        // loop, so the remaining files are skipped.
+                        // Copy does not overwrite, so a name already in the folder is skipped and
+                        // the remaining files are still imported.
+                        if (File.Exists(dir + fileName)) continue;
                         File.Copy(file, dir + fileName);
                     }
                 }

@@ -63,8 +63,8 @@ namespace GazeSpeaker
                 // A note-on with velocity 0 acts as note-off, so the previous note is silenced
                 // first and only one note sounds at a time.
                 if (_lastnote != "") _r = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(_lastnote, 16), 0));
-                _lastnote = s;
                 _r = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(s, 16), 64));
+                _lastnote = s;
             }catch(Exception ex)
             {
                 log.Error("midi note", ex);

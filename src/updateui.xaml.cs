@@ -58,6 +58,8 @@ namespace GazeSpeaker
             catch (Exception oops)
             {
                 log.Error("action confirm", oops);
+                BtnConfirm.IsEnabled = true;
+                progressGrid.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -79,6 +81,14 @@ namespace GazeSpeaker
             {
                 if (_cancelled)
                     return;
+                // A failed or interrupted download starts nothing; Confirm can be tried again.
+                if (e.Error != null || e.Cancelled)
+                {
+                    log.Error("download failed", e.Error);
+                    BtnConfirm.IsEnabled = true;
+                    progressGrid.Visibility = Visibility.Collapsed;
+                    return;
+                }
                 Process.Start(_exe);
                 Environment.Exit(110);
             }

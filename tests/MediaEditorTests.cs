@@ -6,8 +6,8 @@ using Xunit;
 namespace GazeSpeaker.Tests
 {
     /// <summary>
-    /// Media's folder listing, explorer paging and stepping; the grid editor's model operations;
-    /// the user's dictionary.
+    /// Media's folder listing, explorer paging and stepping; the board's commands to its cells; the
+    /// grid editor's model operations; the user's dictionary.
     /// </summary>
     [Collection("GazeSpeaker")]
     public class MediaEditorTests : IDisposable
@@ -140,6 +140,22 @@ namespace GazeSpeaker.Tests
             Media.SetDirectory(dir);
             Assert.False(Media.ExplorerMode());
             Assert.Equal(Directory.GetFiles(dir)[0], Media.GetImage());
+        }
+
+        [Fact]
+        public void BoardCommandsPassCellsThatHaveNoControl()
+        {
+            // A video-platform cell is placed on the board but gets no control.
+            Grid g = new Grid { Id = "no-control", Language = "*", Mode = GridMode.FixedAuto, Lines = 1, Columns = 2 };
+            g.Cells.Add(new GridCell { Type = CellType.Youtube });
+            g.Cells.Add(new GridCell { Type = CellType.Youtube });
+            GridMap map = new GridMap();
+            map.GenerateMap(new ScreenArea(0, 0, 1000, 500), g);
+            Assert.Null(map.FindGridMap(1).Control);
+            map.BrowserBack();
+            map.StopMedia();
+            map.MapChangeType();
+            map.MailRefresh();
         }
 
         [Fact]
