@@ -156,6 +156,9 @@ namespace GazeSpeaker.Tests
             map.StopMedia();
             map.MapChangeType();
             map.MailRefresh();
+            // The grid editor drags such a cell like any other.
+            map.InitiateDrag(map.FindGridMap(1));
+            map.AbandonDrag();
         }
 
         [Fact]
