@@ -720,7 +720,7 @@ namespace GazeSpeaker
         public void InitiateDrag(GridMapCell m)
         { 
             if (m.Control != null)
-            m.Control.InitiateDrag(m, ref Zindex);
+                m.Control.InitiateDrag(m, ref Zindex);
             m_Dragged = m;
             
         }
