@@ -841,14 +841,14 @@ namespace GazeSpeaker
         {
             get
             {
-                return FindImage("moveup.png");
+                return FindImage("movedn.png");
             }
         }
         public BitmapImage ImageMoveUp
         {
             get
             {
-                return FindImage("movedn.png");
+                return FindImage("moveup.png");
             }
         }
         public BitmapImage ImageBack
@@ -1269,6 +1269,7 @@ namespace GazeSpeaker
         //
         public void Load(String location)
         {
+            XmlTextReader reader = null;
             try
             {
                 // A missing file returns without touching any value, so the previous theme,
@@ -1278,7 +1279,7 @@ namespace GazeSpeaker
                 // It is set before parsing, so it changes even if the file then fails to load.
                 Id = Path.GetFileNameWithoutExtension(location);
                 //
-                XmlTextReader reader = new XmlTextReader(location);
+                reader = new XmlTextReader(location);
                 // With no resolver, the reader does not fetch external DTDs or entities that the
                 // theme file refers to.
                 reader.XmlResolver = null;
@@ -1514,6 +1515,10 @@ namespace GazeSpeaker
                 // the failure stay set, so a bad file can leave a mix of old and new values with
                 // no change notification.
                 log.Error("load " + location,e);
+            }
+            finally
+            {
+                if (reader != null) reader.Close();
             }
         }
     }

@@ -660,9 +660,10 @@ namespace GazeSpeaker
         /// </summary>
         public void Load()
         {
+            XmlTextReader textReader = null;
             try
             {
-                XmlTextReader textReader = new XmlTextReader(FileName());
+                textReader = new XmlTextReader(FileName());
                 // With no resolver, DTDs or external entities named in the file are not fetched.
                 textReader.XmlResolver = null;
                 while (textReader.Read())
@@ -803,6 +804,10 @@ namespace GazeSpeaker
             catch (Exception ex)
             {
                 log.Error("load", ex);
+            }
+            finally
+            {
+                if (textReader != null) textReader.Close();
             }
         }
     }

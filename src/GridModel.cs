@@ -414,12 +414,13 @@ namespace GazeSpeaker
         /// </summary>
         public static void LoadXML(string location, GridType type)
         {
+            XmlTextReader reader = null;
             try
             {
                 Grid G = new Grid();
                 GridCell C = new GridCell();
                 XmlDocument doc = new XmlDocument();
-                XmlTextReader reader = new XmlTextReader(location);
+                reader = new XmlTextReader(location);
                 // DTDs are skipped and no external resource is fetched while parsing.
                 reader.DtdProcessing = DtdProcessing.Ignore;
                 reader.XmlResolver = null;
@@ -533,6 +534,7 @@ namespace GazeSpeaker
                 }
             }
             catch (Exception e) { log.Error("load xml", e); }
+            finally { if (reader != null) reader.Close(); }
         }
 
         /// <summary>

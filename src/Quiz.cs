@@ -308,13 +308,14 @@ namespace GazeSpeaker
         /// </summary>
         public void Load(string location)
         {
+            System.Xml.XmlTextReader myXmlTextReader = null;
             try
             {
                 Id = Path.GetFileNameWithoutExtension(location);
                 var doc = new System.Xml.XmlDocument();
                 QuizQuestion qq = new QuizQuestion();
 
-                System.Xml.XmlTextReader myXmlTextReader = new System.Xml.XmlTextReader(location);
+                myXmlTextReader = new System.Xml.XmlTextReader(location);
                 // With no resolver, external resources such as a referenced DTD are not fetched
                 // while reading.
                 myXmlTextReader.XmlResolver = null;
@@ -387,6 +388,10 @@ namespace GazeSpeaker
             catch (Exception ex)
             {
                 log.Error("load", ex);
+            }
+            finally
+            {
+                if (myXmlTextReader != null) myXmlTextReader.Close();
             }
         }
 

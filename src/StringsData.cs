@@ -754,14 +754,13 @@ namespace GazeSpeaker
         Dictionary<string, string> Dict = new Dictionary<string, string>();//Dict per language
         /// <summary>
         /// Returns the text for key in the loaded language, or an empty string. The lookup is tried
-        /// only when Dict holds more than one entry. With an empty Dict every key reads as blank
+        /// only when Dict holds an entry. With an empty Dict every key reads as blank
         /// and nothing is logged. That covers the time before the first Load and a load that found
-        /// no rows for the language. With exactly one entry, every key also reads as blank and
-        /// nothing is logged, including the one key that was loaded.
+        /// no rows for the language.
         /// </summary>
         private string FindDictionary(string key)
         {
-            if (Dict.Count > 1)
+            if (Dict.Count > 0)
             {
                 try
                 {
@@ -795,6 +794,7 @@ namespace GazeSpeaker
         /// </summary>
         public void Load(string language)
         {
+            StreamReader stSource = null;
             try
             {
                 // Same language as the last call: Dict and the screens already match it, so
@@ -806,7 +806,6 @@ namespace GazeSpeaker
                 Dict.Clear(); //start loading 
 
                 StreamResourceInfo ri;
-                StreamReader stSource;
                 // The pack URI points at resources.txt under Resources in the application package.
                 // The table therefore ships with the program and is read again in full on every
                 // language change. If the resource cannot be found or opened, the exception goes
@@ -866,6 +865,10 @@ namespace GazeSpeaker
                 // below, so a failed load still raises the change notice and records the language
                 // as loaded.
                 log.Error(ex + " in loading: " + language);
+            }
+            finally
+            {
+                if (stSource != null) stSource.Close();
             }
             // An empty property name makes WPF read every bound property of this object again, so
             // all screens switch language from a single notice. It is raised before

@@ -498,6 +498,7 @@ namespace GazeSpeaker
         /// are logged, not thrown.
         /// </summary>
         public void Load(string path = "") {
+            XmlTextReader reader = null;
             try {
                 XmlDocument doc = new XmlDocument();
                 if (path == "") path = FileName();
@@ -505,7 +506,7 @@ namespace GazeSpeaker
                 // A missing file leaves every value and the dirty flag as they are.
                 if (!File.Exists(path)) return;
 
-                XmlTextReader reader = new XmlTextReader(path);
+                reader = new XmlTextReader(path);
                 // With no resolver, external resources named in the file, such as a DTD, are not
                 // fetched.
                 reader.XmlResolver = null;
@@ -579,7 +580,6 @@ namespace GazeSpeaker
                         }
                     }
                 }
-                reader.Close();
                 // Clearing the flag here is needed because every setter called above raised a
                 // change and marked the settings dirty. Without it, a plain load would be written
                 // straight back on the next Save(). If an exception is thrown part way, this line
@@ -587,6 +587,7 @@ namespace GazeSpeaker
                 updated = false;
             }
             catch (Exception e) { log.Error("load", e); }
+            finally { if (reader != null) reader.Close(); }
         }
     }
 }
