@@ -40,6 +40,8 @@ namespace GazeSpeaker
         static int _restoreLanguageId = -1;
         static string _restoreKeyboardId = "";
 
+        static readonly object _loaderLock = new object();
+
         public static bool stopTracking = false;
 
         public static bool stopReturn = false;
@@ -145,8 +147,11 @@ namespace GazeSpeaker
             {
                 // A request arriving while a load runs returns here without loading; it is not
                 // queued.
-                if (Context == Status.Loading) return;
-                Context = Status.Loading;
+                lock (_loaderLock)
+                {
+                    if (Context == Status.Loading) return;
+                    Context = Status.Loading;
+                }
 
                 GridWriter.Reset();
 
@@ -170,12 +175,13 @@ namespace GazeSpeaker
 
                 GazeNotes.Load();
                 
-                // Set only after every step above has finished.
+                // Set after every step above has finished; a step that throws sets it in the catch.
                 Context = Status.Loaded;
             }
             catch (Exception e)
             {
                 log.Error("thread", e);
+                Context = Status.Loaded;
             }
         }
     }

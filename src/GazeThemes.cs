@@ -113,7 +113,7 @@ namespace GazeSpeaker
                 if (n < 0)
                 {
                     if (AllThemes.Count > 0)
-                        Theme.Id = AllThemes[0].Id;
+                        Theme.Load(Utilities.DirectoryThemes + AllThemes[0].Id + ".xml");
                     else
                     {
                         log.Fatal("no themes found");

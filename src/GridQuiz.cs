@@ -58,12 +58,9 @@ namespace GazeSpeaker
 						AllQuiz.Add(d);
 					}
                 // All Quiz for current language
-				if (!System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
-					return;
-
 				// System quizzes for the current language are added before the global ones, so
-				// they come first in the paged list. A missing language folder returns before the
-				// global folder is read.
+				// they come first in the paged list. A missing language folder skips only them.
+				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
 				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
                 {
                     Quiz d = new Quiz();
@@ -135,9 +132,9 @@ namespace GazeSpeaker
                         // questions.
                         CurrentQuiz = q;
 						GenerateQuestionList();
-						// An empty question list throws here; the exception is logged and the
-						// fields below keep their previous values.
-						CurrentQuestion = _questionList[0];
+						// An empty question list leaves no current question, and the fields below
+						// are reset all the same.
+						CurrentQuestion = _questionList.FirstOrDefault();
                         _questionIndex = 0;
 						_score = 0;
                         _answerK = -1;
