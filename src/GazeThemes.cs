@@ -33,8 +33,8 @@ namespace GazeSpeaker
             {
                 if (Directory.Exists(Utilities.DirectoryThemes))
                 {
-                    // The try wraps the whole loop, so a file that fails to load stops the files
-                    // after it, while themes added before it stay. The list is never cleared, so a
+                    // GazeTheme.Load logs its own errors, so a file that fails to load is still
+                    // listed and the files after it are read. The list is never cleared, so a
                     // second call adds duplicates.
                     foreach (string filename in Directory.GetFiles(Utilities.DirectoryThemes, "*.xml"))
                     {
