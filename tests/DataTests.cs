@@ -42,6 +42,7 @@ namespace GazeSpeaker.Tests
             string[] files = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "grids", "en"), "*.xml");
             foreach (string f in files) GridModel.LoadXML(f, GridType.System);
             Assert.Equal(files.Length, GridModel.Grids.Count);
+            Assert.DoesNotContain(files, TestHome.IsOpen);
             foreach (string id in new[] { "0-Main", "QWERTY", "MailBox", "contacts", "noteViewer", "Quiz",
                 "pictureViewer", "videoViewer", "musicPlayer", "htmlViewer", "pdfViewer" })
                 Assert.NotNull(GridModel.Find(id));

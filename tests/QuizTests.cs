@@ -52,6 +52,7 @@ namespace GazeSpeaker.Tests
 
             Quiz r = new Quiz();
             r.Load(dir + "roundtrip.xml");
+            Assert.False(TestHome.IsOpen(dir + "roundtrip.xml"));
             Assert.Equal(("roundtrip", "Title roundtrip", "desc"), (r.Id, r.Title, r.Description));
             Assert.Equal(2, r.Questions.Count);
             Assert.Equal(new[] { "a", "b", "c", "d" }, r.Questions[0].Answers);

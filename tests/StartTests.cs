@@ -55,6 +55,8 @@ namespace GazeSpeaker.Tests
             GlobalSettings r = new GlobalSettings();
             r.Load();
             Assert.Equal(new object[] { 7, 3, 4, 9, "K" }, new object[] { r.SessionId, r.UserId, r.UserCounter, r.GridIdCounter, r.GridIdMasterKey });
+            // The file is closed again, also when reading stops part way as here.
+            Assert.False(TestHome.IsOpen(r.FileName()));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace GazeSpeaker.Tests
@@ -17,6 +18,12 @@ namespace GazeSpeaker.Tests
             Directory.CreateDirectory(Path.Combine(home, "Documents"));
             Environment.SetEnvironmentVariable("HOME", home);
             Environment.SetEnvironmentVariable("USERPROFILE", home);
+        }
+
+        /// <summary>True while this process holds the file open (open files are listed in /proc/self/fd).</summary>
+        internal static bool IsOpen(string path)
+        {
+            return Directory.GetFiles("/proc/self/fd").Any(f => new FileInfo(f).LinkTarget is string t && t.EndsWith(Path.GetFileName(path)));
         }
     }
 }

@@ -109,8 +109,8 @@ namespace GazeSpeaker.Tests
             File.WriteAllText(right, Model(1, "0.02", "-0.01"));
             GazeTrackerCalibration.Load();
             Assert.True(GazeTrackerCalibration.IsCalibrated());
-            // Both files are closed again once read (open files are listed in /proc/self/fd).
-            Assert.DoesNotContain(Directory.GetFiles("/proc/self/fd"), f => new FileInfo(f).LinkTarget is string t && (t.EndsWith(Path.GetFileName(left)) || t.EndsWith(Path.GetFileName(right))));
+            // Both files are closed again once read.
+            Assert.False(TestHome.IsOpen(left) || TestHome.IsOpen(right));
 
             // A NaN coefficient rejects the file, which is replaced by a zero offset.
             File.WriteAllText(right, Model(1, "NaN", "0"));
