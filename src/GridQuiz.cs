@@ -61,7 +61,7 @@ namespace GazeSpeaker
 				// System quizzes for the current language are added before the global ones, so
 				// they come first in the paged list. A missing language folder skips only them.
 				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
-				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
+					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
                 {
                     Quiz d = new Quiz();
                     d.Load(f);
