@@ -39,7 +39,7 @@ namespace GazeSpeaker
 
         public static string[] Predict(string text, string p)
         {          
-            string[] predict = new string[10];         
+            string[] predict;
             using (HttpClient client = new HttpClient())
             {
                 // "predict" is resolved relative to this address, so a base URL without a trailing
