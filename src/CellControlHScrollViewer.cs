@@ -58,7 +58,7 @@ namespace GazeSpeaker {
                 timer.Tick += TrackerScroll;
                 // Gaze autoscroll runs only when InputMode is 2. Otherwise the strip moves only by
                 // paging.
-                if (GazeSettings.Global.InputMode == 2) timer.Start();
+                if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
 
             } catch (Exception e) {
                 log.Error("init", e);

@@ -87,7 +87,7 @@ namespace GazeSpeaker
                     timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
                     timer.Tick += new EventHandler(TrackerScroll);
                     // Scrolling is polled every 50 ms, and only when InputMode is 2.
-                    if (GazeSettings.Global.InputMode == 2) timer.Start();
+                    if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
                 }
             }
             catch (Exception ex)

@@ -66,7 +66,7 @@ namespace GazeSpeaker
                     // before clicking. It runs only when InputMode is 2.
                     timer.Interval = new TimeSpan(0, 0, 0, 0, 5000);
                     timer.Tick += new EventHandler(TrackerFocus);
-                    if (GazeSettings.Global.InputMode == 2) timer.Start();
+                    if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
                 }
             }
             catch (Exception ex)
