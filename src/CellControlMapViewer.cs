@@ -95,13 +95,13 @@ namespace GazeSpeaker
       {
         if (_browser == null) return;
 
-        int zoom = (int)Media.GetMapZoom();
+        int zoom = Media.GetMapZoom();
         // Map zoom stays within 1..21. The stored value changes only after the script call returns
         // without error.
         if (zoom<21)
         {
           zoom++;
-          _browser.Document.InvokeScript("setZoom", new object[] { (int)zoom });
+          _browser.Document.InvokeScript("setZoom", new object[] { zoom });
           Media.SetMapZoom(zoom);
         }
       }
@@ -117,11 +117,11 @@ namespace GazeSpeaker
       try
       {
         if (_browser == null) return;
-        int zoom = (int)Media.GetMapZoom();
+        int zoom = Media.GetMapZoom();
         if (zoom > 1)
         {
           zoom--;
-          _browser.Document.InvokeScript("setZoom", new object[] { (int)zoom });
+          _browser.Document.InvokeScript("setZoom", new object[] { zoom });
           Media.SetMapZoom(zoom);
         }
       }
