@@ -165,9 +165,9 @@ namespace GazeSpeaker
           pos.Y < _area.Y || pos.Y > _area.Y + _area.H) return;
         int panX = 0; int panY = 0;
 
-        int sh = 0; int sw = 0;
-        sh = _browser.Document.Body.ScrollRectangle.Height;
-        sw = _browser.Document.Body.ScrollRectangle.Width;
+        int scrollHeight = 0; int scrollWidth = 0;
+        scrollHeight = _browser.Document.Body.ScrollRectangle.Height;
+        scrollWidth = _browser.Document.Body.ScrollRectangle.Width;
 
         // The middle 35%..65% of each axis is a dead zone. Beyond it, each further 5% of the cell
         // size adds one step. Example: with H 400 and the gaze 20 px below the top, (140-20)/20 =
