@@ -98,13 +98,13 @@ namespace GazeSpeaker
         int panX = 0; int panY = 0;
 
 
-        double sh = 0; double sw = 0;
+        double maxCenterY = 0; double maxCenterX = 0;
 
         // These are the limits for the transform centre: at any scale the view stays on the
         // image while the centre lies within the cell. Example: at W 400, CenterX can run from 0
         // to 400.
-        sh = _area.H;
-        sw = _area.W;
+        maxCenterY = _area.H;
+        maxCenterX = _area.W;
 
         // This uses the same dead zone as the map: 35%..65% stays still, and each further 5% of
         // the cell adds one step, scaled by the user's zoom speed.
@@ -116,8 +116,8 @@ namespace GazeSpeaker
 
         if (panX != 0 || panY != 0)
         {
-          _zoomViewerScale.CenterX = Math.Min(sw, Math.Max(0, _zoomViewerScale.CenterX + panX * GazeSettings.User.ScrollingSpeedZoom));
-          _zoomViewerScale.CenterY = Math.Min(sh, Math.Max(0, _zoomViewerScale.CenterY + panY * GazeSettings.User.ScrollingSpeedZoom));
+          _zoomViewerScale.CenterX = Math.Min(maxCenterX, Math.Max(0, _zoomViewerScale.CenterX + panX * GazeSettings.User.ScrollingSpeedZoom));
+          _zoomViewerScale.CenterY = Math.Min(maxCenterY, Math.Max(0, _zoomViewerScale.CenterY + panY * GazeSettings.User.ScrollingSpeedZoom));
         }
 
       }
