@@ -33,7 +33,7 @@ namespace GazeSpeaker
     /// <summary>
     /// This is the starting magnification; the zoom methods keep it within 1..20.
     /// </summary>
-    private double _ZoomViewerScale = 2;
+    private double _zoomFactor = 2;
     private ScaleTransform _zoomViewerScale = new ScaleTransform();
 
 
@@ -66,8 +66,8 @@ namespace GazeSpeaker
           _image.Width = _area.W;
 
           _image.Source = new BitmapImage(new Uri(Media.GetImage()));
-          _zoomViewerScale.ScaleX = _ZoomViewerScale;
-          _zoomViewerScale.ScaleY = _ZoomViewerScale;
+          _zoomViewerScale.ScaleX = _zoomFactor;
+          _zoomViewerScale.ScaleY = _zoomFactor;
           _zoomViewerScale.CenterX = 0;
           _zoomViewerScale.CenterY = 0;
 
@@ -134,9 +134,9 @@ namespace GazeSpeaker
       try
       {
        // Each step multiplies by 1.5, giving 2, 3, 4.5, 6.75 and so on, capped at 20.
-       _ZoomViewerScale = Math.Min(20,_ZoomViewerScale*1.5);
-       _zoomViewerScale.ScaleX = _ZoomViewerScale;
-       _zoomViewerScale.ScaleY = _ZoomViewerScale;
+       _zoomFactor = Math.Min(20,_zoomFactor*1.5);
+       _zoomViewerScale.ScaleX = _zoomFactor;
+       _zoomViewerScale.ScaleY = _zoomFactor;
       }
       catch (Exception e)
       {
@@ -149,9 +149,9 @@ namespace GazeSpeaker
       try
       {
         // Each step divides by 1.5 and never goes below 1, the unmagnified size.
-        _ZoomViewerScale = Math.Max(1, _ZoomViewerScale/1.5);
-        _zoomViewerScale.ScaleX = _ZoomViewerScale;
-        _zoomViewerScale.ScaleY = _ZoomViewerScale;
+        _zoomFactor = Math.Max(1, _zoomFactor/1.5);
+        _zoomViewerScale.ScaleX = _zoomFactor;
+        _zoomViewerScale.ScaleY = _zoomFactor;
       }
       catch (Exception e)
       {
