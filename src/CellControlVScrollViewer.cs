@@ -55,9 +55,7 @@ namespace GazeSpeaker
         _scroll.Content = _panel;
        
 
-        List<string> liste = Media.GetListImages();
-
-        foreach (string image in liste)
+        foreach (string image in Media.GetListImages())
         {
           Image img = new Image();
           img.VerticalAlignment = VerticalAlignment.Top;
