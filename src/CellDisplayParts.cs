@@ -318,8 +318,7 @@ namespace GazeSpeaker
 
 		public static System.Windows.Forms.Integration.WindowsFormsHost Host()
 		{
-			System.Windows.Forms.Integration.WindowsFormsHost host = new System.Windows.Forms.Integration.WindowsFormsHost();
-			return host;
+			return new System.Windows.Forms.Integration.WindowsFormsHost();
 		}
 		public static System.Windows.Forms.WebBrowser Browser(ScreenArea area, System.Windows.Forms.Integration.WindowsFormsHost host)
 		{
