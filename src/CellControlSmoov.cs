@@ -488,9 +488,7 @@ namespace GazeSpeaker {
         double Angle(Point2D M1, Point2D M2) {
             // Returns 0 straight up, growing clockwise. A point straight below gives π/2 -
             // atan2(-d, 0) = π, the angle of cluster 4. The result lies in [-π/2, 3π/2).
-            double angle = Math.PI / 2 - Math.Atan2(M1.Y - M2.Y, M2.X - M1.X);
-
-            return angle;
+            return Math.PI / 2 - Math.Atan2(M1.Y - M2.Y, M2.X - M1.X);
         }
 
         /// <summary>
