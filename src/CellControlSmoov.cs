@@ -295,13 +295,13 @@ namespace GazeSpeaker {
                         }
 
                         // find closest cluster
-                        double dm = 1000;
-                        // dm starts above the largest DeltaAngle (π), so a cluster is always
+                        double minDelta = 1000;
+                        // minDelta starts above the largest DeltaAngle (π), so a cluster is always
                         // chosen. On a tie the earlier one wins.
                         foreach (SmoovCluster c in _clusters) {
                             double d = DeltaAngle(angleG, c.Angle());
-                            if (d < dm) {
-                                dm = d;
+                            if (d < minDelta) {
+                                minDelta = d;
                                 _phaseCluster = c;
                             }
                         }
@@ -341,12 +341,12 @@ namespace GazeSpeaker {
                     double angleG = Angle(_start, p);
                     double radius = _radiusElements + _phaseRatio * (_radiusElementsEnd - _radiusElements);
 
-                    Point2D pc = _phaseCluster.Center(_center, _radiusEnd);
+                    Point2D clusterCenter = _phaseCluster.Center(_center, _radiusEnd);
                     List<SmoovClusterElement> list = _phaseCluster.Elements();
 
                     if (_phaseElement == null) {
                         // detect element
-                        foreach (SmoovClusterElement e in list) e.Draw(pc, radius, 1);
+                        foreach (SmoovClusterElement e in list) e.Draw(clusterCenter, radius, 1);
 
                         // The ring radius runs from 0.1 to 0.3 of half the height. So the start
                         // point is taken at 10% of the 2 s (200 ms), and the element is picked
@@ -363,11 +363,11 @@ namespace GazeSpeaker {
                         }
 
                         // find closest element
-                        double dm = 1000;
+                        double minDelta = 1000;
                         foreach (SmoovClusterElement e in list) {
                             double d = DeltaAngle(angleG, e.Angle());
-                            if (d < dm) {
-                                dm = d;
+                            if (d < minDelta) {
+                                minDelta = d;
                                 _phaseElement = e;
                             }
                         }
@@ -376,8 +376,8 @@ namespace GazeSpeaker {
                     // hide elements
                     if (_phaseOpacity > 0.1) _phaseOpacity -= 0.02;
                     foreach (SmoovClusterElement e in list) {
-                        if (e == _phaseElement) e.Draw(pc, radius, 1);
-                        else e.Draw(pc, radius, _phaseOpacity);
+                        if (e == _phaseElement) e.Draw(clusterCenter, radius, 1);
+                        else e.Draw(clusterCenter, radius, _phaseOpacity);
                     }
 
                     if (_phaseRatio >= 1) {
