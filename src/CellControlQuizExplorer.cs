@@ -50,10 +50,10 @@ namespace GazeSpeaker
         // Two cells are kept back for the previous and next arrows.
         GridQuiz.SetSize(count - 2);
 
-        int def = 0;
+        int previous = 0;
         // When the previous arrow takes cell 0, quiz positions shift by one. Example: count 10
         // gives 8 quizzes, and with a previous page, rank 3 reads position 2.
-        if (GridQuiz.IsPreviousPage()) def = 1; 
+        if (GridQuiz.IsPreviousPage()) previous = 1; 
 
         if (_rank == 0 && GridQuiz.IsPreviousPage())
         {
@@ -67,10 +67,10 @@ namespace GazeSpeaker
           _image = CellDisplayParts.Frame(area, GazeThemes.Theme.ImageNext);
           Container.Children.Add(_image);
         }
-        else if (!GridQuiz.EndList(rank - def))
+        else if (!GridQuiz.EndList(rank - previous))
         {
           // Cells past the end of the list show nothing and are flagged noGaze.
-          Quiz quiz = GridQuiz.GetQuiz(rank - def);
+          Quiz quiz = GridQuiz.GetQuiz(rank - previous);
           if (quiz != null)
           {
             string title = quiz.Title;
