@@ -11,7 +11,7 @@ namespace GazeSpeaker
 
     private Border _border;
     private TextBlock _text;
-    private TextBlock _text2;
+    private TextBlock _questionNumber;
     private TextBlock _mask;
     private Image _frame;
     private ScreenArea _area;
@@ -50,10 +50,10 @@ namespace GazeSpeaker
           Container.Children.Add(_border);
 
           // Otherwise this shows the question number, 1-based: index 0 displays "1".
-          _text2 = CellDisplayParts.Text(area, (GridQuiz.GetQuestionIndex() + 1).ToString(), 5);
-          _text2.Foreground = GazeThemes.Theme.CellTitle;
-          _text2.VerticalAlignment = VerticalAlignment.Center;
-          Container.Children.Add(_text2);
+          _questionNumber = CellDisplayParts.Text(area, (GridQuiz.GetQuestionIndex() + 1).ToString(), 5);
+          _questionNumber.Foreground = GazeThemes.Theme.CellTitle;
+          _questionNumber.VerticalAlignment = VerticalAlignment.Center;
+          Container.Children.Add(_questionNumber);
         } 
 
 
