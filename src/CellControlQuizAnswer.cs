@@ -15,18 +15,19 @@ namespace GazeSpeaker
     private TextBlock _text;
     private TextBlock _mask;
     private ScreenArea _area;
-    private ScreenArea _area2;
+    private ScreenArea _iconArea;
     private Image _image;
     private readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
   
     #region Constructors and destructors
 
     /// <summary>
-    /// k is the caller's running answer number. It picks the colour (1..3, with anything else using
-    /// the fourth) and is incremented at the end for the next cell, but an exception skips the
-    /// increment. cellText and actionValue are passed back, and actionValue is k as text.
+    /// answerNumber is the caller's running answer number. It picks the colour (1..3, with anything
+    /// else using the fourth) and is incremented at the end for the next cell, but an exception skips
+    /// the increment. cellText and actionValue are passed back, and actionValue is answerNumber as
+    /// text.
     /// </summary>
-    public CellControlQuizAnswer(System.Windows.Controls.Grid g, ScreenArea area, ref string cellText, ref string actionValue, ref int k, bool editMode)
+    public CellControlQuizAnswer(System.Windows.Controls.Grid g, ScreenArea area, ref string cellText, ref string actionValue, ref int answerNumber, bool editMode)
       : base(g, area)
     {
       try
@@ -34,7 +35,7 @@ namespace GazeSpeaker
         _area = area;
 
         Brush b;
-        switch (k)
+        switch (answerNumber)
         {
           case 1: b = GazeThemes.Theme.CellQuizAnswer1; break;
           case 2: b = GazeThemes.Theme.CellQuizAnswer2; break;
@@ -44,14 +45,14 @@ namespace GazeSpeaker
         _border = CellDisplayParts.Border(area, b);
         Container.Children.Add(_border);
 
-        string image = GridQuiz.GetAnswerImage(k);
+        string image = GridQuiz.GetAnswerImage(answerNumber);
         if (image != "")
         {
           _image = CellDisplayParts.Icon(area, Utilities.DirectoryQuizMedia + image);
           Container.Children.Add(_image);
         }
 
-        string txt = GridQuiz.GetAnswer(k);
+        string txt = GridQuiz.GetAnswer(answerNumber);
         bool mask = false;
         // After a wrong answer, or in edit mode, an answer with no text shows its number instead,
         // drawn over a mask.
@@ -59,7 +60,7 @@ namespace GazeSpeaker
         {
           if (txt.Length < 1)
           {
-            txt = k.ToString();
+            txt = answerNumber.ToString();
             mask = true;
           }
         }
@@ -80,34 +81,34 @@ namespace GazeSpeaker
         }
 
 
-        actionValue = k.ToString();
+        actionValue = answerNumber.ToString();
 
         if (GridQuiz.GetResultMode())
         {
           // The marker sits a tenth of the cell in from the top-left corner and starts as a square
           // one tenth of the cell width; AnswerIcon then multiplies it. Example: a 300x200 cell
           // gives offset (30,20) and a 30x30 base, so 90x90 at ratio 3 and 60x60 at ratio 2.
-          _area2 = _area.Copy();
-          _area2.X += _area.W / 10;
-          _area2.Y += _area.H / 10;
-          _area2.W = _area.W / 10;
-          _area2.H = _area2.W;
+          _iconArea = _area.Copy();
+          _iconArea.X += _area.W / 10;
+          _iconArea.Y += _area.H / 10;
+          _iconArea.W = _area.W / 10;
+          _iconArea.H = _iconArea.W;
           if (GridQuiz.IsCorrectAnswer())
           {
-            if (GridQuiz.GetCorrectAnswer() == k)
-              Container.Children.Add(AnswerIcon(true, _area2, 3));
+            if (GridQuiz.GetCorrectAnswer() == answerNumber)
+              Container.Children.Add(AnswerIcon(true, _iconArea, 3));
           }
           else
           {
             // On a wrong answer, the chosen answer gets the large cross and the correct one a
             // smaller tick.
-            if (GridQuiz.GetMyAnswer() == k) Container.Children.Add(AnswerIcon(false, _area2,3));
-            else if (GridQuiz.GetCorrectAnswer() == k) Container.Children.Add(AnswerIcon(true, _area2,2));
+            if (GridQuiz.GetMyAnswer() == answerNumber) Container.Children.Add(AnswerIcon(false, _iconArea,3));
+            else if (GridQuiz.GetCorrectAnswer() == answerNumber) Container.Children.Add(AnswerIcon(true, _iconArea,2));
           }
         }
 
 
-        k++;
+        answerNumber++;
 
 
       }
@@ -135,15 +136,15 @@ namespace GazeSpeaker
         image.VerticalAlignment = VerticalAlignment.Top;
         image.HorizontalAlignment = HorizontalAlignment.Left;
 
-        Border m = new Border();
+        Border circle = new Border();
         // The round mask is sized from the width alone, because callers pass a square area.
-        m.CornerRadius = new CornerRadius(area2.W * 0.5);
-        m.Background = Brushes.Black;
-        m.Width = area2.W;
-        m.Height = area2.W;
+        circle.CornerRadius = new CornerRadius(area2.W * 0.5);
+        circle.Background = Brushes.Black;
+        circle.Width = area2.W;
+        circle.Height = area2.W;
 
         VisualBrush b = new VisualBrush();
-        b.Visual = m;
+        b.Visual = circle;
 
         image.OpacityMask = b;
         return image;
