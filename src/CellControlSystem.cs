@@ -25,7 +25,7 @@ namespace GazeSpeaker
         /// </summary>
         System.Windows.Threading.DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
 
-        public CellControlSystem(System.Windows.Controls.Grid g, ScreenArea area, BitmapImage i, string text, bool isReturn = false, bool isClearAll = false)
+        public CellControlSystem(System.Windows.Controls.Grid g, ScreenArea area, BitmapImage image, string text, bool isReturn = false, bool isClearAll = false)
             : base(g, area)
         {
             // A failure is logged and leaves whichever parts were already added.
@@ -34,7 +34,7 @@ namespace GazeSpeaker
                 _text = CellDisplayParts.Text(area, text, 1);
                 _text.Foreground = GazeThemes.Theme.CellTitle;
                 _text.VerticalAlignment = GazeThemes.Theme.ButtonVerticalAlignment;
-                _frame = CellDisplayParts.Frame(area, i);
+                _frame = CellDisplayParts.Frame(area, image);
                 Container.Children.Add(_frame);
                 Container.Children.Add(_text);
                 // When both flags are set, the key is treated as a return key: it shows F2 and
