@@ -47,11 +47,11 @@ namespace GazeSpeaker {
                 // One image per entry, in list order. new Uri throws on a relative path, which
                 // skips the rest of the setup, the timer included.
                 foreach (string s in Media.GetListImages()) {
-                    Image i = new Image();
-                    i.VerticalAlignment = VerticalAlignment.Top;
-                    i.HorizontalAlignment = HorizontalAlignment.Left;
-                    i.Source = new BitmapImage(new Uri(s));
-                    _panel.Children.Add(i);
+                    Image image = new Image();
+                    image.VerticalAlignment = VerticalAlignment.Top;
+                    image.HorizontalAlignment = HorizontalAlignment.Left;
+                    image.Source = new BitmapImage(new Uri(s));
+                    _panel.Children.Add(image);
                 }
 
                 timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
