@@ -80,7 +80,7 @@ namespace GazeSpeaker
                         _text.Text += Environment.NewLine;
                     }
                     _text.Text += Localization.Strings.MailLabelSubject + ": " + Mail.SendContext.Subject + Environment.NewLine;
-                    _text.Text += "──────────────────────────────" + Environment.NewLine;
+                    _text.Text += Mail.Separator + Environment.NewLine;
                     // The body is the text currently in the writer followed by Body2.
                     _text.Text += GridWriter.TextWriter() + Mail.SendContext.Body2;
 
