@@ -80,14 +80,14 @@ namespace GazeSpeaker
                         _text.Text += Environment.NewLine;
                     }
                     _text.Text += Localization.Strings.MailLabelSubject + ": " + Mail.SendContext.Subject + Environment.NewLine;
-                    _text.Text += "──────────────────────────────" + Environment.NewLine;
+                    _text.Text += Mail.Separator + Environment.NewLine;
                     // The body is the text currently in the writer followed by Body2.
                     _text.Text += GridWriter.TextWriter() + Mail.SendContext.Body2;
 
                     timer.Interval = new TimeSpan(0, 0, 0, 0, 50);
                     timer.Tick += new EventHandler(TrackerScroll);
                     // Scrolling is polled every 50 ms, and only when InputMode is 2.
-                    if (GazeSettings.Global.InputMode == 2) timer.Start();
+                    if (GazeSettings.Global.InputMode == (int)InputMode.EyeTracking) timer.Start();
                 }
             }
             catch (Exception ex)

@@ -95,13 +95,13 @@ namespace GazeSpeaker
       {
         if (_browser == null) return;
 
-        int zoom = (int)Media.GetMapZoom();
+        int zoom = Media.GetMapZoom();
         // Map zoom stays within 1..21. The stored value changes only after the script call returns
         // without error.
         if (zoom<21)
         {
           zoom++;
-          _browser.Document.InvokeScript("setZoom", new object[] { (int)zoom });
+          _browser.Document.InvokeScript("setZoom", new object[] { zoom });
           Media.SetMapZoom(zoom);
         }
       }
@@ -117,11 +117,11 @@ namespace GazeSpeaker
       try
       {
         if (_browser == null) return;
-        int zoom = (int)Media.GetMapZoom();
+        int zoom = Media.GetMapZoom();
         if (zoom > 1)
         {
           zoom--;
-          _browser.Document.InvokeScript("setZoom", new object[] { (int)zoom });
+          _browser.Document.InvokeScript("setZoom", new object[] { zoom });
           Media.SetMapZoom(zoom);
         }
       }
@@ -165,9 +165,9 @@ namespace GazeSpeaker
           pos.Y < _area.Y || pos.Y > _area.Y + _area.H) return;
         int panX = 0; int panY = 0;
 
-        int sh = 0; int sw = 0;
-        sh = _browser.Document.Body.ScrollRectangle.Height;
-        sw = _browser.Document.Body.ScrollRectangle.Width;
+        int scrollHeight = 0; int scrollWidth = 0;
+        scrollHeight = _browser.Document.Body.ScrollRectangle.Height;
+        scrollWidth = _browser.Document.Body.ScrollRectangle.Width;
 
         // The middle 35%..65% of each axis is a dead zone. Beyond it, each further 5% of the cell
         // size adds one step. Example: with H 400 and the gaze 20 px below the top, (140-20)/20 =
