@@ -16,7 +16,7 @@ namespace GazeSpeaker
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private static int _handle = 0;
-        private static int _r = 0;
+        private static int _result = 0;
         private static string _lastnote = "";
 
         [DllImport("winmm.dll", EntryPoint = "midiOutOpen")]
@@ -48,7 +48,7 @@ namespace GazeSpeaker
             {
                 // Output device 0 is opened once for the process, and every message reuses this
                 // handle.
-                _r = midiOutOpen(ref _handle, 0, null, 0, 0);
+                _result = midiOutOpen(ref _handle, 0, null, 0, 0);
             }catch(Exception ex)
             {
                 log.Error("midi player", ex);
@@ -62,8 +62,8 @@ namespace GazeSpeaker
             {
                 // A note-on with velocity 0 acts as note-off, so the previous note is silenced
                 // first and only one note sounds at a time.
-                if (_lastnote != "") _r = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(_lastnote, 16), 0));
-                _r = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(s, 16), 64));
+                if (_lastnote != "") _result = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(_lastnote, 16), 0));
+                _result = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(s, 16), 64));
                 _lastnote = s;
             }catch(Exception ex)
             {
@@ -78,7 +78,7 @@ namespace GazeSpeaker
             {
                 // After the program change, the last note is replayed so it sounds with the new
                 // instrument.
-                _r = midiOutShortMsg(_handle, MidiMsgPack(12, 0, Convert.ToByte(s, 16), 0));
+                _result = midiOutShortMsg(_handle, MidiMsgPack(12, 0, Convert.ToByte(s, 16), 0));
                 if (_lastnote != "") Note(_lastnote);
             }catch(Exception ex)
             {
@@ -91,7 +91,7 @@ namespace GazeSpeaker
             try
             {
                 // _lastnote is kept, so a later Note sends another note-off for it before playing.
-                if (_lastnote != "") _r = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(_lastnote, 16), 0));
+                if (_lastnote != "") _result = midiOutShortMsg(_handle, MidiMsgPack(9, 0, Convert.ToByte(_lastnote, 16), 0));
             }catch(Exception ex)
             {
                 log.Error("stop",ex);
