@@ -582,24 +582,24 @@ namespace GazeSpeaker
 				// move files
 				foreach (string s in _files) {
 					try {
-						string p1 = myPath + "myMedia/" + s;
-						string p2 = myPath + "media/" + s;
+						string myMediaFile = myPath + "myMedia/" + s;
+						string mediaFile = myPath + "media/" + s;
 						// A sample the user has already deleted from myMedia is skipped, and media
 						// gets no copy of it. Example: myMedia/Balls/ball0.png moves to
 						// media/Balls/ball0.png.
-						if (File.Exists(p1) == true) {
-							if (File.Exists(p2) == false) {
+						if (File.Exists(myMediaFile) == true) {
+							if (File.Exists(mediaFile) == false) {
 								try {
-									File.Move(p1, p2);
-									log.Info("moved file: " + p1);
+									File.Move(myMediaFile, mediaFile);
+									log.Info("moved file: " + myMediaFile);
 								} catch {
 								}
 							} else {
 								// media already holds this file, so the leftover in myMedia is
 								// deleted rather than kept as a duplicate among the user's files.
 								try {
-									File.Delete(p1);
-									log.Info("deleted file: " + p1);
+									File.Delete(myMediaFile);
+									log.Info("deleted file: " + myMediaFile);
 								} catch {
 								}
 							}
