@@ -84,10 +84,10 @@ namespace GazeSpeaker
         {
             try
             {
-                int n = GazeLanguages.FindLanguageId(lang);
+                int languageId = GazeLanguages.FindLanguageId(lang);
                 // An unknown language name leaves the settings untouched.
-                if (n < 0) return;
-                GazeSettings.Global.DefaultLanguageId = n;
+                if (languageId < 0) return;
+                GazeSettings.Global.DefaultLanguageId = languageId;
                 GazeSpeech.SetVoice(GazeSettings.Global.DefaultLanguage);
 
                 // Switching language also replaces the keyboard with that language's default one.
