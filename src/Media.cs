@@ -61,12 +61,12 @@ namespace GazeSpeaker
 		/// <summary>
 		/// Set Location for Map
 		/// </summary>
-		/// <param name="l">l=57.2344+5.7899;z=8;t=1</param>
-		public static void SetMapLocation(string l)
+		/// <param name="location">57.2344+5.7899;z=8;t=1</param>
+		public static void SetMapLocation(string location)
 		{
 			try
 			{ 
-				string[] s = l.Split(';');
+				string[] s = location.Split(';');
 				_mapLocation = s[0];
 				if (s.Count() > 1)
 				{
@@ -331,12 +331,11 @@ namespace GazeSpeaker
 		{
 			try
 			{
-				string t=_dir;
+				string path=_dir;
 				// Without dropping the trailing '/', GetParent would return the same folder. An
 				// empty _dir throws and is logged.
-				if (t[t.Length-1]=='/') t=t.Substring(0,t.Length-1); // Remove last char '/';
-				string d=Directory.GetParent(t).FullName;
-				SetDirectory(d);
+				if (path[path.Length-1]=='/') path=path.Substring(0,path.Length-1); // Remove last char '/';
+				SetDirectory(Directory.GetParent(path).FullName);
 			}
 			catch (Exception e)
 			{
