@@ -47,12 +47,12 @@ namespace GazeSpeaker
         /// <summary>
         /// GENERATION FROM MODEL
         /// </summary>
-        public void GenerateMap(ScreenArea A, Grid G, int iL = 0)
+        public void GenerateMap(ScreenArea A, Grid G, int languageId = 0)
         {
             try
             {
                 // "*" means the grid follows the language passed in by the caller.
-                if (G.Language == "*") iLanguage = iL; else iLanguage = GazeLanguages.LanguageId(G.Language);
+                if (G.Language == "*") iLanguage = languageId; else iLanguage = GazeLanguages.LanguageId(G.Language);
                 // Reset runs before Map.Clear, so the previous controls get Clear() called before
                 // they are dropped.
                 Reset();
@@ -558,13 +558,13 @@ namespace GazeSpeaker
             _dir = dir;
         }
 
-        public void ToggleSwitch(int p)
+        public void ToggleSwitch(int index)
         {
-            // The match is on the exact type name, so only a CellControlSwitch is toggled. p must
+            // The match is on the exact type name, so only a CellControlSwitch is toggled. index must
             // be a valid Map index, because it is not range-checked here.
-            if (Map[p].Control.GetType().Name == "CellControlSwitch")
+            if (Map[index].Control.GetType().Name == "CellControlSwitch")
             {
-                CellControlSwitch s = (CellControlSwitch)Map[p].Control;
+                CellControlSwitch s = (CellControlSwitch)Map[index].Control;
                 s.ToggleSwitch();
             }
         }
@@ -585,8 +585,8 @@ namespace GazeSpeaker
             {
                 if (m.Control != null && m.Control.GetType().Name == "CellControlHtmlViewer")
                 {
-                    CellControlHtmlViewer y = (CellControlHtmlViewer)m.Control;
-                    y.BrowserBack();
+                    CellControlHtmlViewer viewer = (CellControlHtmlViewer)m.Control;
+                    viewer.BrowserBack();
                 }
             }
         }
@@ -672,8 +672,8 @@ namespace GazeSpeaker
             {
                 if (m.Control != null && m.Control.GetType().Name == "CellControlMapViewer")
                 {
-                    CellControlMapViewer y = (CellControlMapViewer)m.Control;
-                    y.MapChangeType();
+                    CellControlMapViewer viewer = (CellControlMapViewer)m.Control;
+                    viewer.MapChangeType();
                 }
             }
         }
@@ -684,8 +684,8 @@ namespace GazeSpeaker
             {
                 if (m.Control != null && m.Control.GetType().Name == "CellControlMailViewer")
                 {
-                    CellControlMailViewer y = (CellControlMailViewer)m.Control;
-                    y.MailRefresh();
+                    CellControlMailViewer viewer = (CellControlMailViewer)m.Control;
+                    viewer.MailRefresh();
                 }
             }
         }
@@ -699,13 +699,13 @@ namespace GazeSpeaker
                 if (m.Control == null) continue;
                 if (m.Control.GetType().Name == "CellControlVideoViewer")
                 {
-                    CellControlVideoViewer y = (CellControlVideoViewer)m.Control;
-                    y.Stop();
+                    CellControlVideoViewer viewer = (CellControlVideoViewer)m.Control;
+                    viewer.Stop();
                 }
                 if (m.Control.GetType().Name == "CellControlMusicPlayer")
                 {
-                    CellControlMusicPlayer y = (CellControlMusicPlayer)m.Control;
-                    y.Stop();
+                    CellControlMusicPlayer player = (CellControlMusicPlayer)m.Control;
+                    player.Stop();
                 }
             }
         }
