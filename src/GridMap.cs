@@ -487,11 +487,10 @@ namespace GazeSpeaker
         {
             int oL = Interval / 2 + (_area.W - (BlocSize + Interval) * _columns) / 2;
             int oC = Interval / 2 + (_area.H - (BlocSize + Interval) * _lines) / 2;
-            ScreenArea area = new ScreenArea(oL,
-                                             oC,
-                                             (BlocSize + Interval) * _columns - Interval,
-                                             (BlocSize + Interval) * _lines - Interval);
-            return area;
+            return new ScreenArea(oL,
+                                  oC,
+                                  (BlocSize + Interval) * _columns - Interval,
+                                  (BlocSize + Interval) * _lines - Interval);
         }
         public GridMapCell FindGridMap(int index)
         {
@@ -756,7 +755,6 @@ namespace GazeSpeaker
             int oL = Interval / 2 + (_area.W - (BlocSize + Interval) * _columns) / 2;
             // This gives a 1-based column. Each column covers its block plus the gap to its right.
             // Example: with oL 250 and step 360, X = 700 gives 1 + 450 / 360 = 2.
-            int oC = (int)(1 + (M.X - oL) / (BlocSize + Interval));
             return (int)(1 + (M.X - oL) / (BlocSize + Interval));
         }
 
@@ -770,7 +768,6 @@ namespace GazeSpeaker
             // Here oL is the y origin. The result is a 1-based line, computed the same way as
             // ColumnPosition.
             int oL = Interval / 2 + (_area.H - (BlocSize + Interval) * _lines) / 2;
-            int oC = (int)(1 + (M.Y - oL) / (BlocSize + Interval));
             return (int)(1 + (M.Y - oL) / (BlocSize + Interval));
         }
     }
