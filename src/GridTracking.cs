@@ -320,11 +320,11 @@ namespace GazeSpeaker
                 if (GazeReplay.IsReplayMode())
                 {
                     string act = "";
-                    Point2D A = new Point2D(), B = new Point2D();
+                    Point2D leftEye = new Point2D(), rightEye = new Point2D();
                     // Events are looked up by the time since the last ResetTracking, which
                     // restarts ChronoReplay. Recording and replay therefore share that time
                     // origin.
-                    GazeReplay.GetPoint(ChronoReplay.ElapsedMilliseconds, ref act, ref M, ref A, ref B);
+                    GazeReplay.GetPoint(ChronoReplay.ElapsedMilliseconds, ref act, ref M, ref leftEye, ref rightEye);
                     if (act == "I") return;
                     // A recorded mouse click is replayed from its position: the cell is looked up
                     // again with InMap and clicked without a dwell.
@@ -421,15 +421,15 @@ namespace GazeSpeaker
             {
                 IsHtmlMode = false;
                 // A negative index means the point is on no cell.
-                int n = GridEngine.InMap(M);
-                if (n < 0) return;
-                if (!GridEngine.IsNoGaze(n) & GridEngine.IsSelectionable(n))
+                int cellIndex = GridEngine.InMap(M);
+                if (cellIndex < 0) return;
+                if (!GridEngine.IsNoGaze(cellIndex) & GridEngine.IsSelectionable(cellIndex))
                 {
-                    TrackingMapId = n;
+                    TrackingMapId = cellIndex;
                     Chrono.Restart();
                     TrackingStep = TrackingMode.PreSelection;
                 }
-                else if ((GridEngine.GetCellType(n) == CellType.HtmlViewer || GridEngine.GetCellType(n) == CellType.MailViewer) && GazeSettings.Global.InputMode == GazeSettings.InputModes.Eyes)
+                else if ((GridEngine.GetCellType(cellIndex) == CellType.HtmlViewer || GridEngine.GetCellType(cellIndex) == CellType.MailViewer) && GazeSettings.Global.InputMode == GazeSettings.InputModes.Eyes)
                 {
                     // HTML and mail viewer cells take a dwell only while the engine's HTML switch
                     // is off. The system cursor is moved to the point so that the later synthetic
@@ -437,7 +437,7 @@ namespace GazeSpeaker
                     if (!GridEngine.GetHtmlSwitch())
                     {
                         IsHtmlMode = true;
-                        TrackingMapId = n;
+                        TrackingMapId = cellIndex;
                         _trackingPointRef = M;
                         SetCursorPos((int)M.X, (int)M.Y);
                         Chrono.Restart();
@@ -474,15 +474,15 @@ namespace GazeSpeaker
                     {
                         if (!IsHtmlMode)
                         {
-                            ScreenArea A = GridEngine.AreaAtIndex(TrackingMapId);
-                            int B = GridEngine.BlockInterval() / 2;
-                            FocusRectangle.StrokeThickness = B;
+                            ScreenArea area = GridEngine.AreaAtIndex(TrackingMapId);
+                            int border = GridEngine.BlockInterval() / 2;
+                            FocusRectangle.StrokeThickness = border;
                             // The outline extends half the block interval beyond each edge. A cell
                             // at (100,50) of 200x80 with an interval of 10 gives margin (95,45)
                             // and size 210x90.
-                            FocusRectangle.Margin = new Thickness(A.X - B, A.Y - B, 0, 0);
-                            FocusRectangle.Width = A.W + 2 * B;
-                            FocusRectangle.Height = A.H + 2 * B;
+                            FocusRectangle.Margin = new Thickness(area.X - border, area.Y - border, 0, 0);
+                            FocusRectangle.Width = area.W + 2 * border;
+                            FocusRectangle.Height = area.H + 2 * border;
                             FocusRectangle.Visibility = Visibility.Visible;
                         }
                         TrackingStep = TrackingMode.Selection;
@@ -700,10 +700,10 @@ namespace GazeSpeaker
                 // itself.
                 if (key == "Escape") CallExit();
                 if (GazeContext.Context != GazeContext.Status.Ready) return;
-                int n = GridEngine.KeyPressed(key);
-                if (n >= 0)
+                int cellIndex = GridEngine.KeyPressed(key);
+                if (cellIndex >= 0)
                 {
-                    TrackingMapId = n;
+                    TrackingMapId = cellIndex;
                     ExecuteClick();
                     GazeReplay.SavePoint(ChronoReplay.ElapsedMilliseconds, "K", ScreenPositionning.MousePosition());
                 }
