@@ -1146,10 +1146,10 @@ namespace GazeSpeaker
             {
                 Point2D M = ScreenPositionning.MousePosition();
                 ConvertScreenSize(ref M);
-                int np = _map.InMap(M);
-                if (np >= 0)
+                int cellIndex = _map.InMap(M);
+                if (cellIndex >= 0)
                 {
-                    GridMapCell GMC = _map.FindGridMap(np);
+                    GridMapCell GMC = _map.FindGridMap(cellIndex);
                     if (GMC != null)
                     {
                         DisplayCell(GMC.Cell);
@@ -1184,10 +1184,10 @@ namespace GazeSpeaker
                     {
                         // The source cell is found from StartPoint, not from the current pointer,
                         // so the drag keeps the cell that was pressed.
-                        int np = _map.InMap(StartPoint);
-                        if (np >= 0)
+                        int cellIndex = _map.InMap(StartPoint);
+                        if (cellIndex >= 0)
                         {
-                            GridMapCell GMC = _map.FindGridMap(np);
+                            GridMapCell GMC = _map.FindGridMap(cellIndex);
                             if (!DragInitiated)
                             {
                                 // The first movement past the threshold starts the drag. Later
@@ -1221,32 +1221,32 @@ namespace GazeSpeaker
                     // drag (300,0), plus one.
                     Point2D MP = new Point2D(M.X + Offset.X + 1, 
                                              M.Y + Offset.Y + 1);
-                    int np = _map.InMap(MP);
-                    if (np >= 0)
+                    int cellIndex = _map.InMap(MP);
+                    if (cellIndex >= 0)
                     {
-                        GridCell GC = _map.FindGridMap(np).Cell;
+                        GridCell GC = _map.FindGridMap(cellIndex).Cell;
                         if (CurrentGrid.Mode == GazeSpeaker.GridMode.FixedManual)
                         {
                             // In FixedManual mode the two cells swap their line and column, and
                             // the list order is left as it is. CurrentCell is the dragged cell
                             // because MouseDown displayed it.
-                            int temp = GC.Column;
-                            int temp2 = GC.Line;
+                            int targetColumn = GC.Column;
+                            int targetLine = GC.Line;
                             GC.Column = CurrentCell.Column;
                             GC.Line = CurrentCell.Line;
-                            CurrentCell.Column = temp;
-                            CurrentCell.Line = temp2;
+                            CurrentCell.Column = targetColumn;
+                            CurrentCell.Line = targetLine;
                         }
                         else
                         {
                             // Index de cible:
-                            int index1 = CurrentGrid.Cells.IndexOf(GC);
+                            int targetIndex = CurrentGrid.Cells.IndexOf(GC);
                             // Index de la source:
-                            int index2 = CurrentGrid.Cells.IndexOf(CurrentCell);
+                            int sourceIndex = CurrentGrid.Cells.IndexOf(CurrentCell);
                             // Enlever l'élément:
-                            CurrentGrid.Cells.RemoveAt(index2);
+                            CurrentGrid.Cells.RemoveAt(sourceIndex);
                             // Re-insérer l'élément:
-                            CurrentGrid.Cells.Insert(index1, CurrentCell);
+                            CurrentGrid.Cells.Insert(targetIndex, CurrentCell);
                         }
                         DisplayGridSimulation();
                         _update = true;
