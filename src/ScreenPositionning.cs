@@ -60,8 +60,7 @@ namespace GazeSpeaker
             // pixels.
             int x = ((int)SystemParameters.PrimaryScreenWidth - (int)w) / 2;
             int y = ((int)SystemParameters.PrimaryScreenHeight - (int)w) / 2;
-            Thickness margin = new Thickness(x, y, 0, 0);
-            return margin;
+            return new Thickness(x, y, 0, 0);
         }
 
         public static Thickness PositionObject(double x, double y, double w)
@@ -70,8 +69,7 @@ namespace GazeSpeaker
             // 75.
             double xMrg = x - (int)w / 2;
             double yMrg = y - (int)w / 2;
-            Thickness margin = new Thickness(xMrg, yMrg, 0, 0);
-            return margin;
+            return new Thickness(xMrg, yMrg, 0, 0);
         }
 
         public static Point2D MousePosition()

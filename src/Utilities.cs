@@ -88,10 +88,8 @@ namespace GazeSpeaker
         {
             try
             {
-                double i;
                 string d = s.Replace(" ", "").Replace(",", ".");
-                i = double.Parse(d, System.Globalization.CultureInfo.InvariantCulture);
-                return i;
+                return double.Parse(d, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception e) { Utilities.log.Error("double parse : " + s, e); return 0; }
         }
