@@ -385,9 +385,9 @@ namespace GazeSpeaker
 
             try
             {
-                System.Net.WebClient c = new System.Net.WebClient();
-                c.OpenReadCompleted += new System.Net.OpenReadCompletedEventHandler(ReadCompleted);
-                c.OpenReadAsync(new Uri("http://www.updateserver.example/updates/version.xml"));
+                System.Net.WebClient client = new System.Net.WebClient();
+                client.OpenReadCompleted += new System.Net.OpenReadCompletedEventHandler(ReadCompleted);
+                client.OpenReadAsync(new Uri("http://www.updateserver.example/updates/version.xml"));
             }
             catch (Exception e)
             {
