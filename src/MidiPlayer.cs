@@ -36,10 +36,10 @@ namespace GazeSpeaker
         /// </summary>
         private static uint MidiMsgPack(uint message, uint channel, uint dataByte1, uint dataByte2)
         {
-            uint key = ((message)<<4) | (channel);
+            uint status = ((message)<<4) | (channel);
             byte param1 = (byte)(dataByte1);
             byte param2 = (byte)(dataByte2);
-            return((uint)(param2<<16) | (uint)(param1<<8) | key);
+            return((uint)(param2<<16) | (uint)(param1<<8) | status);
         }
 
         static MidiPlayer()
