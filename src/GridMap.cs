@@ -47,12 +47,12 @@ namespace GazeSpeaker
         /// <summary>
         /// GENERATION FROM MODEL
         /// </summary>
-        public void GenerateMap(ScreenArea A, Grid G, int iL = 0)
+        public void GenerateMap(ScreenArea A, Grid G, int languageId = 0)
         {
             try
             {
                 // "*" means the grid follows the language passed in by the caller.
-                if (G.Language == "*") iLanguage = iL; else iLanguage = GazeLanguages.LanguageId(G.Language);
+                if (G.Language == "*") iLanguage = languageId; else iLanguage = GazeLanguages.LanguageId(G.Language);
                 // Reset runs before Map.Clear, so the previous controls get Clear() called before
                 // they are dropped.
                 Reset();
@@ -487,11 +487,10 @@ namespace GazeSpeaker
         {
             int oL = Interval / 2 + (_area.W - (BlocSize + Interval) * _columns) / 2;
             int oC = Interval / 2 + (_area.H - (BlocSize + Interval) * _lines) / 2;
-            ScreenArea area = new ScreenArea(oL,
-                                             oC,
-                                             (BlocSize + Interval) * _columns - Interval,
-                                             (BlocSize + Interval) * _lines - Interval);
-            return area;
+            return new ScreenArea(oL,
+                                  oC,
+                                  (BlocSize + Interval) * _columns - Interval,
+                                  (BlocSize + Interval) * _lines - Interval);
         }
         public GridMapCell FindGridMap(int index)
         {
@@ -558,13 +557,13 @@ namespace GazeSpeaker
             _dir = dir;
         }
 
-        public void ToggleSwitch(int p)
+        public void ToggleSwitch(int index)
         {
-            // The match is on the exact type name, so only a CellControlSwitch is toggled. p must
+            // The match is on the exact type name, so only a CellControlSwitch is toggled. index must
             // be a valid Map index, because it is not range-checked here.
-            if (Map[p].Control.GetType().Name == "CellControlSwitch")
+            if (Map[index].Control.GetType().Name == "CellControlSwitch")
             {
-                CellControlSwitch s = (CellControlSwitch)Map[p].Control;
+                CellControlSwitch s = (CellControlSwitch)Map[index].Control;
                 s.ToggleSwitch();
             }
         }
@@ -585,8 +584,8 @@ namespace GazeSpeaker
             {
                 if (m.Control != null && m.Control.GetType().Name == "CellControlHtmlViewer")
                 {
-                    CellControlHtmlViewer y = (CellControlHtmlViewer)m.Control;
-                    y.BrowserBack();
+                    CellControlHtmlViewer viewer = (CellControlHtmlViewer)m.Control;
+                    viewer.BrowserBack();
                 }
             }
         }
@@ -672,8 +671,8 @@ namespace GazeSpeaker
             {
                 if (m.Control != null && m.Control.GetType().Name == "CellControlMapViewer")
                 {
-                    CellControlMapViewer y = (CellControlMapViewer)m.Control;
-                    y.MapChangeType();
+                    CellControlMapViewer viewer = (CellControlMapViewer)m.Control;
+                    viewer.MapChangeType();
                 }
             }
         }
@@ -684,8 +683,8 @@ namespace GazeSpeaker
             {
                 if (m.Control != null && m.Control.GetType().Name == "CellControlMailViewer")
                 {
-                    CellControlMailViewer y = (CellControlMailViewer)m.Control;
-                    y.MailRefresh();
+                    CellControlMailViewer viewer = (CellControlMailViewer)m.Control;
+                    viewer.MailRefresh();
                 }
             }
         }
@@ -699,13 +698,13 @@ namespace GazeSpeaker
                 if (m.Control == null) continue;
                 if (m.Control.GetType().Name == "CellControlVideoViewer")
                 {
-                    CellControlVideoViewer y = (CellControlVideoViewer)m.Control;
-                    y.Stop();
+                    CellControlVideoViewer viewer = (CellControlVideoViewer)m.Control;
+                    viewer.Stop();
                 }
                 if (m.Control.GetType().Name == "CellControlMusicPlayer")
                 {
-                    CellControlMusicPlayer y = (CellControlMusicPlayer)m.Control;
-                    y.Stop();
+                    CellControlMusicPlayer player = (CellControlMusicPlayer)m.Control;
+                    player.Stop();
                 }
             }
         }
@@ -756,7 +755,6 @@ namespace GazeSpeaker
             int oL = Interval / 2 + (_area.W - (BlocSize + Interval) * _columns) / 2;
             // This gives a 1-based column. Each column covers its block plus the gap to its right.
             // Example: with oL 250 and step 360, X = 700 gives 1 + 450 / 360 = 2.
-            int oC = (int)(1 + (M.X - oL) / (BlocSize + Interval));
             return (int)(1 + (M.X - oL) / (BlocSize + Interval));
         }
 
@@ -770,7 +768,6 @@ namespace GazeSpeaker
             // Here oL is the y origin. The result is a 1-based line, computed the same way as
             // ColumnPosition.
             int oL = Interval / 2 + (_area.H - (BlocSize + Interval) * _lines) / 2;
-            int oC = (int)(1 + (M.Y - oL) / (BlocSize + Interval));
             return (int)(1 + (M.Y - oL) / (BlocSize + Interval));
         }
     }
