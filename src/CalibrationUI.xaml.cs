@@ -102,7 +102,7 @@ namespace GazeSpeaker
                 InitializeMedia();
 
             }
-            catch (Exception merde) { log.Error("main", merde); }
+            catch (Exception ex) { log.Error("main", ex); }
         }
 
         public void InitializeMedia()
@@ -149,7 +149,7 @@ namespace GazeSpeaker
                 else
                     DisplayVideoButton();
             }
-            catch (Exception merde) { log.Error("initialize media", merde); }
+            catch (Exception ex) { log.Error("initialize media", ex); }
         }
 
         //  -------------------------------------------
@@ -183,7 +183,7 @@ namespace GazeSpeaker
                 timer.Tick += new EventHandler(TimerHandler);
                 timer.Start();
             }
-            catch (Exception merde) { log.Error("start calibration", merde); }
+            catch (Exception ex) { log.Error("start calibration", ex); }
         }
         
                
@@ -201,7 +201,7 @@ namespace GazeSpeaker
                 else if (CurrentStep == CalibrationStep.Increase) StepIncrease();
                 else if (CurrentStep == CalibrationStep.Move) StepMove();
             }
-            catch (Exception merde) { log.Error("timer handler", merde); }
+            catch (Exception ex) { log.Error("timer handler", ex); }
         }
         /// <summary>
         /// initialise une calibration
@@ -261,7 +261,7 @@ namespace GazeSpeaker
                 // Each new calibration discards what GazeIntelligent has gathered.
                 GazeIntelligent.Reset();
             }
-            catch (Exception merde) { log.Error("initialize calibration", merde); }
+            catch (Exception ex) { log.Error("initialize calibration", ex); }
 
         }
         /// <summary>
@@ -317,7 +317,7 @@ namespace GazeSpeaker
                 { 0.50, 0.30 }, { 0.30, 0.30 }, { 0.30, 0.50 }, 
                 { 0.30, 0.70 }, { 0.50, 0.70 }, { 0.70, 0.70 } };
             }
-            catch (Exception merde) { log.Error("generate calibration points", merde); }
+            catch (Exception ex) { log.Error("generate calibration points", ex); }
         }
         /// <summary>
         /// première étape d'une calibration : rétrécissement avant la mesure
@@ -350,7 +350,7 @@ namespace GazeSpeaker
                     iSampling = 0;
                 }
             }
-            catch (Exception merde) { log.Error("step decrease", merde); }
+            catch (Exception ex) { log.Error("step decrease", ex); }
         }
         /// <summary>
         /// deuxième étape d'une calibration : les mesures
@@ -389,7 +389,7 @@ namespace GazeSpeaker
                         CurrentStep = CalibrationStep.Decrease;
                 }
             }
-            catch (Exception merde) { log.Error("step smapling", merde); }
+            catch (Exception ex) { log.Error("step smapling", ex); }
         }
         /// <summary>
         /// troisième étape d'une calibration : agrandissement après la mesure
@@ -430,7 +430,7 @@ namespace GazeSpeaker
                     DisplayMeasures();
                 }
             }
-            catch (Exception merde) { log.Error("step increase", merde); }
+            catch (Exception ex) { log.Error("step increase", ex); }
         }
 
 
@@ -463,7 +463,7 @@ namespace GazeSpeaker
                     CurrentStep = CalibrationStep.Decrease;
                 }
             }
-            catch (Exception merde) { log.Error("step move", merde); }
+            catch (Exception ex) { log.Error("step move", ex); }
         }
         
         /// <summary>
@@ -495,7 +495,7 @@ namespace GazeSpeaker
                 CalibrationResults.Visibility = Visibility.Visible;
                 GazeSettings.User.Refresh();
             }
-            catch (Exception merde) { log.Error("display measures", merde); }
+            catch (Exception ex) { log.Error("display measures", ex); }
         }
         
         private void AddEllipse(string style, Brush color, Point2D M, int size = 0)
@@ -529,7 +529,7 @@ namespace GazeSpeaker
                 //  affichage de l'ellipse
                 CanvasCalibration.Children.Add(ellipse);
             }
-            catch (Exception merde) { log.Error("add ellipse", merde); }
+            catch (Exception ex) { log.Error("add ellipse", ex); }
         }
         /// <summary>
         /// ajoute un ligne
@@ -553,7 +553,7 @@ namespace GazeSpeaker
 
                 CanvasCalibration.Children.Add(line);
             }
-            catch (Exception merde) { log.Error("add line", merde); }
+            catch (Exception ex) { log.Error("add line", ex); }
         }
         /// <summary>
         /// Checks the 20 samples of the current point: their mean, their spread, and how far the
@@ -668,7 +668,7 @@ namespace GazeSpeaker
                     SampleMatrixRight[iCalibrationPoint, 3] = yRight;
                 }
             }
-            catch (Exception merde) { log.Error("check quality measure", merde); }
+            catch (Exception ex) { log.Error("check quality measure", ex); }
             return res;
         }
 
@@ -687,7 +687,7 @@ namespace GazeSpeaker
                     CurrentStep = CalibrationStep.Stopped;
                 }
             }
-            catch (Exception merde) { log.Error("start stop", merde); }
+            catch (Exception ex) { log.Error("start stop", ex); }
         }
 
         private void ResetIntelligent(object sender, RoutedEventArgs e)
@@ -697,7 +697,7 @@ namespace GazeSpeaker
                 GazeIntelligent.Reset();
                 CanvasCalibration.Children.Clear();
             }
-            catch (Exception merde) { log.Error("reset intelligent", merde); }
+            catch (Exception ex) { log.Error("reset intelligent", ex); }
         }
 
         private void ShowCalibration()
@@ -710,7 +710,7 @@ namespace GazeSpeaker
                     LoadDisplayMeasures();
                 }
             }
-            catch (Exception merde) { log.Error("show calibration", merde); }
+            catch (Exception ex) { log.Error("show calibration", ex); }
 
         }
 
@@ -722,7 +722,7 @@ namespace GazeSpeaker
                 ShowCollection(GazeIntelligent.GetCollectionLeft(), ColorLeft, true);
                 ShowCollection(GazeIntelligent.GetCollectionRight(), ColorRight, false);
             }
-            catch (Exception merde) { log.Error("show intelligent", merde); }
+            catch (Exception ex) { log.Error("show intelligent", ex); }
 
         }
 
@@ -747,7 +747,7 @@ namespace GazeSpeaker
                     }
                 }
             }
-            catch (Exception merde) { log.Error("show collection", merde); }
+            catch (Exception ex) { log.Error("show collection", ex); }
         }
 
 
@@ -772,7 +772,7 @@ namespace GazeSpeaker
                 else
                     GazeSettings.User.CalibrationPoints = 1;
             }
-            catch (Exception merde) { log.Error("toggle points", merde); }
+            catch (Exception ex) { log.Error("toggle points", ex); }
 
         }
 
@@ -798,7 +798,7 @@ namespace GazeSpeaker
 
                 DisplayBallButton();
             }
-            catch (Exception merde) { log.Error("select ball", merde); }
+            catch (Exception ex) { log.Error("select ball", ex); }
         }
 
         private void DisplayBallButton()
@@ -810,7 +810,7 @@ namespace GazeSpeaker
                 AnimationSelected.Visibility = Visibility.Hidden;
                 VideoSelected.Visibility = Visibility.Hidden;
             }
-            catch (Exception merde) { log.Error("display ball button", merde); }
+            catch (Exception ex) { log.Error("display ball button", ex); }
         }
 
         private void SelectAnimation(object sender, RoutedEventArgs e)
@@ -832,7 +832,7 @@ namespace GazeSpeaker
 
                 DisplayAnimationButton();
             }
-            catch (Exception merde) { log.Error("select animation", merde); }
+            catch (Exception ex) { log.Error("select animation", ex); }
         }
 
         private void DisplayAnimationButton()
@@ -844,7 +844,7 @@ namespace GazeSpeaker
                 AnimationSelected.Visibility = Visibility.Visible;
                 VideoSelected.Visibility = Visibility.Hidden;
             }
-            catch (Exception merde) { log.Error("display animation button", merde); }
+            catch (Exception ex) { log.Error("display animation button", ex); }
         }
 
         private void SelectVideo(object sender, RoutedEventArgs e)
@@ -866,7 +866,7 @@ namespace GazeSpeaker
 
                 DisplayVideoButton();
             }
-            catch (Exception merde) { log.Error("select video", merde); }
+            catch (Exception ex) { log.Error("select video", ex); }
         }
 
         private void DisplayVideoButton()
@@ -877,7 +877,7 @@ namespace GazeSpeaker
                 BallSelected.Visibility = Visibility.Hidden;
                 VideoSelected.Visibility = Visibility.Visible;
             }
-            catch (Exception merde) { log.Error("display video button", merde); }
+            catch (Exception ex) { log.Error("display video button", ex); }
         }
 
         private void StopWindow(object sender, RoutedEventArgs e)
@@ -891,7 +891,7 @@ namespace GazeSpeaker
                 catch { }
                 Navigation.SwitchToMain(this);
             }
-            catch (Exception merde) { log.Error("stop window", merde); }
+            catch (Exception ex) { log.Error("stop window", ex); }
         }
 
         private void Reset(object sender, RoutedEventArgs e)
@@ -903,7 +903,7 @@ namespace GazeSpeaker
                 GazeSettings.User.Refresh();
                 ShowCalibration();
             }
-            catch (Exception merde) { log.Error("reset", merde); }
+            catch (Exception ex) { log.Error("reset", ex); }
         }
 
         /// <summary>
@@ -938,7 +938,7 @@ namespace GazeSpeaker
                             ((int)MeasuresRight[i, 1]).ToString());
                 }
             }
-            catch (Exception merde) { log.Error("save measures", merde); }
+            catch (Exception ex) { log.Error("save measures", ex); }
 
         }
 
@@ -985,7 +985,7 @@ namespace GazeSpeaker
                     }
                 }
             }
-            catch (Exception merde) { log.Error("load measures", merde); }
+            catch (Exception ex) { log.Error("load measures", ex); }
 
         }
 
@@ -1000,7 +1000,7 @@ namespace GazeSpeaker
                         new Point2D(CalibrationPoint[i, 0] * xMax, CalibrationPoint[i, 1] * yMax));
                 }
             }
-            catch (Exception merde) { log.Error("DisplayReferencePoints", merde); }
+            catch (Exception ex) { log.Error("DisplayReferencePoints", ex); }
         }
 
         static private string FileName()
