@@ -965,23 +965,23 @@ namespace GazeSpeaker
                     }
 
                     // The flag skips the header line.
-                    bool flag = true;
+                    bool isHeader = true;
                     foreach (string line in lines)
                     {
-                        if (!flag)
+                        if (!isHeader)
                         {
-                            string[] data2 = line.Split(';');
-                            if (data2.Count() >= 5)
+                            string[] fields = line.Split(';');
+                            if (fields.Count() >= 5)
                             {
                                 // Saved raw values are drawn through the current calibration, not
                                 // the one in force when they were saved.
-                                Point2D measureLeft = new Point2D(Utilities.IntParse(data2[1]), Utilities.IntParse(data2[2]));
+                                Point2D measureLeft = new Point2D(Utilities.IntParse(fields[1]), Utilities.IntParse(fields[2]));
                                 AddEllipse("ResultCalibration", ColorLeft, GazeTrackerCalibration.CalibratedLeft(measureLeft));
-                                Point2D measureRight = new Point2D(Utilities.IntParse(data2[3]), Utilities.IntParse(data2[4]));
+                                Point2D measureRight = new Point2D(Utilities.IntParse(fields[3]), Utilities.IntParse(fields[4]));
                                 AddEllipse("ResultCalibration", ColorRight, GazeTrackerCalibration.CalibratedRight(measureRight));
                             }
                         }
-                        flag = false;
+                        isHeader = false;
                     }
                 }
             }
