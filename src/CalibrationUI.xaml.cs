@@ -624,8 +624,8 @@ namespace GazeSpeaker
 
                 // TrackingEyeMethod 1 checks only the right eye, 0 only the left, and 2 both. Rows
                 // for both eyes are still stored when res holds.
-                if (GazeSettings.User.TrackingEyeMethod == 1 ||
-                    GazeSettings.User.TrackingEyeMethod == 2)
+                if (GazeSettings.User.TrackingEyeMethod == (int)GazeTracker.TrackingMethod.Right ||
+                    GazeSettings.User.TrackingEyeMethod == (int)GazeTracker.TrackingMethod.Both)
                 {
                     // The spread is the square root of the summed x and y variances. A spread of
                     // exactly zero means all 20 samples were identical, and that is rejected as
@@ -639,8 +639,8 @@ namespace GazeSpeaker
                         res = false;
                 }
 
-                if (GazeSettings.User.TrackingEyeMethod == 0 ||
-                    GazeSettings.User.TrackingEyeMethod == 2)
+                if (GazeSettings.User.TrackingEyeMethod == (int)GazeTracker.TrackingMethod.Left ||
+                    GazeSettings.User.TrackingEyeMethod == (int)GazeTracker.TrackingMethod.Both)
                 {
                     if (Math.Sqrt(Vx2Left + Vy2Left) > GazeSettings.User.CalibrationPrecision)
                         res = false;

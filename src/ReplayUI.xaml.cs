@@ -134,10 +134,10 @@ namespace GazeSpeaker
                     // settings screen. Any other value shows an empty method.
                     switch (s.TrackingEyeMethod)
                     {
-                        case 0: method = Localization.Strings.MethodLeftEye; break;
-                        case 1: method = Localization.Strings.MethodRightEye; break;
-                        case 2: method = Localization.Strings.MethodBothEyes; break;
-                        case 3: method = Localization.Strings.MethodAlternatingEyes; break;
+                        case (int)GazeTracker.TrackingMethod.Left: method = Localization.Strings.MethodLeftEye; break;
+                        case (int)GazeTracker.TrackingMethod.Right: method = Localization.Strings.MethodRightEye; break;
+                        case (int)GazeTracker.TrackingMethod.Both: method = Localization.Strings.MethodBothEyes; break;
+                        case (int)GazeTracker.TrackingMethod.Alternating: method = Localization.Strings.MethodAlternatingEyes; break;
                     }
                     AddSettingValue(ref list, Localization.Strings.InputModeEyeTracking, method);
                     AddSettingValue(ref list, Localization.Strings.AutoCenter, s.AutoCenter.ToString());

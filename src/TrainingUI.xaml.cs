@@ -123,7 +123,7 @@ namespace GazeSpeaker
 			{
                 // The timer, and so all gaze drawing, runs only for input mode 2. In any other
                 // mode the screen shows media only.
-                if (GazeSettings.Global.InputMode == 2)
+                if (GazeSettings.Global.InputMode == GazeSettings.SettingInputMode.EyeTracker)
                 {
 					// 20 ms gives about 50 ticks a second. Every growth, fade and sample count
 					// below is per tick.
