@@ -277,17 +277,17 @@ namespace GazeSpeaker
                 // 1920-wide screen gives column 250, and Y 540 on a 1080-high screen gives row
                 // 150. The cast truncates toward zero, so X = -3 gives -0.78 and still lands in
                 // column 0.
-                Int32 dEcran = (Int32)(HeatMap.GetLength(0) * GazePoint.X / SystemParameters.PrimaryScreenWidth);
-                Int32 gEcran = (Int32)(HeatMap.GetLength(1) * GazePoint.Y / SystemParameters.PrimaryScreenHeight);
+                Int32 column = (Int32)(HeatMap.GetLength(0) * GazePoint.X / SystemParameters.PrimaryScreenWidth);
+                Int32 row = (Int32)(HeatMap.GetLength(1) * GazePoint.Y / SystemParameters.PrimaryScreenHeight);
 
                 // A sample whose centre cell falls outside the array is dropped whole, path
                 // included. The inner check only trims the kernel weights that spill past an edge.
-                if (dEcran >= 0 && dEcran < HeatMap.GetLength(0) && gEcran >= 0 && gEcran < HeatMap.GetLength(1))
+                if (column >= 0 && column < HeatMap.GetLength(0) && row >= 0 && row < HeatMap.GetLength(1))
                 {
                     foreach (Offset item in LOffset)
                     {
-                        var x = dEcran + item.dx;
-                        var y = gEcran + item.dy;
+                        var x = column + item.dx;
+                        var y = row + item.dy;
                         if (x >= 0 && x < HeatMap.GetLength(0) && y >= 0 && y < HeatMap.GetLength(1))
                             HeatMap[x, y] += item.val;
                     }
