@@ -18,14 +18,14 @@ namespace GazeSpeaker
         private PathGeometry _geo = new PathGeometry();
         private PathFigure _pathFigure = new PathFigure();
         private ArcSegment _arcSegment = new ArcSegment();
-        private PathFigureCollection _FC = new PathFigureCollection();
-        private PathSegmentCollection _SC = new PathSegmentCollection();
+        private PathFigureCollection _figures = new PathFigureCollection();
+        private PathSegmentCollection _segments = new PathSegmentCollection();
         private Ellipse _inner = new Ellipse();
         private Ellipse _outer = new Ellipse();
 
-        private Point2D _M = new Point2D();
+        private Point2D _position = new Point2D();
         private double _radius = 0;
-        private double _radius1 = 0;
+        private double _arcRadius = 0;
         private double _strokeThickness = 0;
         /// <summary>
         /// True while the pointer is at rest; Reset restores the pointer only once after a dwell
@@ -74,11 +74,11 @@ namespace GazeSpeaker
                 _path.HorizontalAlignment = HorizontalAlignment.Left;
                 _path.VerticalAlignment = VerticalAlignment.Top;
                 _path.Data = _geo;
-                _geo.Figures = _FC;
-                _FC.Add(_pathFigure);
-                _pathFigure.Segments = _SC;
+                _geo.Figures = _figures;
+                _figures.Add(_pathFigure);
+                _pathFigure.Segments = _segments;
                 _arcSegment.SweepDirection = SweepDirection.Clockwise;
-                _SC.Add(_arcSegment);
+                _segments.Add(_arcSegment);
                 gd.Children.Add(_path);
                 _inner.Visibility = System.Windows.Visibility.Visible;
                 _outer.Visibility = System.Windows.Visibility.Visible;
@@ -109,7 +109,7 @@ namespace GazeSpeaker
         {
             try
             {
-                _M = M.Copy();
+                _position = M.Copy();
                 SetPosition();
             }
             catch (Exception e) { log.Error("set position M", e); }
@@ -119,11 +119,11 @@ namespace GazeSpeaker
         {
             try
             {
-                _inner.Margin = ScreenPositionning.PositionObject(_M.X, _M.Y, _inner.Width);
-                _outer.Margin = ScreenPositionning.PositionObject(_M.X, _M.Y, _outer.Width);
-                // Shifted by half the stroke so the arc centre, at _radius1 + stroke/2 = _radius
+                _inner.Margin = ScreenPositionning.PositionObject(_position.X, _position.Y, _inner.Width);
+                _outer.Margin = ScreenPositionning.PositionObject(_position.X, _position.Y, _outer.Width);
+                // Shifted by half the stroke so the arc centre, at _arcRadius + stroke/2 = _radius
                 // inside the path, lines up with the centre of the outer ring.
-                _path.Margin = ScreenPositionning.PositionObject(_M.X + _strokeThickness / 2, _M.Y + _strokeThickness / 2, _path.Width);
+                _path.Margin = ScreenPositionning.PositionObject(_position.X + _strokeThickness / 2, _position.Y + _strokeThickness / 2, _path.Width);
             }
             catch (Exception e) { log.Error("set position", e); }
         }
@@ -133,35 +133,35 @@ namespace GazeSpeaker
             try
             {
                 _radius = GazeSettings.Global.PointerSizeRatio * RADIUS;
-                Color c = (Color)GazeSettings.Global.ColorPointer;
-                Color c1 = (Color)GazeSettings.Global.ColorProgress;
+                Color pointerColor = (Color)GazeSettings.Global.ColorPointer;
+                Color progressColor = (Color)GazeSettings.Global.ColorProgress;
                 _inner.Width = _radius;
                 _inner.Height = _radius;
                 _inner.Opacity = GazeSettings.Global.PointerOpacity;
-                _inner.Fill = ColorConverter(c);
+                _inner.Fill = ColorConverter(pointerColor);
                 _outer.Width = _radius * 2;
                 _outer.Height = _radius * 2;
                 _outer.Opacity = GazeSettings.Global.PointerOpacity;
-                _outer.Stroke = ColorConverter(c);
+                _outer.Stroke = ColorConverter(pointerColor);
                 // For effects 0 and 1 the arc radius equals the pointer radius.
-                _radius1 = _radius;
+                _arcRadius = _radius;
                 if (GazeSettings.Global.ActivationEffect == 2)//Progress effect
                 {
                     // The arc is inset by half its stroke so the stroke ends at the ring edge:
                     // radius 50 gives stroke 25 and arc radius 37.5.
                     _strokeThickness = _radius*0.5;
-                    _radius1 = Math.Max(1, _radius - _strokeThickness/2);
+                    _arcRadius = Math.Max(1, _radius - _strokeThickness/2);
                 }
                 else if (GazeSettings.Global.ActivationEffect == 3)//Progress BIS
                 {
                     // A stroke as wide as the radius fills the whole ring: radius 50 gives stroke
                     // 50 and arc radius 25.
                     _strokeThickness = _radius;
-                    _radius1 = Math.Max(1, _radius - _strokeThickness / 2);
+                    _arcRadius = Math.Max(1, _radius - _strokeThickness / 2);
                 }
                 _path.Width = _radius * 2;
                 _path.Height = _radius * 2;
-                _path.Stroke = ColorConverter(c1);
+                _path.Stroke = ColorConverter(progressColor);
                 _path.StrokeThickness = _strokeThickness;
                 _path.Opacity = GazeSettings.Global.PointerOpacity;
             }
@@ -221,14 +221,14 @@ namespace GazeSpeaker
                     // 360°.
                     double angle = Math.Min((Progress) * 360, 360);
                     bool large = angle > 180.0;
-                    var outputSize = new Size(_radius1, _radius1);
-                    // The arc starts at the top centre of the 2*_radius1 box.
-                    Point startPoint = new Point(_radius1, 0);
-                    Point endPoint = ComputeCartesianCoordinate(angle, _radius1);
-                    // Moved from circle-centred to box coordinates: at 90° the end is (2*_radius1,
-                    // _radius1), the right middle.
-                    endPoint.X += _radius1;
-                    endPoint.Y += _radius1;
+                    var outputSize = new Size(_arcRadius, _arcRadius);
+                    // The arc starts at the top centre of the 2*_arcRadius box.
+                    Point startPoint = new Point(_arcRadius, 0);
+                    Point endPoint = ComputeCartesianCoordinate(angle, _arcRadius);
+                    // Moved from circle-centred to box coordinates: at 90° the end is (2*_arcRadius,
+                    // _arcRadius), the right middle.
+                    endPoint.X += _arcRadius;
+                    endPoint.Y += _arcRadius;
                     _pathFigure.StartPoint = startPoint;
                     // At 360° the end point equals the start point, and an arc segment between
                     // identical points draws nothing, so the end is nudged 0.01 to the left.
