@@ -219,20 +219,17 @@ namespace GazeSpeaker
 
         public static GazeMeasure GetGazeRawMeasure()
         {
-            GazeMeasure g = G1.Copy();
-            return g;
+            return G1.Copy();
         }
 
         public static Point2D GetGazeRawLeft()
         {
-            Point2D p = G1.Gaze.Left;
-            return p;
+            return G1.Gaze.Left;
         }
 
         public static Point2D GetGazeRawRight()
         {
-            Point2D p = G1.Gaze.Right;
-            return p;
+            return G1.Gaze.Right;
         }
 
         /// <summary>
@@ -364,15 +361,13 @@ namespace GazeSpeaker
 
         public static Point2D GazePointCalibratedLeft(double x, double y)
         {
-            Point2D m = GazeTrackerCalibration.CalibratedLeft(x, y);
-            return m;
+            return GazeTrackerCalibration.CalibratedLeft(x, y);
         }
 
 
         public static Point2D GazePointCalibratedRight(double x, double y)
         {
-            Point2D m = GazeTrackerCalibration.CalibratedRight(x, y);
-            return m;
+            return GazeTrackerCalibration.CalibratedRight(x, y);
         }
 
         /// <summary>
