@@ -81,12 +81,12 @@ namespace GazeSpeaker
         }
 
         /// <summary>
-        /// G1 exists only in eye tracker input mode, so nothing else is read in other modes.
+        /// LastMeasure exists only in eye tracker input mode, so nothing else is read in other modes.
         /// </summary>
         private TrackerState State()
         {
             if (GazeSettings.Global.InputMode != GazeSettings.SettingInputMode.EyeTracker) return TrackerState.Inactive;
-            if (!GazeTracker.GazeTrackingActivated() || GazeTracker.G1 == null) return TrackerState.Inactive;
+            if (!GazeTracker.GazeTrackingActivated() || GazeTracker.LastMeasure == null) return TrackerState.Inactive;
             double z = GazeTracker.GetZ();
             if (z <= 0) return TrackerState.Ok;
             if (z < NearLimit) return TrackerState.TooNear;

@@ -11,7 +11,7 @@ using log4net;
 namespace GazeSpeaker
 {
     /// <summary>
-    /// Holds the latest gaze sample in G1 and derives from it whether tracking is active, blinks
+    /// Holds the latest gaze sample in LastMeasure and derives from it whether tracking is active, blinks
     /// per eye, and, in Alternating mode, which eye currently leads. All state is static and shared
     /// by every caller.
     /// </summary>
@@ -32,7 +32,7 @@ namespace GazeSpeaker
 
         public static int LastReceivedDelay = 0;
 
-        public static GazeMeasure G1;
+        public static GazeMeasure LastMeasure;
         private static GazeMeasure G0;
 
         private enum TrackingSystem : int
@@ -72,19 +72,19 @@ namespace GazeSpeaker
 
         static GazeTracker()
         {
-            // Outside EyeTracker input mode nothing is set up and G1 stays null, so members that
-            // read G1 must only be used in that mode.
+            // Outside EyeTracker input mode nothing is set up and LastMeasure stays null, so members that
+            // read LastMeasure must only be used in that mode.
             if(GazeSettings.Global.InputMode != GazeSettings.SettingInputMode.EyeTracker) return;
             xMax = (int)SystemParameters.PrimaryScreenWidth;
             yMax = (int)SystemParameters.PrimaryScreenHeight;
-            G1 = new GazeMeasure(); G0 = new GazeMeasure(); Load();
+            LastMeasure = new GazeMeasure(); G0 = new GazeMeasure(); Load();
         }
 
         public static void Load()
         {
             try
             {
-                // Outside EyeTracker input mode (G1 is null) or ITU..Generic it returns early: no
+                // Outside EyeTracker input mode (LastMeasure is null) or ITU..Generic it returns early: no
                 // tracker is created, no monitor timer runs and calibration is not loaded.
                 if (GazeSettings.Global.InputMode != GazeSettings.SettingInputMode.EyeTracker) return;
                 if (GazeSettings.Global.TrackingSystem < (int)TrackingSystem.ITU || GazeSettings.Global.TrackingSystem > (int)TrackingSystem.Generic) return;
@@ -165,14 +165,14 @@ namespace GazeSpeaker
 
 
         /// <summary>
-        /// A sample counts as new only if some coordinate differs from G1. Identical repeats do not
+        /// A sample counts as new only if some coordinate differs from LastMeasure. Identical repeats do not
         /// restart Chrono, so a frozen tracker reads as inactive after 200 ms.
         /// </summary>
         public static void SetGazePoint(GazeMeasure g)
         {
             try
             {
-                if(Math.Abs(G1.Gaze.Left.X - g.Gaze.Left.X)>0 || Math.Abs(G1.Gaze.Left.Y - g.Gaze.Left.Y) > 0)
+                if(Math.Abs(LastMeasure.Gaze.Left.X - g.Gaze.Left.X)>0 || Math.Abs(LastMeasure.Gaze.Left.Y - g.Gaze.Left.Y) > 0)
                 {
                     // Blink rule: the monitor starts ChronoBlinkLeft once the eye has been still
                     // longer than BlinkingSpeedMin. If it moves again within BlinkingSpeedMax,
@@ -191,7 +191,7 @@ namespace GazeSpeaker
                     // pass before another blink can start.
                     ChronoLeft.Restart();
                 }
-                if(Math.Abs(G1.Gaze.Right.X - g.Gaze.Right.X)>0 || Math.Abs(G1.Gaze.Right.Y - g.Gaze.Right.Y) > 0)
+                if(Math.Abs(LastMeasure.Gaze.Right.X - g.Gaze.Right.X)>0 || Math.Abs(LastMeasure.Gaze.Right.Y - g.Gaze.Right.Y) > 0)
                 {
                     if (ChronoBlinkRight.IsRunning)
                     {
@@ -203,11 +203,11 @@ namespace GazeSpeaker
                     }
                     ChronoRight.Restart();
                 }
-                if (Math.Abs(G1.Gaze.Left.X - g.Gaze.Left.X) > 0 || Math.Abs(G1.Gaze.Left.Y - g.Gaze.Left.Y) > 0 || Math.Abs(G1.Gaze.Right.X - g.Gaze.Right.X) > 0 || Math.Abs(G1.Gaze.Right.Y - g.Gaze.Right.Y) > 0)
+                if (Math.Abs(LastMeasure.Gaze.Left.X - g.Gaze.Left.X) > 0 || Math.Abs(LastMeasure.Gaze.Left.Y - g.Gaze.Left.Y) > 0 || Math.Abs(LastMeasure.Gaze.Right.X - g.Gaze.Right.X) > 0 || Math.Abs(LastMeasure.Gaze.Right.Y - g.Gaze.Right.Y) > 0)
                 {
                     Chrono.Restart();
                     IsActivated = true;
-                    G1 = g.Copy();
+                    LastMeasure = g.Copy();
                 }
 
             }
@@ -219,17 +219,17 @@ namespace GazeSpeaker
 
         public static GazeMeasure GetGazeRawMeasure()
         {
-            return G1.Copy();
+            return LastMeasure.Copy();
         }
 
         public static Point2D GetGazeRawLeft()
         {
-            return G1.Gaze.Left;
+            return LastMeasure.Gaze.Left;
         }
 
         public static Point2D GetGazeRawRight()
         {
-            return G1.Gaze.Right;
+            return LastMeasure.Gaze.Right;
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace GazeSpeaker
             Point2D m = new Point2D();
             try
             {
-                m = GazePointCalibratedCenter(G1.Gaze.Left.X, G1.Gaze.Left.Y, G1.Gaze.Right.X, G1.Gaze.Right.Y);
+                m = GazePointCalibratedCenter(LastMeasure.Gaze.Left.X, LastMeasure.Gaze.Left.Y, LastMeasure.Gaze.Right.X, LastMeasure.Gaze.Right.Y);
             }
             catch (Exception ex)
             {
@@ -256,10 +256,10 @@ namespace GazeSpeaker
             try
             {
                 // Both and any unknown value fall through to the two-eye average.
-                if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Right) m = GazePointCalibratedRight(G1.Gaze.Right.X, G1.Gaze.Right.Y);
-                else if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Left) m = GazePointCalibratedLeft(G1.Gaze.Left.X, G1.Gaze.Left.Y);
-                else if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Alternating) m = GazePointCalibratedAlternating(G1.Gaze.Left.X, G1.Gaze.Left.Y, G1.Gaze.Right.X, G1.Gaze.Right.Y);
-                else m = GazePointCalibratedCenter(G1.Gaze.Left.X, G1.Gaze.Left.Y, G1.Gaze.Right.X, G1.Gaze.Right.Y);
+                if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Right) m = GazePointCalibratedRight(LastMeasure.Gaze.Right.X, LastMeasure.Gaze.Right.Y);
+                else if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Left) m = GazePointCalibratedLeft(LastMeasure.Gaze.Left.X, LastMeasure.Gaze.Left.Y);
+                else if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Alternating) m = GazePointCalibratedAlternating(LastMeasure.Gaze.Left.X, LastMeasure.Gaze.Left.Y, LastMeasure.Gaze.Right.X, LastMeasure.Gaze.Right.Y);
+                else m = GazePointCalibratedCenter(LastMeasure.Gaze.Left.X, LastMeasure.Gaze.Left.Y, LastMeasure.Gaze.Right.X, LastMeasure.Gaze.Right.Y);
             }
             catch (Exception ex)
             {
@@ -320,7 +320,7 @@ namespace GazeSpeaker
             Point2D m = new Point2D();
             try
             {
-                m = GazePointCalibratedRight(G1.Gaze.Right.X, G1.Gaze.Right.Y);
+                m = GazePointCalibratedRight(LastMeasure.Gaze.Right.X, LastMeasure.Gaze.Right.Y);
             }
             catch (Exception ex)
             {
@@ -333,7 +333,7 @@ namespace GazeSpeaker
             Point2D m = new Point2D();
             try
             {
-                m = GazePointCalibratedLeft(G1.Gaze.Left.X, G1.Gaze.Left.Y);
+                m = GazePointCalibratedLeft(LastMeasure.Gaze.Left.X, LastMeasure.Gaze.Left.Y);
 
             }
             catch (Exception ex)
@@ -346,17 +346,17 @@ namespace GazeSpeaker
 
         public static Point2D GetEyeRight()
         {
-            return G1.Eye.Right;
+            return LastMeasure.Eye.Right;
         }
 
         public static Point2D GetEyeLeft()
         {
-            return G1.Eye.Left;
+            return LastMeasure.Eye.Left;
         }
 
         public static double GetZ()
         {
-            return G1.Z;
+            return LastMeasure.Z;
         }
 
         public static Point2D GazePointCalibratedLeft(double x, double y)
@@ -402,7 +402,7 @@ namespace GazeSpeaker
             {
                 var left = GazePointCalibratedLeft(xL, yL);
                 var right = GazePointCalibratedRight(xR, yR);
-                // Validity is checked on the raw G1 points, not on the arguments. One invalid eye
+                // Validity is checked on the raw LastMeasure points, not on the arguments. One invalid eye
                 // yields the other eye's calibrated point unaveraged.
                 if (!GetGazeRawLeft().IsValid()) return right;
                 if (!GetGazeRawRight().IsValid()) return left;
@@ -457,10 +457,10 @@ namespace GazeSpeaker
                     // load time. Switching methods later neither starts nor stops it.
                     if (GazeSettings.User.TrackingEyeMethod == (int)TrackingMethod.Alternating)
                     {
-                        var timer2 = new DispatcherTimer();
-                        timer2.Interval = new TimeSpan(0, 0, 0, 0, 500);
-                        timer2.Tick += TrackingAlternating;
-                        timer2.Start();
+                        var alternatingTimer = new DispatcherTimer();
+                        alternatingTimer.Interval = new TimeSpan(0, 0, 0, 0, 500);
+                        alternatingTimer.Tick += TrackingAlternating;
+                        alternatingTimer.Start();
                     }
                 }
                 catch(Exception ex)
@@ -498,8 +498,8 @@ namespace GazeSpeaker
         {
             try
             {
-                bool L = IsInRange(G1.Gaze.Left);
-                bool R = IsInRange(G1.Gaze.Right);
+                bool L = IsInRange(LastMeasure.Gaze.Left);
+                bool R = IsInRange(LastMeasure.Gaze.Right);
                 if (L && R) _queue.Enqueue(AlertnatingEye.Both);
                 else if (L) _queue.Enqueue(AlertnatingEye.Left);
                 else if (R) _queue.Enqueue(AlertnatingEye.Right);
