@@ -47,7 +47,7 @@ namespace GazeSpeaker
         static List<ReplayData> ReplayList = new List<ReplayData>();
 
         static int RestoreId = 0;
-        static int p0 = 0;
+        static int ReplayIndex = 0;
 
         static IFormatProvider culture;
 
@@ -90,14 +90,14 @@ namespace GazeSpeaker
             {
                 Point2D EyeLeft = new Point2D();
                 Point2D EyeRight = new Point2D();
-                int n = 0;
+                int alternatingEye = 0;
                 Point2D GazeLeft = new Point2D();
                 Point2D GazeRight = new Point2D();
                 if(GazeTracker.GazeTrackingActivated())
                 {
                     EyeLeft = GazeTracker.GetEyeLeft();
                     EyeRight = GazeTracker.GetEyeRight();
-                    n = (int)GazeTracker.GetAlternatingEye();
+                    alternatingEye = (int)GazeTracker.GetAlternatingEye();
                     GazeLeft = GazeTracker.GetGazePointLeft();
                     GazeRight = GazeTracker.GetGazePointRight();
                 }
@@ -112,7 +112,7 @@ namespace GazeSpeaker
                     w.WriteLine(elapsed.ToString() + ";" + action + ";" + ((int)M.X).ToString() + ";" + ((int)M.Y).ToString() + ";" +
                      ((int)(EyeLeft.X * 1000)).ToString() + ";" + ((int)(EyeLeft.Y * 1000)).ToString() + ";" +
                      ((int)(EyeRight.X * 1000)).ToString() + ";" + ((int)(EyeRight.Y * 1000)).ToString() + ";" +
-                      n.ToString() + ";" +
+                      alternatingEye.ToString() + ";" +
                       ((int)GazeLeft.X).ToString() + ";" + ((int)GazeLeft.Y).ToString() + ";" + ((int)GazeRight.X).ToString() + ";" + ((int)GazeRight.Y).ToString());
                 }
             }
@@ -148,7 +148,7 @@ namespace GazeSpeaker
                 GazeSettings.User.Load(ReplayFileSettings(sessionId));
                 ReplayList.Clear();
                 // Playback restarts from the first sample.
-                p0 = 0;
+                ReplayIndex = 0;
                 string[] lines = File.ReadAllLines(ReplayFileLog(sessionId), Encoding.Default);
                 foreach (string line in lines)
                 {
@@ -228,7 +228,7 @@ namespace GazeSpeaker
             {
                // The search resumes from the last position and only moves forward, so elapsed must
                // not decrease between calls unless Replay is called again.
-               int i = p0;
+               int i = ReplayIndex;
                 while (i < ReplayList.Count)
                 {
                     if (i == 0)
@@ -243,14 +243,14 @@ namespace GazeSpeaker
                     }
                     i++;
                 }
-                p0 = i;
+                ReplayIndex = i;
                 // Past the last sample, mode becomes "E" and M, EL and ER are left unchanged.
-                if (p0 < ReplayList.Count)
+                if (ReplayIndex < ReplayList.Count)
                 {
-                    mode = ReplayList[p0].Mode;
-                    M = ReplayList[p0].M;
-                    EL = ReplayList[p0].LeftEye;
-                    ER = ReplayList[p0].RightEye;
+                    mode = ReplayList[ReplayIndex].Mode;
+                    M = ReplayList[ReplayIndex].M;
+                    EL = ReplayList[ReplayIndex].LeftEye;
+                    ER = ReplayList[ReplayIndex].RightEye;
                 }
                 else mode = "E";
             }
