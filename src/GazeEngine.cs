@@ -581,7 +581,7 @@ namespace GazeSpeaker
             }
         }
 
-        private static void ActivateAction(String action, String ActionValue, GridCell E)
+        private static void ActivateAction(String action, String ActionValue, GridCell cell)
         {
             try
             {
@@ -844,9 +844,9 @@ namespace GazeSpeaker
         /// <summary>
         /// FindGridMap returns null for an unknown index, and this member does not check for it.
         /// </summary>
-        public static CellType GetCellType(int p)
+        public static CellType GetCellType(int index)
         {
-            return _map.FindGridMap(p).Cell.Type;
+            return _map.FindGridMap(index).Cell.Type;
         }
 
         public static Boolean GetHtmlSwitch()
