@@ -56,15 +56,15 @@ namespace GazeSpeaker
                 int baud = 9600;
                 string data = "";
 
-                string[] ss = action.Split(';');
+                string[] parts = action.Split(';');
                 // A single part, with no ';', sends nothing.
-                if (ss.Count() < 2) return;
+                if (parts.Count() < 2) return;
 
-                foreach (string v in ss)
+                foreach (string part in parts)
                 {
                     // A value cannot hold ';' or '=': text after a second '=' is dropped. An empty
                     // part or a missing '=' throws, and the exception is logged.
-                    string[] val = v.Split('=');
+                    string[] val = part.Split('=');
                     string s =  val[0].Substring(0, 1).ToLower();
                     switch (s[0])
                     {
