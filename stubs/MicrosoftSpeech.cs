@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Speech (Microsoft Speech Platform SDK), not served by any registry: hands
 // on to System.Speech.Synthesis from the .NET Framework. Only the members GazeSpeaker calls
-// (GazeSpeech.2.cs).
+// (GazeSpeech.cs).
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
