@@ -19,8 +19,8 @@ namespace GazeSpeaker
 		public static List<GazeVoice> AllVoices = new List<GazeVoice>();
 		public static List<GazeVoice> LanguageVoices = new List<GazeVoice>();
 
-		private static Microsoft.Speech.Synthesis.SpeechSynthesizer synth1 = new Microsoft.Speech.Synthesis.SpeechSynthesizer();
-		private static System.Speech.Synthesis.SpeechSynthesizer synth2 = new System.Speech.Synthesis.SpeechSynthesizer();
+		private static Microsoft.Speech.Synthesis.SpeechSynthesizer _synthMS = new Microsoft.Speech.Synthesis.SpeechSynthesizer();
+		private static System.Speech.Synthesis.SpeechSynthesizer _synthSystem = new System.Speech.Synthesis.SpeechSynthesizer();
 		private static Queue<SpeechElement> SpeechQueue = new Queue<SpeechElement>();
 		private static Thread Speaker;
 		private static Boolean stopThread = false;
@@ -56,7 +56,7 @@ namespace GazeSpeaker
 
 			try
 			{
-				foreach(var v in synth1.GetInstalledVoices())
+				foreach(var v in _synthMS.GetInstalledVoices())
 				{
 					var info = v.VoiceInfo;
 					string name = info.Name.Replace("Server Speech Text to Speech Voice ", "");
@@ -78,7 +78,7 @@ namespace GazeSpeaker
 
 			try
 			{
-				foreach(var v in synth2.GetInstalledVoices())
+				foreach(var v in _synthSystem.GetInstalledVoices())
 				{
 					var info = v.VoiceInfo;
 					GazeVoice voice = new GazeVoice(VoiceType.System, info.Name, info.Name, info.Culture.ToString().Substring(0, 2));
@@ -348,15 +348,15 @@ namespace GazeSpeaker
 
 							if(element.Voice.Type == VoiceType.MS)
 							{
-								synth1.SetOutputToDefaultAudioDevice();
-								synth1.SelectVoice(element.Voice.Name);
-								synth1.Speak(element.Text);
+								_synthMS.SetOutputToDefaultAudioDevice();
+								_synthMS.SelectVoice(element.Voice.Name);
+								_synthMS.Speak(element.Text);
 							}
 							else if(element.Voice.Type == VoiceType.System)
 							{
-								synth2.SetOutputToDefaultAudioDevice();
-								synth2.SelectVoice(element.Voice.Name);
-								synth2.Speak(element.Text);
+								_synthSystem.SetOutputToDefaultAudioDevice();
+								_synthSystem.SelectVoice(element.Voice.Name);
+								_synthSystem.Speak(element.Text);
 							}
 
 							_isReady = true;
