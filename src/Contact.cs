@@ -74,8 +74,7 @@ namespace GazeSpeaker
                             // new Uri(file) needs an absolute path. A relative path throws
                             // UriFormatException, which is logged, and the theme image is returned
                             // instead.
-                            BitmapImage bi3 = new BitmapImage(new Uri(file));
-                            return bi3;
+                            return new BitmapImage(new Uri(file));
                         }
                     }
                 }
