@@ -26,8 +26,7 @@ namespace GazeSpeaker
         {
             try
             {
-                Contact newcont = new Contact();
-                GazeContacts.Add(newcont);
+                GazeContacts.Add(new Contact());
                 // Selecting the new last entry raises ContactSelectionChanged, which binds the
                 // detail pane to the added contact.
                 ListContacts.SelectedIndex = GazeContacts.MyContacts.Count() - 1;
@@ -43,8 +42,8 @@ namespace GazeSpeaker
             {
                 // Reads the contact before the prompt so its name and Id can be shown for
                 // confirmation.
-                Contact newcont = GazeContacts.MyContacts[ListContacts.SelectedIndex];
-                MessageBoxResult result = MessageBox.Show(Localization.Strings.WarningContactDelete + " " + newcont.Name + " (Id=" + newcont.Id + ")",
+                Contact contact = GazeContacts.MyContacts[ListContacts.SelectedIndex];
+                MessageBoxResult result = MessageBox.Show(Localization.Strings.WarningContactDelete + " " + contact.Name + " (Id=" + contact.Id + ")",
                                                           Localization.Strings.Warning, MessageBoxButton.OKCancel);
                 if (result == MessageBoxResult.OK)
                 {
