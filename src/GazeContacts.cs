@@ -72,8 +72,8 @@ namespace GazeSpeaker
                                             // Tracking the largest Id keeps ids handed out by Add
                                             // from colliding with loaded ones, e.g. loaded ids 3
                                             // and 7 make the next new contact 8.
-                                            int n = Utilities.IntParse(reader.Value);
-                                            if (n > _idMax) _idMax = n;
+                                            int id = Utilities.IntParse(reader.Value);
+                                            if (id > _idMax) _idMax = id;
                                             break;
                                         case "Name":
                                             contact.Name = reader.Value;
@@ -306,15 +306,15 @@ namespace GazeSpeaker
         /// <summary>
         /// Add a contact to the list.
         /// </summary>
-        /// <param name="C"></param>
-        public static void Add(Contact C)
+        /// <param name="contact"></param>
+        public static void Add(Contact contact)
         {
             try
             {
                 // Any Id the caller set is replaced by the next counter value.
                 _idMax++;
-                MyContacts.Add(C);
-                C.Id = _idMax.ToString();
+                MyContacts.Add(contact);
+                contact.Id = _idMax.ToString();
             }
             catch (Exception e)
             {
