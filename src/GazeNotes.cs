@@ -39,29 +39,29 @@ namespace GazeSpeaker
                 var Files = Directory.GetFiles(DirectoryNotesUser, "*.txt");
                 foreach (var file in Files)
                 {
-                    GazeNote g = new GazeNote();
-                    g.Text = File.ReadAllText(file);
+                    GazeNote note = new GazeNote();
+                    note.Text = File.ReadAllText(file);
 
-                    g.Id = Path.GetFileName(file);
-                    g.Id = g.Id.Substring(0, g.Id.Length - 4);
+                    note.Id = Path.GetFileName(file);
+                    note.Id = note.Id.Substring(0, note.Id.Length - 4);
                     // Id is the file name without ".txt". It is read as year, month, day, hour,
                     // minute and second at offsets 0, 5, 8, 11, 14 and 17, and the characters
                     // between are skipped. A shorter name throws, and Load then returns false with
                     // only the notes read so far.
-                    g.Date = new DateTime(Utilities.IntParse( g.Id.Substring(0, 4)), Utilities.IntParse(g.Id.Substring(5, 2)), Utilities.IntParse(g.Id.Substring(8, 2)), Utilities.IntParse(g.Id.Substring(11, 2)), Utilities.IntParse(g.Id.Substring(14, 2)), Utilities.IntParse(g.Id.Substring(17, 2)));
+                    note.Date = new DateTime(Utilities.IntParse( note.Id.Substring(0, 4)), Utilities.IntParse(note.Id.Substring(5, 2)), Utilities.IntParse(note.Id.Substring(8, 2)), Utilities.IntParse(note.Id.Substring(11, 2)), Utilities.IntParse(note.Id.Substring(14, 2)), Utilities.IntParse(note.Id.Substring(17, 2)));
 
-                    MyNotes.Add(g);
+                    MyNotes.Add(note);
                 }
 
                 // With no note on disk, one is seeded from the model text for the default language
                 // and saved, so a successful Load never leaves the list empty.
                 if (MyNotes.Count < 1)
                 {
-                    GazeNote g = new GazeNote();
-                    g.Initialize();
-                    g.Text = File.ReadAllText(Utilities.DirectoryModelNotes + GazeSettings.Global.DefaultLanguage + ".txt");
-                    MyNotes.Add(g);
-                    g.Save(".txt");
+                    GazeNote note = new GazeNote();
+                    note.Initialize();
+                    note.Text = File.ReadAllText(Utilities.DirectoryModelNotes + GazeSettings.Global.DefaultLanguage + ".txt");
+                    MyNotes.Add(note);
+                    note.Save(".txt");
                 }
             }
             catch (Exception e)
@@ -195,10 +195,10 @@ namespace GazeSpeaker
             {
                 if (MyNotes != null)
                 {
-                    foreach (var L in MyNotes)
+                    foreach (var note in MyNotes)
                     {
-                        if (L.Id == id)
-                            return L;
+                        if (note.Id == id)
+                            return note;
                     }
                 }
             }
@@ -220,10 +220,10 @@ namespace GazeSpeaker
             try
             {
                 // The new note becomes current but stays in memory only until the next Save.
-                GazeNote GN = new GazeNote();
-                GN.Initialize();
-                MyNotes.Add(GN);
-                _id = GN.Id;
+                GazeNote note = new GazeNote();
+                note.Initialize();
+                MyNotes.Add(note);
+                _id = note.Id;
             }
             catch (Exception e)
             {
@@ -235,9 +235,9 @@ namespace GazeSpeaker
         {
             try
             {
-                GazeNote g = GetNote();
-                g.Text = text;
-                g.Save(".txt");
+                GazeNote note = GetNote();
+                note.Text = text;
+                note.Save(".txt");
             }
             catch (Exception e)
             {
@@ -252,9 +252,9 @@ namespace GazeSpeaker
         {
             try
             {
-                GazeNote g = GetNote();
-                MyNotes.Remove(g);
-                g.Delete();
+                GazeNote note = GetNote();
+                MyNotes.Remove(note);
+                note.Delete();
             }
             catch (Exception e)
             {
