@@ -62,13 +62,13 @@ namespace GazeSpeaker
 				log.Error("reset", e);
 			}
 		}
-		public static void Reset(string t)
+		public static void Reset(string text)
 		{
 			try
 			{
 				Reset();
-				string[] s = t.Split(' ');
-				foreach (string v in s) AddWord(v);
+				string[] words = text.Split(' ');
+				foreach (string word in words) AddWord(word);
 			}
 			catch (Exception e)
 			{
@@ -83,8 +83,7 @@ namespace GazeSpeaker
 		{
 			try
 			{
-				WriterSlot w = new WriterSlot(s, SlotType.Word);
-				Writer.Add(w);
+				Writer.Add(new WriterSlot(s, SlotType.Word));
 				_phrase+=s;
 			}
 			catch (Exception e)
@@ -96,8 +95,7 @@ namespace GazeSpeaker
 		{
 			try
 			{
-				WriterSlot w = new WriterSlot(s, SlotType.StandardKey);
-				Writer.Add(w);
+				Writer.Add(new WriterSlot(s, SlotType.StandardKey));
 				_phrase += s;
 			}
 			catch (Exception e)
@@ -256,8 +254,7 @@ namespace GazeSpeaker
 					// it was when the tips were offered.
 					PredictiveAPI.Select(TextWriter(), _tips, s);
 				} 
-				WriterSlot w = new WriterSlot(s, SlotType.Word);
-				Writer.Add(w);
+				Writer.Add(new WriterSlot(s, SlotType.Word));
 				Predictive.AddWord(s);
 				_TipsRetrieved = false;
 				_filter = "";
@@ -303,8 +300,8 @@ namespace GazeSpeaker
 			try
 			{
 				s = TextWriter();
-				string[] t = TextWriter().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-				if (t.Count() > 0) return t[t.Count() - 1];
+				string[] lines = TextWriter().Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+				if (lines.Count() > 0) return lines[lines.Count() - 1];
 			}
 			catch (Exception e)
 			{
