@@ -141,10 +141,10 @@ namespace GazeSpeaker
                 client.Authenticate(GazeSettings.User.MailUsername, Utilities.Decrypt(GazeSettings.User.MailPassword));
                 // Caps how many messages are fetched. POP3 numbers messages from 1, newest last.
                 int count = client.GetMessageCount();
-                int num = Math.Min(GazeSettings.User.MailReadMax, count);
-                for (var i = 1; i <= num; i++)
+                int limit = Math.Min(GazeSettings.User.MailReadMax, count);
+                for (var i = 1; i <= limit; i++)
                 {
-                    // Walks the message numbers downward from the newest: with count = 5 and num = 3,
+                    // Walks the message numbers downward from the newest: with count = 5 and limit = 3,
                     // i = 1, 2, 3 fetches ids 5, 4, 3. The files use i, so MailList index k maps to
                     // file k + 1.
                     int id = count - i + 1;
@@ -444,17 +444,17 @@ namespace GazeSpeaker
         /// </summary>
         public static int CountUnread()
         {
-            int r = 0;
+            int unread = 0;
 
             try
             {
                 foreach (MailAuditTrail m in Audit)
                     if (m.Valid && ! m.Read)
-                        r++;
+                        unread++;
             }
             catch (Exception ex) { log.Error("CountUnread", ex); }
 
-            return r;
+            return unread;
         }
 
         private static void SetAuditTrail(string from, string date)
@@ -510,9 +510,9 @@ namespace GazeSpeaker
                 {
                     if (line.Length > 0)
                     {
-                        string[] ln = line.Split('\t');
-                        if (ln.Length > 2)
-                            Audit.Add(new MailAuditTrail(ln[0], ln[1], Utilities.BoolParse(ln[2]), false));    
+                        string[] fields = line.Split('\t');
+                        if (fields.Length > 2)
+                            Audit.Add(new MailAuditTrail(fields[0], fields[1], Utilities.BoolParse(fields[2]), false));    
                     }
                 }
             }
@@ -541,9 +541,7 @@ namespace GazeSpeaker
         /// </summary>
         private static string AuditName()
         {
-            string r = Utilities.DirectoryEmails + GazeSettings.User.Id.ToString() + "-list.txt";
-
-            return r;
+            return Utilities.DirectoryEmails + GazeSettings.User.Id.ToString() + "-list.txt";
         }
 
         public static void SetNew()
