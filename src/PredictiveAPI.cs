@@ -37,7 +37,7 @@ namespace GazeSpeaker
         }
 
 
-        public static string[] Predict(string text, string p)
+        public static string[] Predict(string text, string pattern)
         {          
             string[] predict;
             using (HttpClient client = new HttpClient())
@@ -47,20 +47,19 @@ namespace GazeSpeaker
                 client.BaseAddress = new Uri(GazeSettings.Global.PredictiveURL);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                Query query = new Query { text = text , pattern = p};
+                Query query = new Query { text = text , pattern = pattern};
                 // .Result blocks the calling thread until the reply arrives; failures surface
                 // wrapped in an AggregateException.
                 HttpResponseMessage response = client.PostAsJsonAsync("predict", query).Result;
                 // A non-success status throws here, and nothing in this method catches it.
                 response.EnsureSuccessStatusCode();
-                HttpContent result = response.Content;
-                Prediction p1 = result.ReadAsAsync<Prediction>().Result;
+                Prediction prediction = response.Content.ReadAsAsync<Prediction>().Result;
                 // Returns at most 10 entries: a shorter reply, or none, gives only the words it holds.
-                predict = new string[Math.Min(10, p1 == null || p1.predict == null ? 0 : p1.predict.Length)];
+                predict = new string[Math.Min(10, prediction == null || prediction.predict == null ? 0 : prediction.predict.Length)];
                 for (int i = 0; i < predict.Length; i++)
                 {
-                    System.Console.WriteLine(p1.predict[i]);
-                    predict[i] = p1.predict[i];
+                    System.Console.WriteLine(prediction.predict[i]);
+                    predict[i] = prediction.predict[i];
                 }
               
             }
@@ -77,8 +76,7 @@ namespace GazeSpeaker
                 client.BaseAddress = new Uri(GazeSettings.Global.PredictiveURL);
                 client.DefaultRequestHeaders.Accept.Clear();
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                Selection selection1 = new Selection { text = text, choices = choices, selection = selection };
-                HttpResponseMessage response = client.PostAsJsonAsync("select", selection1).Result;
+                HttpResponseMessage response = client.PostAsJsonAsync("select", new Selection { text = text, choices = choices, selection = selection }).Result;
                 response.EnsureSuccessStatusCode();
             }
         }
