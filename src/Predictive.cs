@@ -83,18 +83,18 @@ namespace GazeSpeaker
             return ret;
         }
 
-        static void FindWords(string pattern, ref List<string> SS, List<Sequence> L, int max)
+        static void FindWords(string pattern, ref List<string> words, List<Sequence> sequences, int max)
         {
-            foreach (var S in L)
+            foreach (var sequence in sequences)
             {
-                if (S.Pattern == pattern)
+                if (sequence.Pattern == pattern)
                 {
-                    foreach (var W in S.SF)
+                    foreach (var entry in sequence.SF)
                     {
-                        if (!SS.Contains(W.Word))
-                            SS.Add(W.Word);
+                        if (!words.Contains(entry.Word))
+                            words.Add(entry.Word);
 
-                        if (SS.Count >= max)
+                        if (words.Count >= max)
                             return;
                     }
                 }
@@ -111,18 +111,18 @@ namespace GazeSpeaker
             {
                 // Completion searches only the first context-free list and ignores case. An empty
                 // pattern returns the first max words.
-                foreach (var W in Sequence0[0].SF)
+                foreach (var entry in Sequence0[0].SF)
                 {
-                    if (!ret.Contains(W.Word))
+                    if (!ret.Contains(entry.Word))
                     {
                         if (lg == 0)
-                            ret.Add(W.Word);
+                            ret.Add(entry.Word);
                         else 
                         {
-                            if (W.Word.Length >= lg)
+                            if (entry.Word.Length >= lg)
                             {
-                                if (W.Word.Substring(0, lg).ToLower() == pattern.ToLower())
-                                    ret.Add(W.Word);
+                                if (entry.Word.Substring(0, lg).ToLower() == pattern.ToLower())
+                                    ret.Add(entry.Word);
                             }
                         }
 
@@ -182,7 +182,7 @@ namespace GazeSpeaker
             Words = new Queue<string>(Words.Take(Words.Count - 1));
         }
 
-        static void AddSequence(string pattern, string word, List<Sequence> L)
+        static void AddSequence(string pattern, string word, List<Sequence> sequences)
         {
             if (GazeReplay.IsReplayMode())
                 return;
@@ -192,39 +192,38 @@ namespace GazeSpeaker
             if (word.Length == 0)
                 return;
 
-            foreach (var S in L)
+            foreach (var sequence in sequences)
             {
-                if (S.Pattern == pattern)
+                if (sequence.Pattern == pattern)
                 {
-                    foreach (var W in S.SF)
+                    foreach (var entry in sequence.SF)
                     {
-                        if (W.Word == word)
+                        if (entry.Word == word)
                         {
-                            W.Frequency++;
+                            entry.Frequency++;
                             // Sort then Reverse puts the list in descending order of
                             // SequenceFrequency's own comparison, and the lookups read entries
                             // front to back.
-                            S.SF.Sort();
-                            S.SF.Reverse();
+                            sequence.SF.Sort();
+                            sequence.SF.Reverse();
                             return;
                         }
                     }
 
-                    AddFrequency(S, word);
+                    AddFrequency(sequence, word);
                     return;
                 }
             }
 
-            var LS = new Sequence();
-            LS.Pattern = pattern;
-            AddFrequency(LS, word);
-            L.Add(LS);
+            var newSequence = new Sequence();
+            newSequence.Pattern = pattern;
+            AddFrequency(newSequence, word);
+            sequences.Add(newSequence);
         }
 
-        static void AddFrequency(Sequence S, string word)
+        static void AddFrequency(Sequence sequence, string word)
         {
-            var SF = new SequenceFrequency(word, 1);
-            S.SF.Add(SF);
+            sequence.SF.Add(new SequenceFrequency(word, 1));
         }
 
         static void Init()
@@ -239,9 +238,9 @@ namespace GazeSpeaker
                 string[] lines = File.ReadAllLines(fileName, Encoding.UTF8);
                 foreach (string line in lines)
                 {
-                    string[] w = line.Split((' '));
-                    foreach (string W in w)
-                        AddWord(W);
+                    string[] words = line.Split((' '));
+                    foreach (string word in words)
+                        AddWord(word);
 
                     // Each bootstrap line counts as its own sentence, so words never chain across
                     // lines.
@@ -254,7 +253,7 @@ namespace GazeSpeaker
             }
         }
 
-        static bool Load(ref List<Sequence> L, string filename)
+        static bool Load(ref List<Sequence> sequences, string filename)
         {
             try
             {
@@ -266,30 +265,30 @@ namespace GazeSpeaker
                 {
                     if (line.Length > 1)
                     {
-                        var S = new Sequence();
-                        string[] w = line.Split((';'));
+                        var sequence = new Sequence();
+                        string[] fields = line.Split((';'));
 
-                        if (w.Length > 1)
+                        if (fields.Length > 1)
                         {
-                            S.Pattern = w[0];
+                            sequence.Pattern = fields[0];
                             // Lines end with ';', so the split leaves an empty last field.
                             // "the;cat;3;dog;1;" gives 6 fields and N = 3, and the length check
                             // keeps cat/3 and dog/1 but skips the third pass.
-                            int N = w.Length / 2;
+                            int N = fields.Length / 2;
 
                             for (int i = 0; i < N; i++)
                             {
-                                if (w.Length > (i * 2) + 2)
+                                if (fields.Length > (i * 2) + 2)
                                 {
-                                    var SF = new SequenceFrequency("",1);
-                                    SF.Word = w[(i * 2) + 1];
-                                    SF.Frequency = Utilities.IntParse(w[(i * 2) + 2]);
-                                    if (SF.Word.Length > 0)
-                                        S.SF.Add(SF);
+                                    var entry = new SequenceFrequency("",1);
+                                    entry.Word = fields[(i * 2) + 1];
+                                    entry.Frequency = Utilities.IntParse(fields[(i * 2) + 2]);
+                                    if (entry.Word.Length > 0)
+                                        sequence.SF.Add(entry);
                                 }
                             }
 
-                            L.Add(S);
+                            sequences.Add(sequence);
                         }
                     }
                 }
@@ -304,7 +303,7 @@ namespace GazeSpeaker
             }
         }
 
-        static void Save(List<Sequence> L, string filename)
+        static void Save(List<Sequence> sequences, string filename)
         {
             try
             {
@@ -312,11 +311,11 @@ namespace GazeSpeaker
                 // Load reads back.
                 using (StreamWriter file = new StreamWriter(FileName(filename), false, Encoding.UTF8))
                 {
-                    foreach (var S in L)
+                    foreach (var sequence in sequences)
                     {
-                        file.Write(S.Pattern + ";");
-                        foreach (var SF in S.SF)
-                            file.Write(SF.Word + ";" + SF.Frequency.ToString() + ";");
+                        file.Write(sequence.Pattern + ";");
+                        foreach (var entry in sequence.SF)
+                            file.Write(entry.Word + ";" + entry.Frequency.ToString() + ";");
 
                         file.WriteLine();
                     }
