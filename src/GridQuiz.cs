@@ -29,9 +29,9 @@ namespace GazeSpeaker
 		private static QuizQuestion CurrentQuestion = null;
          
 		private static bool _resultMode = false;
-		private static int _index0 = 0;
+		private static int _sequentialIndex = 0;
 
-		private static int _answerK = -1; // last answer given -1 no answer given
+		private static int _givenAnswer = -1; // last answer given -1 no answer given
 		private static bool _answerCorrect = false; 
 
 		private static int _start = 0;
@@ -53,9 +53,9 @@ namespace GazeSpeaker
 				if (System.IO.Directory.Exists(Utilities.DirectoryQuizUser))
 					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizUser, "*.xml"))
 					{
-						Quiz d = new Quiz();
-						d.Load(f);
-						AllQuiz.Add(d);
+						Quiz quiz = new Quiz();
+						quiz.Load(f);
+						AllQuiz.Add(quiz);
 					}
                 // All Quiz for current language
 				// System quizzes for the current language are added before the global ones, so
@@ -63,10 +63,10 @@ namespace GazeSpeaker
 				if (System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/"))
 					foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
                 {
-                    Quiz d = new Quiz();
-                    d.Load(f);
-					d.Type = QuizType.System;
-                    AllQuiz.Add(d);
+                    Quiz quiz = new Quiz();
+                    quiz.Load(f);
+					quiz.Type = QuizType.System;
+                    AllQuiz.Add(quiz);
                 }
 				// All Quiz Global
 				if (!System.IO.Directory.Exists(Utilities.DirectoryQuizSystem + "global/"))
@@ -74,10 +74,10 @@ namespace GazeSpeaker
 
 				foreach (string f in System.IO.Directory.GetFiles(Utilities.DirectoryQuizSystem + "global/", "*.xml"))
 				{
-					Quiz d = new Quiz();
-					d.Load(f);
-					d.Type = QuizType.Global;
-					AllQuiz.Add(d);
+					Quiz quiz = new Quiz();
+					quiz.Load(f);
+					quiz.Type = QuizType.Global;
+					AllQuiz.Add(quiz);
 				}
 			}
 			catch (Exception e)
@@ -137,10 +137,10 @@ namespace GazeSpeaker
 						CurrentQuestion = _questionList.FirstOrDefault();
                         _questionIndex = 0;
 						_score = 0;
-                        _answerK = -1;
+                        _givenAnswer = -1;
                         _answerCorrect = false;
 						_resultMode = false;
-						_index0 = 0;
+						_sequentialIndex = 0;
                         return;
                     }
                 }
@@ -158,7 +158,7 @@ namespace GazeSpeaker
 			try
 			{
 				_questionList.Clear();
-				List<int> votes=new List<int>();
+				List<int> questionIndices=new List<int>();
 				// Random mode draws distinct indices. Capping number at count keeps the retry loop
 				// finite, e.g. 10 questions and QuizNumber 4 give four different indices in 0..9.
 				if (GazeSettings.User.QuizRandom)
@@ -169,26 +169,26 @@ namespace GazeSpeaker
 					for (int j = 0; j < number; j++)
 					{
 						int curValue = random.Next(0, count);
-						while (votes.Exists(value => value == curValue))
+						while (questionIndices.Exists(value => value == curValue))
 						{
 							curValue = random.Next(0, count);
 						}
-						votes.Add(curValue);
+						questionIndices.Add(curValue);
 					}
 				}
 				else
 				{
-					// Sequential mode cycles from _index0 and wraps past the last question, so
+					// Sequential mode cycles from _sequentialIndex and wraps past the last question, so
 					// QuizNumber 5 over 3 questions gives 0, 1, 2, 0, 1, with repeats.
 					for (int j = 0; j < GazeSettings.User.QuizNumber; j++)
 					{
-						int curValue = _index0;
-						votes.Add(_index0);
-						_index0++;
-						if (_index0 > CurrentQuiz.Questions.Count() - 1) _index0 = 0;
+						int curValue = _sequentialIndex;
+						questionIndices.Add(_sequentialIndex);
+						_sequentialIndex++;
+						if (_sequentialIndex > CurrentQuiz.Questions.Count() - 1) _sequentialIndex = 0;
 					}
 				}
-				for (int i=0;i<votes.Count;i++) _questionList.Add(CurrentQuiz.Questions[votes[i]]);    
+				for (int i=0;i<questionIndices.Count;i++) _questionList.Add(CurrentQuiz.Questions[questionIndices[i]]);    
 			}
 			catch (Exception e)
 			{
@@ -199,9 +199,9 @@ namespace GazeSpeaker
         {
             try
             {
-				_answerK =  Utilities.IntParse(answer); 
+				_givenAnswer =  Utilities.IntParse(answer); 
                 // Every matching call adds a point, so it must be called once per question.
-                if (CurrentQuestion.Correct == _answerK)
+                if (CurrentQuestion.Correct == _givenAnswer)
                 {
                     _answerCorrect = true;
 					_score++;
@@ -298,7 +298,7 @@ namespace GazeSpeaker
 			try
 			{
 				if (CurrentQuiz != null)
-					return _answerK;
+					return _givenAnswer;
 			}
 			catch (Exception e)
 			{
@@ -544,9 +544,9 @@ namespace GazeSpeaker
 			{
 				if (AllQuiz != null)
 				{
-					foreach (Quiz d in AllQuiz)
+					foreach (Quiz quiz in AllQuiz)
 					{
-						if (d.Id == id) return d;
+						if (quiz.Id == id) return quiz;
 					}
 				}
 			}
