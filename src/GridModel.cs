@@ -126,18 +126,18 @@ namespace GazeSpeaker
             List<string> result = new List<string>();
             try
             {
-                int cpt = pattern.Length;
+                int patternLength = pattern.Length;
                 foreach (DictionaryEntry entry in _Dictionary)
                 {
-                    if (cpt == 0 && !result.Contains(entry.Text)) result.Add(entry.Text);
+                    if (patternLength == 0 && !result.Contains(entry.Text)) result.Add(entry.Text);
                     else
                     {
                         bool done = false;
                         // Terms shorter than the pattern cannot match, and Substring would throw
                         // on them.
-                        if (entry.SearchTerm.Length >= cpt)
+                        if (entry.SearchTerm.Length >= patternLength)
                         {
-                            if (entry.SearchTerm.Substring(0, cpt).ToLower() == pattern.ToLower())
+                            if (entry.SearchTerm.Substring(0, patternLength).ToLower() == pattern.ToLower())
                             {
                                 if (!result.Contains(entry.Text))
                                 {
@@ -148,9 +148,9 @@ namespace GazeSpeaker
                         }
                         // The text is tested only if the search term gave nothing new, so each
                         // entry is added at most once.
-                        if (!done && entry.Text.Length >= cpt)
+                        if (!done && entry.Text.Length >= patternLength)
                         {
-                            if (entry.Text.Substring(0, cpt).ToLower() == pattern.ToLower())
+                            if (entry.Text.Substring(0, patternLength).ToLower() == pattern.ToLower())
                             {
                                 if (!result.Contains(entry.Text))
                                     result.Add(entry.Text);
@@ -330,10 +330,10 @@ namespace GazeSpeaker
         {
             try
             {
-                List<Grid> l = new List<Grid>();
-                foreach (Grid g in Grids) if (g.Type == GridType.System) l.Add(g);
-                foreach (Grid g in l) Grids.Remove(g);
-                l.Clear();
+                List<Grid> systemGrids = new List<Grid>();
+                foreach (Grid g in Grids) if (g.Type == GridType.System) systemGrids.Add(g);
+                foreach (Grid g in systemGrids) Grids.Remove(g);
+                systemGrids.Clear();
                 if (!Directory.Exists(Utilities.DirectoryGridsSystem + GazeLanguages.CurrentLanguage() + "/")) return;
                 foreach (string f in Directory.GetFiles(Utilities.DirectoryGridsSystem + GazeLanguages.CurrentLanguage() + "/", "*.xml"))
                     LoadXML(f, GridType.System);
@@ -370,17 +370,17 @@ namespace GazeSpeaker
         {
             try
             {
-                List<Grid> lsys = new List<Grid>();
-                List<Grid> lspe = new List<Grid>();
+                List<Grid> otherGrids = new List<Grid>();
+                List<Grid> userGrids = new List<Grid>();
                 foreach (Grid G in Grids)
                 {
-                    if (G.Type != GridType.User) lsys.Add(G);
+                    if (G.Type != GridType.User) otherGrids.Add(G);
                     else
-                        lspe.Add(G);
+                        userGrids.Add(G);
                 }
-                foreach (Grid Gs in lspe)
+                foreach (Grid userGrid in userGrids)
                 {
-                    foreach (Grid Gg in lsys) if (Gs.Id == Gg.Id) Grids.Remove(Gg);
+                    foreach (Grid otherGrid in otherGrids) if (userGrid.Id == otherGrid.Id) Grids.Remove(otherGrid);
                 }
             }
             catch (Exception e) { log.Error("update startups", e); }
@@ -541,11 +541,11 @@ namespace GazeSpeaker
         /// Maps older action names to the shared ones, for example "MailPrec" to "Previous". Any
         /// other name is returned unchanged.
         /// </summary>
-        private static string ConvertLegacy(string a)
+        private static string ConvertLegacy(string action)
         {
             try
             {
-                switch (a)
+                switch (action)
                 {
                     case "VScrollBegin": return "First";
                     case "VScrollUp": return "Previous";
@@ -569,7 +569,7 @@ namespace GazeSpeaker
                 }
             }
             catch (Exception e) { log.Error("convert legacy", e); }
-            return a;
+            return action;
         }
 
         public static void CheckGridData(Grid G)
