@@ -96,8 +96,8 @@ namespace GazeSpeaker
         private string _SystemVoice = "";
         private int _SystemVoiceIndex = -1;
 
-        private int _InputMode = 2;
-        private int _InputSelectionMode = 0;
+        private int _InputMode = GazeSettings.InputModes.Eyes;
+        private int _InputSelectionMode = GazeSettings.SelectionModes.Dwell;
 
         private bool _AutoUpdate = true;
 
@@ -508,7 +508,7 @@ namespace GazeSpeaker
         {
             get
             {
-                return (InputMode == 2);
+                return (InputMode == GazeSettings.InputModes.Eyes);
             }
         }
 
@@ -537,7 +537,7 @@ namespace GazeSpeaker
         {
             get
             {
-                return (InputMode == 1) || (InputMode == 2);
+                return (InputMode == GazeSettings.InputModes.Mouse) || (InputMode == GazeSettings.InputModes.Eyes);
             }
         }
 
@@ -557,7 +557,7 @@ namespace GazeSpeaker
             {
                 // Mode 3 is still accepted by the setter, although Load converts a saved mode 3 to
                 // mode 2.
-                return (InputMode == 2) || (InputMode == 3);
+                return (InputMode == GazeSettings.InputModes.Eyes) || (InputMode == 3);
             }
         }
 
@@ -794,8 +794,8 @@ namespace GazeSpeaker
                 // overrides any saved InputSelectionMode.
                 if (InputMode == 3)
                 {
-                    InputMode = 2;
-                    InputSelectionMode = 1;
+                    InputMode = GazeSettings.InputModes.Eyes;
+                    InputSelectionMode = GazeSettings.SelectionModes.Click;
                 }
                 // The setters above raised change notifications, so the flag is reset here to
                 // leave a fresh load marked as unchanged.
