@@ -52,7 +52,7 @@ namespace GazeSpeaker
         private string _MailUserAddressName;
         private string _MailSubject;
 
-        private int _TrackingEyeMethod = 2;
+        private int _TrackingEyeMethod = (int)GazeTracker.TrackingMethod.Both;
         private double _AlternatingEyeSpeed = 5;
         private int _TrackingSmoothing = trackingSmoothing;
         private int _TimingStart = timingStart;
