@@ -1209,9 +1209,7 @@ namespace GazeSpeaker
                 // null Location concatenates as empty, so the file is then looked for directly in
                 // DirectoryThemes. The Uri constructor needs an absolute path; a relative one
                 // throws and lands in the catch.
-                String L = Utilities.DirectoryThemes + Location + file;
-                BitmapImage brush = new BitmapImage(new Uri(L));
-                return brush;
+                return new BitmapImage(new Uri(Utilities.DirectoryThemes + Location + file));
             }
             catch (Exception e)
             {
