@@ -1248,12 +1248,12 @@ namespace GazeSpeaker
             // A new Border is built on every call because a WPF element can have only one parent,
             // so one instance cannot be shared between screens.
             Border border = new Border();
-            int val = Math.Min(width, height);
+            int shorterSide = Math.Min(width, height);
             // The radius is a percentage of the shorter side, truncated to whole pixels. Example:
             // 300x100 with Corner 25 gives 100*25/100.0 = 25. 70x70 with Corner 15 gives
             // 1050/100.0 = 10.5, truncated to 10. Dividing by 100.0 keeps the fraction until the
             // cast. Corner 0 gives square corners.
-            border.CornerRadius = new CornerRadius((int)(val * _Corner / 100.0));
+            border.CornerRadius = new CornerRadius((int)(shorterSide * _Corner / 100.0));
             // Black only gives the shape an opaque fill; the rounding comes from CornerRadius.
             border.Background= Brushes.Black;
             border.Width = width;
