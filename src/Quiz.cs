@@ -276,8 +276,7 @@ namespace GazeSpeaker
                         string f = Utilities.DirectoryQuizMedia + Media + Icon;
                         if (System.IO.File.Exists(f))
                         {
-                            var bi = new System.Windows.Media.Imaging.BitmapImage(new Uri(f));
-                            return bi;
+                            return new System.Windows.Media.Imaging.BitmapImage(new Uri(f));
                         }
                     }
                 }

@@ -305,8 +305,7 @@ namespace GazeSpeaker
                         string f = Utilities.DirectoryQuizMedia + Media + Image;
                         if (System.IO.File.Exists(f))
                         {
-                            var bi = new System.Windows.Media.Imaging.BitmapImage(new Uri(f));
-                            return bi;
+                            return new System.Windows.Media.Imaging.BitmapImage(new Uri(f));
                         }
                     }
                 }
