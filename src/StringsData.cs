@@ -785,7 +785,7 @@ namespace GazeSpeaker
         /// repeated load. It starts empty, so a first call with an empty language returns at once.
         /// That call reads no table and raises no change notice.
         /// </summary>
-        string _loadedDictionary = ""; //current loaded language. Needed to not reload the same 
+        string _loadedLanguage = ""; //current loaded language. Needed to not reload the same 
         /// <summary>
         /// Replaces Dict with the table rows whose second column equals language exactly, then
         /// tells every binding to refresh. Any exception while reading is logged and swallowed.
@@ -798,9 +798,9 @@ namespace GazeSpeaker
             try
             {
                 // Same language as the last call: Dict and the screens already match it, so
-                // nothing is reread and no notice is raised. _loadedDictionary is set even after a
+                // nothing is reread and no notice is raised. _loadedLanguage is set even after a
                 // failed read, so calling again with that language does not read the table again.
-                if (_loadedDictionary == language) return; //already loaded
+                if (_loadedLanguage == language) return; //already loaded
                 // Cleared before reading so rows of the previous language never mix with rows of
                 // the new one. From here on, a failure leaves only the rows read so far.
                 Dict.Clear(); //start loading 
@@ -872,12 +872,12 @@ namespace GazeSpeaker
             }
             // An empty property name makes WPF read every bound property of this object again, so
             // all screens switch language from a single notice. It is raised before
-            // _loadedDictionary is updated. The getters read only Dict, so bindings see the new
+            // _loadedLanguage is updated. The getters read only Dict, so bindings see the new
             // texts either way.
             OnPropertyChanged("");
             // Recorded last, after the notice, whether or not the read succeeded. A later Load
             // with this language returns at once.
-            _loadedDictionary = language;
+            _loadedLanguage = language;
         }
     }
 }
