@@ -165,11 +165,11 @@ namespace GazeSpeaker
 				return "";
 			}
 		}
-		private static void CopyFolder(string f1, string f2)
+		private static void CopyFolder(string source, string destination)
 		{
 			try {
-				if (Directory.Exists(f1))
-					DirectoryCopy(f1, f2);
+				if (Directory.Exists(source))
+					DirectoryCopy(source, destination);
 			} catch (Exception e) {
 				log.Error("Copy", e);
 			}
