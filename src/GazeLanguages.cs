@@ -43,13 +43,13 @@ namespace GazeSpeaker
         /// </summary>
         public const int LanguageFrench = 2;
 
-        public static void AddLanguage(ref List<Language> LL, string code, string code2, string name, string keyboard, bool flowRight)
+        public static void AddLanguage(ref List<Language> languages, string code, string code2, string name, string keyboard, bool flowRight)
         {
             try
             {
                 // Id is the position at insertion, so it equals the list index as long as entries
                 // are only appended.
-                int idx = LL.Count;
+                int idx = languages.Count;
                 FlowDirection f = FlowDirection.LeftToRight;
 
                 // flowRight selects right-to-left text, which is set below for Hebrew and Arabic.
@@ -58,7 +58,7 @@ namespace GazeSpeaker
                 else
                     f = FlowDirection.LeftToRight;
 
-                LL.Add(new Language(idx, code, code2, name, keyboard, f));
+                languages.Add(new Language(idx, code, code2, name, keyboard, f));
             }
             catch (Exception e)
             {
