@@ -92,13 +92,13 @@ namespace GazeSpeaker
             {
                 // With fewer than two user_*.xml files nothing is deleted, so one user always
                 // remains, and true is still returned. False comes only from a caught exception.
-                string[] udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
-                if (udir.Count() > 1)
+                string[] userFiles = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
+                if (userFiles.Count() > 1)
                 {
                     User.Delete();
                     // listed again after the delete, so the deleted file is not the one reloaded
-                    udir = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
-                    User.Load(udir[0]);
+                    userFiles = Directory.GetFiles(Utilities.DirectoryUserData, "user_*.xml");
+                    User.Load(userFiles[0]);
                     Global.UserId = User.Id;
                     Global.Save();
                     User.Save("");
