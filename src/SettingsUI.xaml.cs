@@ -12,13 +12,13 @@ namespace GazeSpeaker
     {
         public int dx;
         public int dy;
-        public int val;
+        public int weight;
 
         public Offset(int x, int y, int v)
         {
             dx = x;
             dy = y;
-            val = v;
+            weight = v;
         }
     }
 

@@ -289,7 +289,7 @@ namespace GazeSpeaker
                         var x = dEcran + item.dx;
                         var y = gEcran + item.dy;
                         if (x >= 0 && x < HeatMap.GetLength(0) && y >= 0 && y < HeatMap.GetLength(1))
-                            HeatMap[x, y] += item.val;
+                            HeatMap[x, y] += item.weight;
                     }
 
                     // The first sample always starts the path. After that, a point is added only
