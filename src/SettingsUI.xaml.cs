@@ -440,14 +440,14 @@ namespace GazeSpeaker
                 else
                 {
                     // WPF on .NET 4.5 has no folder picker, so the Windows Forms dialog is used.
-                    System.Windows.Forms.FolderBrowserDialog folderBrowserDialog1 = new System.Windows.Forms.FolderBrowserDialog();
-                    System.Windows.Forms.DialogResult result = folderBrowserDialog1.ShowDialog();
+                    System.Windows.Forms.FolderBrowserDialog folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
+                    System.Windows.Forms.DialogResult result = folderBrowserDialog.ShowDialog();
 
                     // Cancelling the dialog leaves the configuration where it is.
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {
                         // select folder where other apps wish to share data for AAC
-                        string folder = folderBrowserDialog1.SelectedPath;
+                        string folder = folderBrowserDialog.SelectedPath;
 
                         // move configuration elsewhere
                         GazeConfig.CreateShare(folder);  
