@@ -150,7 +150,6 @@ namespace GazeSpeaker
 			try {
 				if (dir.Length < 1)
 					return "";
-				string name = "";
 				// @"\\" is two backslashes. Example: "D:\Sync\gazespeaker-shared" becomes
 				// "D:/Sync/gazespeaker-shared", which gives "gazespeaker-shared". A null dir
 				// throws inside the try and yields "".
@@ -158,8 +157,7 @@ namespace GazeSpeaker
 				string[] p = d.Split('/');
 				if (p.Count() < 1)
 					return "";
-				name = p[p.Count()-1].ToLower();
-				return name;
+				return p[p.Count()-1].ToLower();
 			} catch (Exception e) {
 				log.Error("GetFolderName", e);
 				return "";
