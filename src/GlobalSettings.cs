@@ -103,7 +103,7 @@ namespace GazeSpeaker
 
         private bool _ClosedDictionary = false;
 
-        private int _ActivationEffect = 2;
+        private int _ActivationEffect = (int)GazeSpeaker.ActivationEffect.CursorGauge;
 
         private int _TrackingSystem = 2;
 
