@@ -145,14 +145,14 @@ namespace GazeSpeaker
                 _outer.Stroke = ColorConverter(pointerColor);
                 // For effects 0 and 1 the arc radius equals the pointer radius.
                 _arcRadius = _radius;
-                if (GazeSettings.Global.ActivationEffect == 2)//Progress effect
+                if (GazeSettings.Global.ActivationEffect == (int)ActivationEffect.CursorGauge)//Progress effect
                 {
                     // The arc is inset by half its stroke so the stroke ends at the ring edge:
                     // radius 50 gives stroke 25 and arc radius 37.5.
                     _strokeThickness = _radius*0.5;
                     _arcRadius = Math.Max(1, _radius - _strokeThickness/2);
                 }
-                else if (GazeSettings.Global.ActivationEffect == 3)//Progress BIS
+                else if (GazeSettings.Global.ActivationEffect == (int)ActivationEffect.CursorClock)//Progress BIS
                 {
                     // A stroke as wide as the radius fills the whole ring: radius 50 gives stroke
                     // 50 and arc radius 25.
@@ -178,7 +178,7 @@ namespace GazeSpeaker
                 if (GazeSettings.Global.ActivationEffect < 2)
                 {
 
-                    if (GazeSettings.Global.ActivationEffect == 0)//Grow/Shrink effect
+                    if (GazeSettings.Global.ActivationEffect == (int)ActivationEffect.CursorSize)//Grow/Shrink effect
                     {
                         _inner.Width = _radius;
                         _inner.Height = _radius;
@@ -186,7 +186,7 @@ namespace GazeSpeaker
                         _outer.Height = _radius * 2;
                         SetPosition();
                     }
-                    else if (GazeSettings.Global.ActivationEffect == 1)//Fade out effect
+                    else if (GazeSettings.Global.ActivationEffect == (int)ActivationEffect.CursorOpacity)//Fade out effect
                     {
                         _inner.Opacity = GazeSettings.Global.PointerOpacity;
                     }
@@ -237,7 +237,7 @@ namespace GazeSpeaker
                     _arcSegment.Size = outputSize;
                     _arcSegment.IsLargeArc = large;
                 }
-                else if (GazeSettings.Global.ActivationEffect == 0)//Grow/Shrink effect
+                else if (GazeSettings.Global.ActivationEffect == (int)ActivationEffect.CursorSize)//Grow/Shrink effect
                 {
                     // Shrinks with progress but never below 5: ratio 1 at progress 0.6 gives 20,
                     // with the outer ring at 40.
@@ -250,7 +250,7 @@ namespace GazeSpeaker
                     // Margins depend on the widths, so the pointer is re-centred after resizing.
                     SetPosition();
                 }
-                else if (GazeSettings.Global.ActivationEffect == 1)//Fade out effect
+                else if (GazeSettings.Global.ActivationEffect == (int)ActivationEffect.CursorOpacity)//Fade out effect
                 {
                     // Opacity 0.8 at progress 0.25 gives 0.6; progress of 1 or more gives 0.
                     _inner.Opacity = GazeSettings.Global.PointerOpacity * Math.Max(0, (1 - Progress));
