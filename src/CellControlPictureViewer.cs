@@ -65,7 +65,6 @@ namespace GazeSpeaker
             try
             {
                 Media.NextImage();
-                String test = Media.GetImage();
                 // When no current picture is left, the slideshow stops. Pressing Next by hand does
                 // not restart it.
                 if (Media.GetImage() != "")
@@ -84,7 +83,6 @@ namespace GazeSpeaker
             try
             {
                 Media.FirstImage();
-                String test = Media.GetImage();
                 // An empty name leaves the current picture on screen.
                 if (Media.GetImage() != "")
                     _image.Source = new BitmapImage(new Uri(Media.GetImage()));
@@ -100,7 +98,6 @@ namespace GazeSpeaker
             try
             {
                 Media.PreviousImage();
-                String test = Media.GetImage();
                  if (Media.GetImage() != "")
                     _image.Source = new BitmapImage(new Uri(Media.GetImage()));
            }
@@ -115,7 +112,6 @@ namespace GazeSpeaker
             try
             {
                 Media.NextImage();
-                String test = Media.GetImage();
                 if (Media.GetImage() != "")
                     _image.Source = new BitmapImage(new Uri(Media.GetImage()));
             }
@@ -130,7 +126,6 @@ namespace GazeSpeaker
             try
             {
                 Media.LastImage();
-                String test = Media.GetImage();
                 if (Media.GetImage() != "")
                     _image.Source = new BitmapImage(new Uri(Media.GetImage()));
             }

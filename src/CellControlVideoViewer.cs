@@ -50,7 +50,6 @@ namespace GazeSpeaker
             try
             {
                 Media.PreviousVideo();
-                String test = Media.GetVideo();
                 // An empty name leaves the current source in place.
                 if (Media.GetVideo() != "")
                     _media.Source = new Uri(Media.GetVideo()); 
@@ -66,7 +65,6 @@ namespace GazeSpeaker
             try
             {
                 Media.NextVideo();
-                String test = Media.GetVideo();
                 if (Media.GetVideo() != "")
                     _media.Source = new Uri(Media.GetVideo()); 
             }

@@ -168,7 +168,6 @@ namespace GazeSpeaker
         // The media list moves first, and the image is replaced only when a name comes back. An
         // empty result leaves the old picture showing.
         Media.FirstImage();
-        string img = Media.GetImage();
         if (Media.GetImage() != "") _image.Source = new BitmapImage(new Uri(Media.GetImage()));
       }
       catch (Exception e)
@@ -182,7 +181,6 @@ namespace GazeSpeaker
       try
       {
         Media.PreviousImage();
-        string img = Media.GetImage();
         if (Media.GetImage() != "") _image.Source = new BitmapImage(new Uri(Media.GetImage()));
       }
       catch (Exception e)
@@ -196,7 +194,6 @@ namespace GazeSpeaker
       try
       {
         Media.NextImage();
-        string img = Media.GetImage();
         if (Media.GetImage() != "") _image.Source = new BitmapImage(new Uri(Media.GetImage()));
       }
       catch (Exception e)
@@ -210,7 +207,6 @@ namespace GazeSpeaker
       try
       {
         Media.LastImage();
-        string img = Media.GetImage();
         if (Media.GetImage() != "") _image.Source = new BitmapImage(new Uri(Media.GetImage()));
       }
       catch (Exception e)
